@@ -1,0 +1,11 @@
+namespace TelneTro
+{
+  public class History : TelneTroUniverseObject
+  {
+    public override string ToString()
+    {
+      // Appends order, which the base ToString leaves out.
+      return base.ToString() + ", order: " + (object) this.order;
+    }
+  }
+}

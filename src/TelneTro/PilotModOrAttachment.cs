@@ -1,0 +1,9 @@
+namespace TelneTro
+{
+  /// <summary>
+  /// Adds no members to TelneTroModOrAttachment.
+  /// </summary>
+  public class PilotModOrAttachment : TelneTroModOrAttachment
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace TelneTro
+{
+  /// <summary>
+  /// Adds no members to TelneTroOrdnance.
+  /// </summary>
+  public class PilotOrdnance : TelneTroOrdnance
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace TelneTro
+{
+  /// <summary>
+  /// Adds nothing to its base; only the type differs.
+  /// </summary>
+  public class PilotWeaponModsAndChallenges : TelneTroModOrAttachmentChallenge
+  {
+  }
+}

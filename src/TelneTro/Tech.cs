@@ -1,0 +1,9 @@
+namespace TelneTro
+{
+  /// <summary>
+  /// Adds no members to its base.
+  /// </summary>
+  public class Tech : TelneTroUniverseObject
+  {
+  }
+}

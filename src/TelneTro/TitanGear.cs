@@ -1,0 +1,9 @@
+namespace TelneTro
+{
+  /// <summary>
+  /// Adds no members to TelneTroGear.
+  /// </summary>
+  public class TitanGear : TelneTroGear
+  {
+  }
+}

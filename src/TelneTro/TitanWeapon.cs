@@ -1,0 +1,9 @@
+namespace TelneTro
+{
+  /// <summary>
+  /// Adds no members to TelneTroWeapon.
+  /// </summary>
+  public class TitanWeapon : TelneTroWeapon
+  {
+  }
+}
