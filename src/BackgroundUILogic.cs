@@ -367,7 +367,7 @@ public class BackgroundUILogic : MonoBehaviour {
         }
     }
 
-    public void UseBgImage(string bgImg, bool pushBgImgs, bool allowPanAndFade, bool useHatchOverlay, bool  fadeInstantlyAndChangeASAP)
+    public void UseBgImage(string bgImg, bool pushBgImgs, bool allowPanAndFade = false, bool useHatchOverlay = false, bool  fadeInstantlyAndChangeASAP = true)
     {
         if (pushBgImgs)
         {

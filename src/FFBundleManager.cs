@@ -332,7 +332,7 @@ public class FFBundleManager : MonoBehaviour
         return true;
 	}	
 	
-	public void UnloadBundleExceptWP8( string bundleName, bool unloadAllLoadedObjects )
+	public void UnloadBundleExceptWP8( string bundleName, bool unloadAllLoadedObjects = false )
 	{
 		if (FFBundleManager.DoesPlatformSupportUnloadingWhileInUse())
 		{

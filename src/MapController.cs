@@ -953,7 +953,7 @@ public class MapController : InputController
 		}
 	}
 
-	public enum FriendlyType { Both = -1, FriendOnly = 0, HostileOnly = 1 };
+	public enum FriendlyType { Both = -1, FriendOnly = 0, HostileOnly = 1, FriendlyOnly = FriendOnly };
 	public enum PlayerType { Both = -1, PlayerOnly = 0, AIOnly = 1 };
 	
 	public void MapUpdate(MapIconController.IconKind iconKind, JSONClass data,

@@ -403,7 +403,7 @@ public class MapIconController : MonoBehaviour {
 		camController = transform.parent.parent.FindChild("Camera").GetComponent<MapCameraController>();
 	}
 	
-	public void AddElement(Object prefab, string name, string layerName, Vector3 offset) {
+	public void AddElement(Object prefab, string name, string layerName, Vector3 offset = default(Vector3)) {
 		GameObject element = Instantiate(prefab) as GameObject;
 		
 		element.transform.parent = transform;

@@ -119,8 +119,8 @@ public class UIGenericDialog : MonoBehaviour
 	/// the caller passes no string for it, that line displays ERROR.
 	/// </summary>
 	public void ShowDialog(UIPanelManager parentPanelManager, DialogLayout dialogLayout, string primaryTextStr, bool forceCapitalizationOnPrimaryText,
-									string buttonLeftText, ButtonCallbackDelegate buttonLeftCallback, string buttonRightText, ButtonCallbackDelegate buttonRightCallback,
-									ButtonCallbackDelegate closeButtonCallback, bool dismissOnButton, bool useDimOutBackground, string secondaryTextStr = "ERROR", string tertiaryTextStr = "ERROR"
+									string buttonLeftText, ButtonCallbackDelegate buttonLeftCallback, string buttonRightText = null, ButtonCallbackDelegate buttonRightCallback = null,
+									ButtonCallbackDelegate closeButtonCallback = null, bool dismissOnButton = true, bool useDimOutBackground = false, string secondaryTextStr = "ERROR", string tertiaryTextStr = "ERROR"
 	)
 	{
 		ShowDialog(parentPanelManager, dialogLayout, primaryTextStr, forceCapitalizationOnPrimaryText, buttonLeftText, buttonLeftCallback, buttonRightText, buttonRightCallback,
@@ -263,8 +263,8 @@ public class UIGenericDialog : MonoBehaviour
 	}
 
 	public void ShowButtonDialog(UIPanelManager parentPanelManager, string textStr, 
-									string buttonLeftText, ButtonCallbackDelegate buttonLeftCallback, string buttonRightText, ButtonCallbackDelegate buttonRightCallback,
-									ButtonCallbackDelegate closeButtonCallback, bool dismissOnButton, bool useDimOutBackground)
+									string buttonLeftText, ButtonCallbackDelegate buttonLeftCallback, string buttonRightText = null, ButtonCallbackDelegate buttonRightCallback = null,
+									ButtonCallbackDelegate closeButtonCallback = null, bool dismissOnButton = true, bool useDimOutBackground = false)
 	{
 		// The layout follows from the right text: non-null means two buttons.
 		ShowDialog(parentPanelManager, (buttonRightText != null) ? DialogLayout.SingleTextDualButton : DialogLayout.SingleTextSingleButton, textStr, true,
@@ -272,7 +272,7 @@ public class UIGenericDialog : MonoBehaviour
 					closeButtonCallback, dismissOnButton, useDimOutBackground);
 	}
 
-	public void ShowSpinnerDialog(UIPanelManager parentPanelManager, string textStr, ButtonCallbackDelegate closeButtonCallback, bool dismissOnButton, bool useDimOutBackground)
+	public void ShowSpinnerDialog(UIPanelManager parentPanelManager, string textStr, ButtonCallbackDelegate closeButtonCallback = null, bool dismissOnButton = true, bool useDimOutBackground = false)
 	{
 		// No button texts, so no buttons are wired. If closeButtonCallback is null the close
 		// button is hidden too, and only a Dismiss call closes this dialog.

@@ -4,7 +4,7 @@ namespace BrimeVo
 {
   public class ScaleToFitFullScreen
   {
-    public static void ScaleTransforms(float depthZ, Transform[] transformsToSetScale)
+    public static void ScaleTransforms(float depthZ, params Transform[] transformsToSetScale)
     {
       ScaleToFitFullScreen.ScaleTransforms(depthZ, transformsToSetScale, true, true);
     }

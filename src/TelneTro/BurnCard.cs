@@ -52,6 +52,7 @@ namespace TelneTro
     public enum BURN_CARD_RARITY
     {
       BURNCARD_COMMON,
+      RARITY_BURNCARD_COMMON = BURNCARD_COMMON,
       BURNCARD_RARE,
     }
   }

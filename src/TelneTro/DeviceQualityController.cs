@@ -18,6 +18,7 @@ namespace TelneTro
 		
 
 		public enum		Level                      { LOW = 0, HIGH = 10 };
+		public static class QualityLevel { public const Level Low = Level.LOW, Normal = Level.HIGH; }
 
 		DeviceQualityController() {}
 

@@ -33,6 +33,7 @@ namespace TelneTro
 		public enum XboxDeviceState
 		{
 			SecondaryDevice,
+			AlternateDevice = SecondaryDevice,
 			PrimaryDevice
 		}
 		
@@ -46,6 +47,7 @@ namespace TelneTro
 		public enum Team
 		{
 			None,
+			Nobody = None,
 			IMC,
 			Militia
 		}
@@ -53,6 +55,7 @@ namespace TelneTro
 		public enum PlayerClass
 		{
 			Pilot,
+			None = Pilot, // no titan class: the HUD's None checks mean "not in a titan"
 			Titan_Stryder,
 			Titan_Atlas,
 			Titan_Ogre,

@@ -60,7 +60,7 @@ namespace TelneTro
         //-----------------------------------------------------------------------------
         // Purpose: Sets the tag, and the localized Text with given format items.
         //-----------------------------------------------------------------------------
-        public void SetLocalizedTextAndTag(string tag, object[] formatItems)
+        public void SetLocalizedTextAndTag(string tag, params object[] formatItems)
         {
             m_FormatItems = formatItems;
             object[] localizedFormatItems = null;

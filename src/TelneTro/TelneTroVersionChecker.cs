@@ -138,7 +138,8 @@ namespace TelneTro
 		{
 			if (Time.time >= (_startTime + _waitTime))
 			{
-				StopCoroutine("downloadJson");
+				StopAllCoroutines();
+				_isDownloadComplete = true;
 				gameObject.SetActive(false);
 			}
 		}

@@ -133,7 +133,7 @@ namespace TelneTro
 		public void SetNavPathAndShow
 		(
 			NavPathForCurrentLanguageDelegate	pathDel,
-			bool								show
+			bool								show = true
 		)
 		{
 			// A null delegate is stored as well. That turns off re-localization and leaves the

@@ -96,7 +96,7 @@ namespace TelneTro
 		public void SetTitleAndShow
 		(
 			string			localizeTag,
-			bool			show
+			bool			show = true
 		)
 		{
 			SetTitle(localizeTag);

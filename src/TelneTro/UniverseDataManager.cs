@@ -1323,7 +1323,7 @@ namespace TelneTro
             return Get(name, m_maps);
         }
 
-        public List<Map> GetAllMaps(bool campaignOnly)
+        public List<Map> GetAllMaps(bool campaignOnly = false)
         {
             List<Map> maps = new List<Map>();
 

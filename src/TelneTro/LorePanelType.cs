@@ -1,0 +1,4 @@
+namespace TelneTro
+{
+	public enum LorePanelType { STORY, CHARACTER, TITAN, GAME_MODE }
+}
