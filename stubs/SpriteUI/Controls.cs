@@ -5,7 +5,8 @@ using System.Reflection;
 using UnityEngine;
 
 // A control holds its state; a tap (OnInput with a TAP event) runs the input delegates, changes the state,
-// then fires value-changed and button-action delegates, the control's own action, and methodToInvoke.
+// does the control's own action (a change-panel button brings its panel in first, as the app's delegates
+// fill the panel they open), then fires value-changed and button-action delegates and methodToInvoke.
 // Controls declare no Unity messages, so subclasses may declare their own.
 public abstract class ControlBase : SpriteRoot, IUIObject
 {
@@ -71,10 +72,10 @@ public abstract class ControlBase : SpriteRoot, IUIObject
 		if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP)
 			return;
 		OnTap();
+		DoAction();
 		FireValueChanged();
 		if (m_action != null)
 			m_action(this);
-		DoAction();
 		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
 			InvokeByName(scriptWithMethodToInvoke, methodToInvoke);
 	}

@@ -69,6 +69,7 @@ public class UIPanelManager : MonoBehaviour
 	public void MakeChild(GameObject go)
 	{
 		UIPanelBase panel = go.GetComponent<UIPanelBase>();
+		go.transform.parent = transform;
 		if (panel != null && !Panels.Contains(panel))
 			Panels.Add(panel);
 	}
