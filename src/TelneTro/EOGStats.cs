@@ -146,8 +146,8 @@ namespace TelneTro
                 // Progress values are written as quoted strings, and the JSON constructor parses
                 // them back with WELRITECConvert.StringToFloat. Tiers and goals are recomputed from
                 // ChallengeController on load.
-                jsonString += "\"previousProgress\":\"" + previousProgress.ToString() + "\",";
-                jsonString += "\"currentProgress\":\"" + currentProgress.ToString() + "\",";
+                jsonString += "\"previousProgress\":\"" + previousProgress.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\",";
+                jsonString += "\"currentProgress\":\"" + currentProgress.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\",";
                 jsonString += "\"challengeId\":\"" + challengeId + "\"";
                 jsonString += "}";
                 return jsonString;

@@ -122,7 +122,7 @@ def baseline_values(fixed, challenges, cards):
         elif name.startswith(('kdratio', 'kdratiopvp')):
             v = '%.2f' % rnd.uniform(0.4, 2.5)
         elif name.startswith('campaignmapfinished'):
-            v = str(rnd.randint(0, 1))
+            v = 'true' if 'imc' in name else 'false'
         elif name.startswith('xp_match['):
             v = str(XP_EARNED.get(int(name[9:-1]), 0))
         elif name.startswith('xp_match_count['):

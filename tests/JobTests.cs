@@ -1,0 +1,326 @@
+// One test for each job of JOBS.md section 4, on the shared app or on a fresh start.
+using System.IO;
+using System.Linq;
+using TelneTro;
+using UnityEngine;
+using Xunit;
+
+[Collection("app")]
+public class JobTests : System.IDisposable
+{
+	static string HB(int k) { return App.Lines("HeartBeat")[k]; }
+
+	public JobTests()
+	{
+		App.Ready();
+	}
+
+	// An exception logged by the engine while the job ran fails it too.
+	public void Dispose()
+	{
+		Assert.Empty(App.Exceptions);
+	}
+
+	[Fact] // 1
+	public void StartUpPicksTheLayoutLoadsTheDataAndLeavesTheSplash()
+	{
+		Isolated.Run("FreshStarts", "StartUp");
+	}
+
+	[Fact] // 2
+	public void NewerStoreVersionForcesTheUpdate()
+	{
+		Isolated.Run("FreshStarts", "VersionCheck");
+	}
+
+	[Fact] // 3
+	public void NewerRemoteBundleIsDownloadedOnConfirmation()
+	{
+		Isolated.Run("FreshStarts", "DownloadConfirmation");
+	}
+
+	[Fact] // 4
+	public void FailedBundleOffersRetryAndSkipToTheLocalCopy()
+	{
+		Isolated.Run("FreshStarts", "BundleFailure");
+	}
+
+	[Fact] // 5
+	public void SignOutThenSignInAgain()
+	{
+		App.Tap("ButtonXBLConnection");
+		Assert.Equal(App.Tag("ARE YOU SURE YOU WANT TO SIGN OUT FROM XBOX LIVE?").ToUpper(), App.Dialog);
+		App.TapDialog("SIGN OUT");
+		Assert.True(App.StepUntil(() => App.Current("LoginSubscreenPanelManager") == "XBLSignInPanel"));
+		Assert.Contains("XBOXLIVE_AUTO_SIGNIN=F", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
+		App.Tap("ButtonXBLSignIn");
+		Assert.True(App.StepUntil(() => XboxConnectionManager.Instance.isConnectedToXbox && App.Current("MainPanelManager") == "MainFlowPanel"));
+		Assert.Equal("T", App.Pref("XBOXLIVE_AUTO_SIGNIN"));
+	}
+
+	[Fact] // 6
+	public void DisconnectThenPickTheConsoleFromTheList()
+	{
+		App.Tap("ButtonXBConnection");
+		App.TapDialog("DISCONNECT");
+		Assert.True(App.StepUntil(() => App.Current("LoginSubscreenPanelManager") == "XBConnectPanel" && App.Dialog == null));
+		Assert.False(XboxConnectionManager.Instance.isConnectedToXbox);
+		UIBtnChangePanel console = App.Find("XBConnectPanel/XBScrollList").GetComponentsInChildren<UIBtnChangePanel>().Single(b => b.Data is SmartGlassConsole);
+		Assert.Equal("Local console", ((SmartGlassConsole)console.Data)._name);
+		App.Tap(console);
+		Assert.True(App.StepUntil(() => XboxConnectionManager.Instance.isConnectedToXbox && App.Current("MainPanelManager") == "MainFlowPanel"));
+	}
+
+	[Fact] // 7
+	public void ActivateMakesThisThePrimaryDevice()
+	{
+		App.Send("{\"messageType\":\"Activate\"}");
+		Assert.True(App.Active("ButtonXBDropdownPrimary") && !App.Active("ButtonXBDropdownNormal"));
+		Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+		App.Send("{\"messageType\":\"Deactivate\"}");
+		Assert.True(App.Active("ButtonXBDropdownNormal") && !App.Active("ButtonXBDropdownPrimary"));
+		Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+	}
+
+	[Fact] // 8
+	public void MissingHeartbeatsLoseTheTitleAndTheRetryReconnects()
+	{
+		App.Send(HB(1));
+		App.Console.Beating = false;
+		Assert.True(App.StepUntil(() => App.Dialog == App.Tag("Retrying - Connection Lost Dialog Msg").ToUpper(), 25f));
+		int accepted = App.Console.Accepted;
+		App.Console.Beating = true;
+		Assert.True(App.StepUntil(() => App.Dialog == null && XboxConnectionManager.Instance.isConnectedToXbox, 20f));
+		Assert.Equal(accepted + 1, App.Console.Accepted);
+	}
+
+	[Fact] // 9
+	public void LobbyAndLoadingStatesDriveTheMainMenu()
+	{
+		App.Send(HB(2));
+		Assert.Equal("OnlineLobbyPanel", App.Current("MainTitleStatePanelManager"));
+		Assert.Equal("00:10", App.Text("OnlineLobbyPanel/CountdownTimer"));
+		App.Send(HB(7));
+		Assert.Equal("OnlineLoadingPanel", App.Current("MainTitleStatePanelManager"));
+		Assert.Equal(App.Tag(UniverseDataManager.Instance.GetMapByDataId("mp_relic").name), App.Text("CurrentMapDescription/MapName"));
+		Assert.True(App.Find("LiveRootPanel/TeamIcon").activeSelf);
+	}
+
+	[Fact] // 10
+	public void PlayingBringsInTheLiveMapWithIcons()
+	{
+		App.Send(HB(7), HB(8), App.Lines("GameData")[1], HB(9));
+		Assert.True(App.StepUntil(() => App.Current("LiveMapPanelManager") == "LiveMapPanel"));
+		App.Send(App.Lines("PlayerMapData")[0]);
+		Assert.True(App.Find("MapController/Icons").transform.childCount >= 8);
+	}
+
+	[Fact] // 11
+	public void EmbarkShowsTheTitanHudAndDisembarkThePilotHud()
+	{
+		App.Send(HB(8), App.Lines("GameData")[1], "{\"messageType\":\"Event\",\"eventName\":\"titanEmbark\",\"arg0\":\"atlas\"}");
+		Assert.True(App.Active("TitanHud") && !App.Active("PilotArmCamera/PilotArm"));
+		Assert.Equal(string.Format(App.Tag("TITAN SPEC V6.3"), App.Tag("Titan_Atlas")), App.Text("PlayerClassLabel"));
+		App.Send("{\"messageType\":\"Event\",\"eventName\":\"titanDisembark\"}");
+		Assert.True(App.Active("PilotArmCamera/PilotArm") && !App.Active("TitanHud"));
+	}
+
+	[Fact] // 12
+	public void MatchResultShowsATimedPopup()
+	{
+		App.Send("{\"messageType\":\"Event\",\"eventName\":\"MatchVictory\"}");
+		Assert.Equal(App.Tag("GAMEMODE_VICTORY"), App.Text("MatchEventDialog/DescriptionText"));
+		Assert.True(App.Active("MatchEventDialog"));
+		App.Run(4f);
+		Assert.False(App.Active("MatchEventDialog"));
+	}
+
+	[Fact] // 13
+	public void BaselineIsSavedAndDeltasUpdateIt()
+	{
+		WELRITEC.PlayerPrefs.SetString("xp", "0");
+		App.Send(App.Baseline());
+		App.Run(1f);
+		Assert.Contains("\nxp=13100\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
+		App.Send("{\"messageType\":\"PersistentDataDeltaVars\",\"vars\":[[\"1456\",\"13200\"]]}");
+		Assert.Equal("13200", App.Pref("xp"));
+	}
+
+	[Fact] // 14
+	public void EndOfGameShowsTheSummaryAndCachesIt()
+	{
+		App.Send(HB(8));
+		App.Send(App.Baseline());
+		App.Run(1f);
+		App.Send("{\"messageType\":\"Event\",\"eventName\":\"GameSummary\"}", HB(17));
+		Assert.True(App.StepUntil(() => App.Current("UISummaryButtonsPanelManager") == "SummaryLayoutPanel"));
+		Assert.Equal(string.Format(App.Tag("LEVEL {0}"), 6), App.Text("CenterGroup/CurrentLevelDataText"));
+		Assert.Equal("5", App.Pref("EndOfGameCachedStatsVersionNumber"));
+		App.Tap("SummaryLayoutPanel/ButtonBack");
+		Assert.True(App.StepUntil(() => App.Active("UIMainSubscreenPanelManager")));
+	}
+
+	[Fact] // 15
+	public void TimeStatsShowTheSavedHours()
+	{
+		App.EnsureStats();
+		App.Tap("ButtonSTATS");
+		App.Tap("ButtonPERSONAL_STATS");
+		App.Tap("ButtonTIME");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "StatsTimePanel"));
+		Assert.True(App.StepUntil(() => App.Text("TimePlayedDataText") == "13H 47M"));
+	}
+
+	[Fact] // 16
+	public void ChallengesBrowserListsTheCategories()
+	{
+		App.EnsureStats();
+		App.Tap("ButtonSTATS");
+		App.Tap("ButtonCHALLENGES");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "ChallengesPanel"));
+		Assert.Equal(ChallengeController.Instance.RootCategory.Children.Count, App.Find("ChallengesCategoryPanel/ScrollListGroupL1/ChallengeCategoryList").GetComponent<UIScrollList>().Count);
+	}
+
+	[Fact] // 17
+	public void PilotArmoryLoadsThePilotModel()
+	{
+		App.Send(HB(1));
+		App.Tap("ButtonINTEL");
+		App.Tap("ButtonARMORY");
+		App.Tap("ButtonPILOTS");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "PilotsPanelRT"));
+		Assert.True(App.StepUntil(() => App.Find("PilotsPanelRT/PilotTransform/pilot_IMC_Male(Clone)") != null));
+	}
+
+	[Fact] // 18
+	public void BurnCardsListEveryCard()
+	{
+		App.Tap("ButtonINTEL");
+		App.Tap("ButtonARMORY");
+		App.Tap("ButtonBURNCARDS");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "BurnCardsPanel"));
+		Assert.Equal(UniverseDataManager.Instance.GetAllBurnCards().Count, App.Find("BurnCardsPanel/UnlocksScrollList").GetComponent<UIScrollList>().Count);
+	}
+
+	[Fact] // 19
+	public void FrontierLoreShowsTheFirstEntry()
+	{
+		App.Tap("ButtonINTEL");
+		App.Tap("ButtonUNIVERSE");
+		App.Tap("ButtonTHEFRONTIER");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "LoreInfoPanel"));
+		Assert.Equal(App.Tag(UniverseDataManager.Instance.GetAllFrontiers()[0].name), App.Text("LoreName"));
+	}
+
+	[Fact] // 20
+	public void ConsoleControlsPickTheControllerLayout()
+	{
+		App.Tap("ButtonINTEL");
+		App.Tap("ButtonHELP&CONTROLS");
+		App.Tap("ButtonCONTROLS");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "ControlsPanel"));
+		App.Send("{\"messageType\":\"GameData\",\"playerIndex\":3,\"controls\":[3,0,0]}");
+		Assert.Contains(App.Tag("Controls_Evolved").ToUpper(), App.Text("ControlsPanel/TransformGroup/ControllerTitle").ToUpper());
+	}
+
+	[Fact] // 21
+	public void MakingOfLinkOpensThePromoSite()
+	{
+		App.Tap("ButtonINTEL");
+		App.Tap("ButtonHELP&CONTROLS");
+		App.Tap("ButtonTHEFINALHOURS");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "MakingOfPanel"));
+		App.Tap("MakingOfScrollListItemPrefab(Clone)/HyperLink");
+		Assert.Equal("http://www.storypromo.example", EngineHost.LastOpenedUrl);
+	}
+
+	[Fact] // 22
+	public void HeartbeatLanguageRelocalizesTheViews()
+	{
+		App.Send(HB(0).Replace("\"language\":\"English\"", "\"language\":\"French\""));
+		Assert.Equal(Language.FRENCH, LocalizationManager.Instance.CurrentLanguage);
+		Assert.Equal(App.Tag("STARTS IN"), App.Text("OnlineLobbyPanel/StartsInLabel"));
+		Assert.NotEqual("STARTS IN", App.Text("OnlineLobbyPanel/StartsInLabel"));
+	}
+
+	[Fact] // 23
+	public void BackButtonReturnsToTheTopMenu()
+	{
+		App.Tap("ButtonINTEL");
+		App.Step();
+		Assert.False(App.Active("ButtonINTEL"));
+		App.Tap("TheOneBackButton");
+		Assert.True(App.StepUntil(() => App.Active("ButtonINTEL")));
+	}
+
+	[Fact] // 24
+	public void BundleDebugHudListsTheLoadedBundles()
+	{
+		FFBundleManager.Instance.TurnOnDebugHud(Vector3.zero);
+		App.Step();
+		App.Step();
+		string text = App.Find("FFBundleManagerHud").GetComponent<GUIText>().text;
+		Assert.StartsWith("bun in mem(", text);
+		Assert.True(FFBundleManager.Instance.IsBundleLoaded("MapIcons"));
+		Assert.Contains("MapIcons,", text);
+	}
+}
+
+// Jobs that need the app started anew; each runs in a fresh load context (see Isolated).
+public static class FreshStarts
+{
+	static string Closed { get { return "http://127.0.0.1:" + App.FreePort() + "/"; } }
+
+	public static void StartUp()
+	{
+		App.Boot(Closed, Closed, null, 2048, 1536, 264f);
+		Assert.True(App.StepUntil(() => App.SplashGone));
+		Assert.True(BuildInfo.IsTabletBuild());
+		Assert.Equal("XBLSignInPanel", App.Current("LoginSubscreenPanelManager"));
+		Assert.NotEmpty(UniverseDataManager.Instance.GetAllMaps());
+		Assert.NotEmpty(ChallengeController.Instance.RootCategory.Children);
+		Assert.True(AppController.Instance.isAppControllerStarted);
+	}
+
+	public static void VersionCheck()
+	{
+		using (TestCdn cdn = new TestCdn().Put("version.json", "{\"\":{\"appStoreURL\":\"https://store.example/app\",\"version\":\"1.2.0\"}}"))
+		{
+			App.Boot(Closed, cdn.Url + "version.json");
+			Assert.True(App.StepUntil(() => App.Dialog != null));
+			Assert.Equal(App.Tag("APP UPDATE REQUIRED").ToUpper(), App.Dialog);
+			App.TapDialog("UPDATE");
+			Assert.Equal("https://store.example/app", EngineHost.LastOpenedUrl);
+			App.Run(5f);
+			Assert.False(App.SplashGone);
+		}
+	}
+
+	public static void DownloadConfirmation()
+	{
+		using (TestCdn cdn = new TestCdn().StandIn())
+		{
+			App.Boot(cdn.Url, cdn.Url + "version.json");
+			Assert.True(App.StepUntil(() => App.Dialog != null));
+			Assert.Equal(string.Format(App.Tag("CONFIRM ASSET DOWNLOAD"), 1).ToUpper(), App.Dialog);
+			App.TapDialog("Button DOWNLOAD");
+			Assert.True(App.StepUntil(() => App.SplashGone));
+			Assert.True(Caching.IsVersionCached(cdn.Url + "Background_BG01.bun", 2));
+		}
+	}
+
+	public static void BundleFailure()
+	{
+		using (TestCdn cdn = new TestCdn().Put("AssetManifest.txt", "[{\"name\":\"DeviceQualityList\",\"version\":9,\"size\":10,\"sizeLow\":10}]"))
+		{
+			App.Boot(cdn.Url, Closed);
+			Assert.True(App.StepUntil(() => App.Dialog != null));
+			Assert.Equal(App.Tag("ASSET BUNDLE FAILED").ToUpper(), App.Dialog);
+			App.TapDialog("Button SKIP");
+			Assert.True(App.StepUntil(() => App.Dialog != null && App.Dialog.StartsWith(App.Tag("CONFIRM ASSET DOWNLOAD").Substring(0, 5).ToUpper())));
+			App.TapDialog("Button SKIP");
+			Assert.True(App.StepUntil(() => App.SplashGone));
+			Assert.False(DeviceQualityController.Instance.IsLoadingBundle);
+		}
+	}
+}
