@@ -66,6 +66,16 @@ public class BaselineAndDeltas
 		RouteAll(lines);
 		Assert.Equal(taken ? mark : "0", App.Pref("xp"));
 	}
+
+	// Challenge and burn-card names join the filter after start, with their data.
+	[Fact]
+	public void DeltaOfANameAddedWithTheChallengeDataIsSaved()
+	{
+		if (TelneTroMessageController.Instance.currentBaseLineData.Count != TelneTroMessageController.NUM_BASELINE_VARS_EXPECTED) RouteAll(App.Baseline());
+		App.Route("{\"messageType\":\"PersistentDataDeltaVars\",\"vars\":[[\"1576\",\"77\"]]}");
+		Assert.Equal("77", TelneTroMessageController.Instance.currentBaseLineData["challenges[ch_rodeos].progress"]);
+		Assert.Equal("77", App.Pref("challenges[ch_rodeos].progress"));
+	}
 }
 
 [Collection("app")]

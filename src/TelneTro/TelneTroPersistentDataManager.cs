@@ -29,14 +29,21 @@ namespace TelneTro
         }
 
         /// <summary>
-        /// Per-variable handlers are attached only for names active at the time of this call. This
-        /// call registers none for names that become active later.
+        /// Per-variable handlers are attached for the names active at the time of this call, and
+        /// each baseline attaches them for names that became active later (challenges, burn cards).
         /// </summary>
         public void RegisterForDataChanges()
         {
             // Register for base line data updates -- this is when we give the
             // data framework the names of the variables it needs to track
             TelneTroMessageController.Instance.RegisterForBaseLineDataChanges(this.baseLineChanged);
+            RegisterForDataVarChanges();
+        }
+
+        private HashSet<string> m_registeredVariableNames = new HashSet<string>();
+
+        private void RegisterForDataVarChanges()
+        {
             // get the names of the variables that we will get values for
 
             List<string> variableNames = TelneTroVariableNameFilter.GetAllActiveVariableNames();
@@ -44,7 +51,8 @@ namespace TelneTro
             // register for all routine updates for these variables
             foreach(string variableName in variableNames)
             {
-                TelneTroMessageController.Instance.RegisterForDataVarChanges(variableName, this.dataVarChanged);
+                if (m_registeredVariableNames.Add(variableName))
+                    TelneTroMessageController.Instance.RegisterForDataVarChanges(variableName, this.dataVarChanged);
             }
         }
 
@@ -56,6 +64,7 @@ namespace TelneTro
 
         private void baseLineChanged(TelneTroBaseLineData data)
         {
+            RegisterForDataVarChanges();
             try
             {
                 // Pairs with a null key or value are dropped before saving.
