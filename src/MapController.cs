@@ -250,6 +250,7 @@ public class MapController : InputController
 	void Start()
 	{
 		onTap = tapDelegate;
+		onDoubleTap = doubleTapDelegate;
 		onPan = panDelegate;
 		onPinch = pinchDelegate;
 		onPanComplete = panCompleteDelegate;

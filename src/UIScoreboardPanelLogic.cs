@@ -433,6 +433,9 @@ public class UIScoreboardPanelLogic : MonoBehaviour
         }
 
         UpdateTeamVisibility();
+        // The rows go into the lists of the groups as remapped above.
+        imcPlayerScrollList = m_GroupParentIMC.transform.Find("TeamScrollList").GetComponent<UIScrollList>();
+        mcorPlayerScrollList = m_GroupParentMCOR.transform.Find("TeamScrollList").GetComponent<UIScrollList>();
 
         foreach (Scoreboard.ScoreboardEntry row in m_CurrentScoreboard.Scores)
         {

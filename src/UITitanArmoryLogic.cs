@@ -474,9 +474,8 @@ public class UITitanArmoryLogic : MonoBehaviour
 		m_usePopAndRestoreBg = false;
 
 		m_TitansPanel.transform.parent.GetComponent<UIPanelManager>().BringIn("LoreInfoPanel");
-		// The lore panel always shows element 0 of the list fetched with true, whichever titan is
-		// on screen.
-		UILogic.getInstance().DisplayLoreInfo(UniverseDataManager.Instance.GetAllTitanChassis(true)[0], false, "UniverseTexturesTitans", "TitansPanelRT");
+		// The lore panel shows the titan on screen.
+		UILogic.getInstance().DisplayLoreInfo(m_ChassisList[m_CurrentTitanIndex], false, "UniverseTexturesTitans", "TitansPanelRT");
 	}
 
 	void RefreshAbilitiesUI(IUIObject obj)

@@ -172,8 +172,9 @@ public class EndOfGameStats
 
 	[Theory]
 	[InlineData("250", GameState.Team.IMC)]
-	[InlineData("180", GameState.Team.Militia)] // a tie
-	public void WinnerIsImcOnlyWithAStrictlyHigherScore(string imcScore, GameState.Team winner)
+	[InlineData("180", GameState.Team.Nobody)] // a tie: a draw
+	[InlineData("100", GameState.Team.Militia)]
+	public void WinnerIsTheTeamWithTheHigherScore(string imcScore, GameState.Team winner)
 	{
 		EOGStats stats = Build("\"savedscoreboarddata.scoreimc\",\"250\"", "\"savedscoreboarddata.scoreimc\",\"" + imcScore + "\"");
 		Assert.Equal(winner, stats.WinningTeam);

@@ -78,13 +78,13 @@ namespace TelneTro
 
         private void OnEnable()
         {
-            LocalizationManager.Instance.RegisterForLocalizationLanguageChangedCallback(OnLanguageChanged);
+            LocalizationManager.Instance.RegisterForLocalizationLanguageChangedCallback(LocalizationLanguageChanged);
         }
 
         // @Override
         protected override void OnDisable()
         {
-            LocalizationManager.Instance.UnregisterForLocalizationLanguageChangedCallback(OnLanguageChanged);
+            LocalizationManager.Instance.UnregisterForLocalizationLanguageChangedCallback(LocalizationLanguageChanged);
             base.OnDisable();
         }
 

@@ -248,9 +248,8 @@ namespace TelneTro
 
                 int scoreIMC = Convert.ToInt32(baseLineData.getValueByName("savedscoreboarddata.scoreimc", "0"));
                 int scoreMCOR = Convert.ToInt32(baseLineData.getValueByName("savedscoreboarddata.scoremcor", "0"));
-                // A tie goes to Militia, since only a strictly higher IMC score makes IMC the
-                // winner.
-                WinningTeam = (scoreIMC > scoreMCOR ? GameState.Team.IMC : GameState.Team.Militia);
+                // A tie is a draw: nobody wins.
+                WinningTeam = (scoreIMC > scoreMCOR ? GameState.Team.IMC : scoreIMC < scoreMCOR ? GameState.Team.Militia : GameState.Team.Nobody);
 
                 // The date is the time the stats are built; it is not read from the data.
                 DatePlayed = DateTime.Now;

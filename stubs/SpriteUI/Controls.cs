@@ -42,7 +42,6 @@ public abstract class ControlBase : SpriteRoot, IUIObject
 				m_spriteText = GetComponentInChildren<SpriteText>();
 			return m_spriteText;
 		}
-		set { m_spriteText = value; }
 	}
 
 	public virtual string Text
@@ -108,9 +107,7 @@ public abstract class ControlBase : SpriteRoot, IUIObject
 	}
 }
 
-public abstract class AutoSpriteControlBase : ControlBase { }
-
-public class UIButton : AutoSpriteControlBase { }
+public class UIButton : ControlBase { }
 
 public class UIActionBtn : UIButton { }
 
@@ -130,7 +127,7 @@ public class UIBtnChangePanel : UIButton
 }
 
 // Radio buttons in one group (SetGroup, else the parent object) are exclusive; a tap turns the button on.
-public class UIRadioBtn : AutoSpriteControlBase
+public class UIRadioBtn : ControlBase
 {
 	private static readonly Dictionary<object, List<UIRadioBtn>> s_groups = new Dictionary<object, List<UIRadioBtn>>();
 	private object m_group;
@@ -190,7 +187,7 @@ public class UIRadioBtnChangePanel : UIRadioBtn
 }
 
 // States by name; a tap advances to the next state. SetToggleState fires value-changed, SetState does not.
-public class UIStateToggleBtn : AutoSpriteControlBase
+public class UIStateToggleBtn : ControlBase
 {
 	public string[] states = { "Off", "On" };
 	private int m_state;
@@ -232,12 +229,11 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 	}
 }
 
-public class UITextField : AutoSpriteControlBase
+public class UITextField : ControlBase
 {
 	public string text
 	{
 		get { return Text; }
-		set { Text = value; }
 	}
 }
 

@@ -15,7 +15,7 @@ public interface IUIListObject : IUIObject
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP }
+	public enum INPUT_EVENT { NO_CHANGE, TAP }
 
 	public INPUT_EVENT evt;
 	public IUIObject targetObj;

@@ -27,8 +27,8 @@ public class SpriteRoot : MonoBehaviour
 [RequireComponent(typeof(MeshRenderer))]
 public class SpriteText : MonoBehaviour
 {
-	public enum Alignment_Type { Left, Center, Right }
-	public enum Anchor_Pos { Upper_Left, Upper_Center, Upper_Right, Middle_Left, Middle_Center, Middle_Right, Lower_Left, Lower_Center, Lower_Right }
+	public enum Alignment_Type { Left }
+	public enum Anchor_Pos { Middle_Left, Middle_Center }
 
 	public string text = "";
 	public Color color = new Color(1f, 1f, 1f, 1f);

@@ -6,10 +6,10 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum iPhoneGeneration { Unknown, iPhone, iPhone3G, iPhone3GS, iPodTouch1Gen, iPodTouch2Gen, iPodTouch3Gen, iPad1Gen, iPhone4, iPodTouch4Gen, iPad2Gen, iPhone4S, iPad3Gen, iPhone5, iPodTouch5Gen, iPadMini1Gen }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+	public enum iPhoneGeneration { Unknown, iPhone, iPhone3G, iPhone3GS, iPad1Gen, iPad2Gen, iPadMini1Gen }
 	public enum SystemLanguage { Chinese, Dutch, English, French, German, Italian, Japanese, Korean, Polish, Portuguese, Russian, Spanish, Unknown }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary }
 
 	public static class SleepTimeout
 	{
@@ -72,7 +72,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public Touch(TouchPhase phase, Vector2 position) : this() { this.phase = phase; this.position = position; }
 		public TouchPhase phase { get; set; }
 		public Vector2 position { get; set; }
 	}

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextureFormat { RGB24 = 3 }
+	public enum RenderTextureFormat { Default = 7 }
+	public enum TextAnchor { LowerRight }
 
 	public class Shader : Object
 	{
@@ -104,7 +104,6 @@ namespace UnityEngine
 	{
 		Material m_material;
 		bool m_shared;
-		Material[] m_materials;
 
 		public bool enabled { get; set; }
 		public Renderer() { enabled = true; }
@@ -119,15 +118,14 @@ namespace UnityEngine
 				m_shared = false;
 				return m_material;
 			}
-			set { m_material = value; m_shared = false; m_materials = null; }
+			set { m_material = value; m_shared = false; }
 		}
 		public Material[] materials
 		{
-			get { return m_materials ?? new Material[] { material }; }
-			set { m_materials = value; if (value != null && value.Length > 0) material = value[0]; }
+			get { return new Material[] { material }; }
 		}
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		internal override void OnCloned() { m_shared = (object)m_material != null; m_materials = null; }
+		internal override void OnCloned() { m_shared = (object)m_material != null; }
 	}
 
 	public class MeshRenderer : Renderer
@@ -207,8 +205,6 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		public AnimationState() { speed = 1f; }
-		public string name { get; set; }
 		public float speed { get; set; }
 	}
 
@@ -230,7 +226,6 @@ namespace UnityEngine
 		public Material material
 		{
 			get { return m_material ?? (m_material = new Material(Shader.Find("GUI/Text Shader"))); }
-			set { m_material = value; }
 		}
 	}
 
