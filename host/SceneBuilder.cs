@@ -141,7 +141,7 @@ static partial class SceneBuilder
 		GameObject rig = Go("MapController", null);
 		Es(rig, "Map:r", "Icons", "Camera:m");
 		Add<MapCameraFocus>(E(rig, "Camera"));
-		Add<MapCameraController>(E(rig, "Camera"));
+		Add<MapCameraController>(E(rig, "Camera")).minCameraOrthoScale = 0.5f;
 		GameObject panel = E(uiManager, "MainPanelManager/MainFlowPanel/LiveMapPanelManager/LiveMapPanel");
 		RenderSurface surface = Add<RenderSurface>(E(panel, "Quad"));
 		surface.renderCamera = C<Camera>(rig, "Camera");

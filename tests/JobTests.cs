@@ -115,6 +115,24 @@ public class JobTests : System.IDisposable
 		Assert.True(App.Find("MapController/Icons").transform.childCount >= 8);
 	}
 
+	[Fact]
+	public void DoubleTapOnTheLiveMapTogglesTheZoom()
+	{
+		App.Send(HB(7), HB(8), App.Lines("GameData")[1], HB(9));
+		Assert.True(App.StepUntil(() => App.Current("LiveMapPanelManager") == "LiveMapPanel" && MapController.Instance.Enabled));
+		MapCameraController cam = MapController.Instance.GetComponentInChildren<MapCameraController>();
+		float before = cam.OrthoSize;
+		Vector3 c = Camera.main.WorldToViewportPoint(MapController.Instance.inputSurface.GetComponent<MeshRenderer>().bounds.center);
+		Touch down = new Touch { phase = TouchPhase.Began, position = new Vector2(c.x * Screen.width, c.y * Screen.height) };
+		for (int i = 0; i < 4; i++) // down, up, down, up within the double-tap window
+		{
+			Input.touches = i % 2 == 0 ? new[] { down } : new Touch[0];
+			EngineHost.Step(0.02f);
+		}
+		App.Run(1f);
+		Assert.NotEqual(before, cam.OrthoSize);
+	}
+
 	[Fact] // 11
 	public void EmbarkShowsTheTitanHudAndDisembarkThePilotHud()
 	{
@@ -190,6 +208,19 @@ public class JobTests : System.IDisposable
 		App.Tap("ButtonPILOTS");
 		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "PilotsPanelRT"));
 		Assert.True(App.StepUntil(() => App.Find("PilotsPanelRT/PilotTransform/pilot_IMC_Male(Clone)") != null));
+	}
+
+	[Fact]
+	public void TitanLoreShowsTheTitanOnScreen()
+	{
+		App.Tap("ButtonINTEL");
+		App.Tap("ButtonARMORY");
+		App.Tap("ButtonTITANS");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "TitansPanelRT"));
+		App.Tap("ButtonNextTitan");
+		App.Tap("ButtonTitanChassis");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "LoreInfoPanel"));
+		Assert.Equal(App.Tag(UniverseDataManager.Instance.GetAllTitanChassis(false)[1].name), App.Text("LoreName"));
 	}
 
 	[Fact] // 18

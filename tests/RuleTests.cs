@@ -194,6 +194,24 @@ public class EndOfGameStats
 		Assert.DoesNotContain(stats.ChallengeEntries, c => c.challengeId == "ch_wallrun_kills"); // 7.5 -> 7.5
 	}
 
+	[Fact]
+	public void SummaryScoreboardListsTheOwnTeamFirstForAMilitiaPlayer()
+	{
+		App.Send(App.Lines("GameData")[0].Replace("\"playerIndex\":3", "\"playerIndex\":2")); // Rook, a Militia row
+		try
+		{
+			Build(null, null);
+			App.Tap("ButtonSTATS");
+			App.Tap("ButtonGAME_SUMMARY");
+			UIScrollList own = App.Find("TeamGroupImcPosition/TeamGroup1/TeamScrollList").GetComponent<UIScrollList>();
+			Assert.Equal(new[] { "Rook", "Vesper", "Tannery", "Holloway" }, Enumerable.Range(0, own.Count).Select(i => own.GetItem(i).transform.Find("UsernameText").GetComponent<SpriteText>().Text));
+		}
+		finally
+		{
+			App.Send(App.Lines("GameData")[0]);
+		}
+	}
+
 	[Theory]
 	[InlineData("4", false)]
 	[InlineData("5", true)]
