@@ -10,7 +10,7 @@ using UnityEngine;
 // tap <path> | pause | resume | url <link> | screen | wait <seconds> | quit
 // Lines are read on a background thread and run one per frame; the loop ends on quit, or at the end
 // of input once every queued command has run.
-class Commands
+public class Commands
 {
 	readonly ConcurrentQueue<string> m_queue = new ConcurrentQueue<string>();
 	volatile bool m_inputEnded;
@@ -89,7 +89,7 @@ class Commands
 	}
 
 	// GameObject.Find, else any object (inactive too) under a scene root whose path ends with path.
-	static GameObject Find(string path)
+	public static GameObject Find(string path)
 	{
 		GameObject go = GameObject.Find(path);
 		if (go != null)

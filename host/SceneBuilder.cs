@@ -8,7 +8,7 @@ using static SceneKit;
 // Creation order is Awake order: the main camera (UIScaleAspect) comes before the arm camera
 // (ArmDeviceSetup), and AppController before the panel scripts whose Start hides dialogs that
 // BackButtonController.Init (AppController.Start) must still find.
-static partial class SceneBuilder
+public static partial class SceneBuilder
 {
 	public static void RegisterScenes()
 	{

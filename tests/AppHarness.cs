@@ -77,9 +77,8 @@ public static class App
 		}
 		TFConfig.CDN_URL = cdn;
 		TFConfig.VERSION_CHECK_JSON_URL = versionUrl;
-		Type builder = AssemblyLoadContext.GetLoadContext(typeof(App).Assembly).LoadFromAssemblyName(new AssemblyName("Host")).GetType("SceneBuilder");
-		builder.GetMethod("RegisterScenes").Invoke(null, null);
-		EngineHost.BuildScene((Action)Delegate.CreateDelegate(typeof(Action), builder.GetMethod("BuildBootstrap")));
+		SceneBuilder.RegisterScenes();
+		EngineHost.BuildScene(SceneBuilder.BuildBootstrap);
 	}
 
 	// Data folders of this run (the shared app's removes them all at the end).
@@ -124,25 +123,10 @@ public static class App
 		StepUntil(() => false, seconds);
 	}
 
-	// The object at path: GameObject.Find, else an object (inactive too; prefab templates last) under a
-	// scene root whose path ends with path.
+	// The object at path, found as the start's tap command finds it.
 	public static GameObject Find(string path)
 	{
-		GameObject go = GameObject.Find(path);
-		if (go != null) return go;
-		List<Transform> hits = new List<Transform>();
-		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root).Distinct())
-			Search(root, "", "/" + path, hits);
-		Transform hit = hits.OrderBy(t => t.root.name == "Prefabs").FirstOrDefault();
-		return hit != null ? hit.gameObject : null;
-	}
-
-	static void Search(Transform t, string parentPath, string suffix, List<Transform> hits)
-	{
-		string p = parentPath + "/" + t.name;
-		if (p.EndsWith(suffix)) hits.Add(t);
-		foreach (Transform child in t)
-			Search(child, p, suffix, hits);
+		return Commands.Find(path);
 	}
 
 	public static void Tap(string path)

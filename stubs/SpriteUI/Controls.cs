@@ -1,7 +1,6 @@
 // Stand-in for the sprite UI library's controls (buttons, radio buttons, toggles, text field, list item), written from the app's callers.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 // A control holds its state; a tap (OnInput with a TAP event) runs the input delegates, changes the state,
@@ -91,19 +90,14 @@ public abstract class ControlBase : SpriteRoot, IUIObject
 			m_changed(this);
 	}
 
-	// Calls a parameterless method by name, private ones and those of base classes included.
-	private static void InvokeByName(object target, string method)
+	// Calls a parameterless method by name as the engine sends its messages (private ones and those
+	// of base classes included).
+	private static void InvokeByName(MonoBehaviour target, string method)
 	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-			if (m != null)
-			{
-				m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
-				return;
-			}
-		}
-		Debug.LogWarning("methodToInvoke: no method " + method + " on " + target.GetType().Name);
+		if (EngineHost.FindMethod(target.GetType(), method, 0) == null)
+			Debug.LogWarning("methodToInvoke: no method " + method + " on " + target.GetType().Name);
+		else
+			EngineHost.Send(target, method);
 	}
 }
 
