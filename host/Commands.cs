@@ -2,12 +2,13 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using TelneTro;
 using UnityEngine;
 
-// tap <path> | pause | resume | url <link> | screen | wait <seconds> | quit
+// tap <path> [n] | pause | resume | url <link> | screen | wait <seconds> | quit
 // Lines are read on a background thread and run one per frame; the loop ends on quit, or at the end
 // of input once every queued command has run.
 public class Commands
@@ -65,7 +66,13 @@ public class Commands
 		{
 			case "": break;
 			case "quit": return false;
-			case "tap": Tap(arg); break;
+			case "tap":
+				string refused = Tap(arg);
+				if (refused != null)
+				{
+					Console.WriteLine(refused);
+				}
+				break;
 			case "pause": EngineHost.Pause(true); break;
 			case "resume": EngineHost.Pause(false); break;
 			case "url": AppController.Instance.OnOpenURL(arg); break;
@@ -76,58 +83,50 @@ public class Commands
 		return true;
 	}
 
-	static void Tap(string path)
+	// Taps the control at path (the n-th match, from 1) as a person does: only a shown one. Null when
+	// tapped, else why not.
+	public static string Tap(string arg)
 	{
-		GameObject go = Find(path);
+		string[] parts = arg.Split(' ');
+		int n = 1;
+		string path = parts.Length > 1 && int.TryParse(parts[parts.Length - 1], out n) ? arg.Substring(0, arg.LastIndexOf(' ')) : arg;
+		GameObject go = Find(path, n);
 		ControlBase control = go != null ? go.GetComponent<ControlBase>() : null;
-		if (control == null)
+		if (control == null || !go.activeInHierarchy)
 		{
-			Console.WriteLine("tap: no control at " + path);
-			return;
+			return "tap: " + (control == null ? "no control at " : "not shown: ") + arg;
 		}
 		control.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
-	}
-
-	// GameObject.Find, else any object (inactive too) under a scene root whose path ends with path.
-	public static GameObject Find(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		if (go != null)
-		{
-			return go;
-		}
-		HashSet<Transform> roots = new HashSet<Transform>();
-		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-		{
-			roots.Add(t.root);
-		}
-		foreach (Transform root in roots)
-		{
-			Transform hit = Search(root, path);
-			if (hit != null)
-			{
-				return hit.gameObject;
-			}
-		}
 		return null;
 	}
 
-	static Transform Search(Transform t, string path)
+	// The n-th (from 1) object under a scene root whose path ends with path, shown ones first.
+	public static GameObject Find(string path, int n = 1)
+	{
+		HashSet<Transform> roots = new HashSet<Transform>();
+		List<Transform> hits = new List<Transform>();
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			if (roots.Add(t.root))
+			{
+				Search(t.root, path, hits);
+			}
+		}
+		Transform hit = hits.OrderBy(t => !t.gameObject.activeInHierarchy).ElementAtOrDefault(n - 1);
+		return hit != null ? hit.gameObject : null;
+	}
+
+	static void Search(Transform t, string path, List<Transform> hits)
 	{
 		string p = PathOf(t);
 		if (p == path || p.EndsWith("/" + path))
 		{
-			return t;
+			hits.Add(t);
 		}
 		foreach (Transform child in t)
 		{
-			Transform hit = Search(child, path);
-			if (hit != null)
-			{
-				return hit;
-			}
+			Search(child, path, hits);
 		}
-		return null;
 	}
 
 	static string PathOf(Transform t)
@@ -140,7 +139,7 @@ public class Commands
 		return sb.ToString();
 	}
 
-	// The active panel managers with their current and active panels, then every visible text.
+	// The active panel managers with their current and active panels, then every visible text (sprite and GUI).
 	static void PrintScreen()
 	{
 		Console.WriteLine("== panels");
@@ -162,11 +161,12 @@ public class Commands
 			Console.WriteLine(PathOf(m.transform) + ": current " + current + ", active [" + string.Join(", ", active) + "]");
 		}
 		Console.WriteLine("== texts");
-		foreach (SpriteText s in UnityEngine.Object.FindObjectsOfType<SpriteText>())
+		foreach (Component c in UnityEngine.Object.FindObjectsOfType<Component>())
 		{
-			if (s.gameObject.activeInHierarchy && !string.IsNullOrEmpty(s.Text))
+			string text = c is SpriteText ? ((SpriteText)c).Text : c is GUIText ? ((GUIText)c).text : null;
+			if (!string.IsNullOrEmpty(text))
 			{
-				Console.WriteLine(PathOf(s.transform) + ": " + s.Text.Replace("\n", "\\n"));
+				Console.WriteLine(PathOf(c.transform) + ": " + text.Replace("\n", "\\n"));
 			}
 		}
 		Console.WriteLine("== end");

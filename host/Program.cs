@@ -8,6 +8,8 @@ using UnityEngine;
 //   --data <dir> [HOST_DATA]       Application.persistentDataPath
 //   --lang <SystemLanguage> [HOST_LANG]   Application.systemLanguage, e.g. French
 //   --quiet [HOST_QUIET=1]         no engine log on stderr
+//   --device <model> [HOST_DEVICE] SystemInfo.deviceModel, e.g. iPad2,5 (a low quality device)
+//   --debug [HOST_DEBUG=1]         the debug scene's test buttons and the bundle readout
 // Commands on standard input: see Commands.
 static class Program
 {
@@ -16,7 +18,9 @@ static class Program
 		bool tablet = Environment.GetEnvironmentVariable("HOST_TABLET") == "1";
 		string data = Environment.GetEnvironmentVariable("HOST_DATA");
 		string lang = Environment.GetEnvironmentVariable("HOST_LANG");
+		string device = Environment.GetEnvironmentVariable("HOST_DEVICE");
 		EngineHost.Quiet = Environment.GetEnvironmentVariable("HOST_QUIET") == "1";
+		SceneBuilder.DebugScene = Environment.GetEnvironmentVariable("HOST_DEBUG") == "1";
 		for (int i = 0; i < args.Length; i++)
 		{
 			switch (args[i])
@@ -25,6 +29,8 @@ static class Program
 				case "--quiet": EngineHost.Quiet = true; break;
 				case "--data": data = args[++i]; break;
 				case "--lang": lang = args[++i]; break;
+				case "--device": device = args[++i]; break;
+				case "--debug": SceneBuilder.DebugScene = true; break;
 				default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 			}
 		}
@@ -36,7 +42,11 @@ static class Program
 		}
 		if (!string.IsNullOrEmpty(data))
 		{
-			Application.persistentDataPath = data;
+			Application.persistentDataPath = System.IO.Path.GetFullPath(data);
+		}
+		if (!string.IsNullOrEmpty(device))
+		{
+			SystemInfo.deviceModel = device;
 		}
 		if (!string.IsNullOrEmpty(lang))
 		{
@@ -51,6 +61,7 @@ static class Program
 			EngineHost.Step();
 			Thread.Sleep(15);
 		}
+		EngineHost.Quit();
 		return 0;
 	}
 }

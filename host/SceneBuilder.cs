@@ -33,6 +33,10 @@ public static partial class SceneBuilder
 		GameObject uiManager = BuildUIManager();
 		BuildArm(uiManager, textures);
 		BuildMap(uiManager);
+		if (DebugScene)
+		{
+			BuildDebug(textures.gameObject);
+		}
 	}
 
 	static void BuildCameras()

@@ -129,11 +129,11 @@ public static class App
 		return Commands.Find(path);
 	}
 
+	// Taps as the start's tap command does: only a shown control.
 	public static void Tap(string path)
 	{
-		GameObject go = Find(path);
-		Assert.True(go != null, "no object " + path);
-		Tap(go.GetComponent<ControlBase>());
+		string refused = Commands.Tap(path);
+		Assert.True(refused == null, refused);
 	}
 
 	public static void Tap(ControlBase control)
@@ -231,6 +231,12 @@ public static class App
 		if (Dialog != null) UIGenericDialog.Instance.Dismiss();
 		string summary = Current("UISummaryButtonsPanelManager");
 		if (summary != null) Tap(summary + "/ButtonBack");
+		// Back to the top menu, as a person goes there.
+		for (int i = 0; i < 8 && !Active("ButtonINTEL"); i++)
+		{
+			Tap("TheOneBackButton");
+			StepUntil(() => Active("ButtonINTEL"), 1f);
+		}
 		lock (Exceptions) Exceptions.Clear();
 	}
 

@@ -27,6 +27,12 @@ public class JobTests : System.IDisposable
 		Isolated.Run("FreshStarts", "StartUp");
 	}
 
+	[Fact] // 1, on a device the quality list names Low: the _low bundles
+	public void LowQualityDeviceStartsOnTheLowBundles()
+	{
+		Isolated.Run("FreshStarts", "LowQualityDevice");
+	}
+
 	[Fact] // 2
 	public void NewerStoreVersionForcesTheUpdate()
 	{
@@ -48,6 +54,7 @@ public class JobTests : System.IDisposable
 	[Fact] // 5
 	public void SignOutThenSignInAgain()
 	{
+		App.Tap("ButtonXBDropdownLarge");
 		App.Tap("ButtonXBLConnection");
 		Assert.Equal(App.Tag("ARE YOU SURE YOU WANT TO SIGN OUT FROM XBOX LIVE?").ToUpper(), App.Dialog);
 		App.TapDialog("SIGN OUT");
@@ -61,6 +68,7 @@ public class JobTests : System.IDisposable
 	[Fact] // 6
 	public void DisconnectThenPickTheConsoleFromTheList()
 	{
+		App.Tap("ButtonXBDropdownLarge");
 		App.Tap("ButtonXBConnection");
 		App.TapDialog("DISCONNECT");
 		Assert.True(App.StepUntil(() => App.Current("LoginSubscreenPanelManager") == "XBConnectPanel" && App.Dialog == null));
@@ -162,6 +170,12 @@ public class JobTests : System.IDisposable
 		Assert.Contains("\nxp=13100\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
 		App.Send("{\"messageType\":\"PersistentDataDeltaVars\",\"vars\":[[\"1456\",\"13200\"]]}");
 		Assert.Equal("13200", App.Pref("xp"));
+	}
+
+	[Fact] // 13, from a fresh start: what is saved in memory reaches the file when the app quits
+	public void QuitSavesTheDeltas()
+	{
+		Isolated.Run("FreshStarts", "Quit");
 	}
 
 	[Fact] // 14
@@ -311,6 +325,27 @@ public static class FreshStarts
 		Assert.NotEmpty(UniverseDataManager.Instance.GetAllMaps());
 		Assert.NotEmpty(ChallengeController.Instance.RootCategory.Children);
 		Assert.True(AppController.Instance.isAppControllerStarted);
+	}
+
+	public static void LowQualityDevice()
+	{
+		SystemInfo.deviceModel = "iPad2,5";
+		App.Boot(Closed, Closed);
+		Assert.True(App.StepUntil(() => App.SplashGone));
+		Assert.Equal("_low", FFBundleManager.BundleQuality);
+		Assert.Equal("XBLSignInPanel", App.Current("LoginSubscreenPanelManager"));
+		Assert.NotEmpty(UniverseDataManager.Instance.GetAllMaps());
+	}
+
+	public static void Quit()
+	{
+		App.Boot(Closed, Closed);
+		Assert.True(App.StepUntil(() => App.SplashGone));
+		foreach (string line in App.Baseline()) App.Route(line);
+		App.Run(1f);
+		App.Route("{\"messageType\":\"PersistentDataDeltaVars\",\"vars\":[[\"1456\",\"13200\"]]}");
+		EngineHost.Quit();
+		Assert.Contains("\nxp=13200\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
 	}
 
 	public static void VersionCheck()

@@ -166,11 +166,21 @@ namespace UnityEngine
 			Input.touches = new Touch[0];
 		}
 
-		public static void Pause(bool paused)
+		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); }
+
+		// The app quits: OnApplicationQuit to every live component, then every object is destroyed (OnDestroy).
+		public static void Quit()
+		{
+			SendToAll("OnApplicationQuit");
+			foreach (GameObject g in s_objects.ToArray())
+				if (!g.m_destroyed && (object)g.transform.m_parent == null) DestroyNow(g);
+		}
+
+		static void SendToAll(string message, params object[] args)
 		{
 			foreach (GameObject g in s_objects.ToArray())
 				foreach (Component c in g.m_components.ToArray())
-					if (c.m_live && !c.m_destroyed) Send(c, "OnApplicationPause", paused);
+					if (c.m_live && !c.m_destroyed) Send(c, message, args);
 		}
 
 		static void SendToLive(string message)
