@@ -579,7 +579,7 @@ public class UILogic : MonoBehaviour
 	public void BringInConnectAttemptPanel(SmartGlassConsole xboxConsole)
 	{
 		UIGenericDialog.Instance.ShowSpinnerDialog(UIGenericDialog.Instance.loginSubscreenPanelManager,
-			LocalizationManager.Instance.GetStringByTag("CONNECTING TO XBOX ONE\n{0}", xboxConsole._name));
+			LocalizationManager.Instance.GetStringByTag("CONNECTING TO XBOX ONE\n{0}", (object)xboxConsole._name));
 	}
 
 	public void BringInDiscoveringXboxesPanel()
@@ -898,9 +898,9 @@ public class UILogic : MonoBehaviour
 	void OnLoadMapImageBgSuccess(string bundleName, AssetBundle bundle)
 	{
 		try {
-			// The level is resolved again when the bundle arrives. Any exception here, such as a
-			// level that no longer resolves, falls through to the fail handler.
-			var currentLevel = UniverseDataManager.Instance.GetMapByDataId(GameState.Instance.NextLevelId == null ? GameState.Instance.CurrentLevelId : GameState.Instance.NextLevelId);
+			// The level is resolved again when the bundle arrives, an id with no map data as
+			// "unknown_map". Any exception here falls through to the fail handler.
+			var currentLevel = UniverseDataManager.Instance.GetMapByDataId(GameState.Instance.NextLevelId == null ? GameState.Instance.CurrentLevelId : GameState.Instance.NextLevelId) ?? UniverseDataManager.Instance.GetMapByDataId("unknown_map");
 			Texture2D texture = bundle.Load(currentLevel.image) as Texture2D;
 			if (m_currentMapBgGO != null) {
 				setMapBgTexture(texture, bundleName, true);

@@ -179,7 +179,7 @@ public class UILoginFlowLogic : MonoBehaviour
 				}
 
 				UIGenericDialog.Instance.ShowButtonDialog(UIGenericDialog.Instance.uiDialogPanelManager, 
-					TelneTro.LocalizationManager.Instance.GetStringByTag("\"{0}\" IS NOT A VALID IP ADDRESS", ipAddress), TelneTro.LocalizationManager.Instance.GetStringByTag("OK"), null, null,
+					TelneTro.LocalizationManager.Instance.GetStringByTag("\"{0}\" IS NOT A VALID IP ADDRESS", (object)ipAddress), TelneTro.LocalizationManager.Instance.GetStringByTag("OK"), null, null,
 					null, null, true, true);
 			}
 		}

@@ -159,6 +159,57 @@ public class DiskSpaceGates
 }
 
 [Collection("app")]
+public class QualityListFailure
+{
+	[Fact]
+	public void UnreadableRemoteListOffersSkipToTheLocalCopyAndSignIn()
+	{
+		Isolated.Run("IsolatedRules", "UnreadableQualityList");
+	}
+}
+
+[Collection("app")]
+public class ConnectByIp
+{
+	public ConnectByIp() { App.Ready(); }
+
+	[Fact]
+	public void DialogNamesTheTypedTextCutTo128AndTheSpinnerTheAddress()
+	{
+		string typed = Path.Combine(App.NewDataFolder(), "typed.txt");
+		File.WriteAllLines(typed, new[] { new string('9', 130), "127.0.0.1" });
+		App.SetEnv("SMARTGLASS_TEXTFIELD_FILE", typed);
+		App.Tap("ButtonXBConnection");
+		App.TapDialog("DISCONNECT");
+		Assert.True(App.StepUntil(() => App.Current("LoginSubscreenPanelManager") == "XBConnectPanel" && App.Dialog == null));
+		App.Tap("ConnectToIpTile/ButtonXBConnectIP");
+		Assert.True(App.StepUntil(() => App.Dialog != null));
+		Assert.Equal(string.Format(App.Tag("\"{0}\" IS NOT A VALID IP ADDRESS"), new string('9', 128) + "...").ToUpper(), App.Dialog);
+		App.TapDialog("OK");
+		Assert.True(App.StepUntil(() => App.Dialog == null));
+		App.Tap("ConnectToIpTile/ButtonXBConnectIP");
+		Assert.True(App.StepUntil(() => App.Dialog != null));
+		Assert.Equal(string.Format(App.Tag("CONNECTING TO XBOX ONE\n{0}"), "127.0.0.1").ToUpper(), App.Dialog);
+		Assert.True(App.StepUntil(() => XboxConnectionManager.Instance.isConnectedToXbox && App.Current("MainPanelManager") == "MainFlowPanel"));
+	}
+}
+
+[Collection("app")]
+public class MapDescription
+{
+	public MapDescription() { App.Ready(); }
+
+	[Fact]
+	public void UnknownNextLevelShowsTheUnknownMapEntry()
+	{
+		App.Send(App.Lines("HeartBeat")[2].Replace("\"nextLevel\":\"mp_relic\"", "\"nextLevel\":\"mp_nowhere\""));
+		Assert.True(App.StepUntil(() => App.Active("LiveRootPanel/CurrentMapDescription")));
+		Assert.Equal(App.Tag("UNKNOWN_MAP"), App.Text("CurrentMapDescription/MapName"));
+		Assert.Equal(App.Tag("UNKNOWN_MAP_DESC"), App.Text("CurrentMapDescription/MapDescription"));
+	}
+}
+
+[Collection("app")]
 public class EndOfGameStats
 {
 	public EndOfGameStats() { App.Ready(); }
@@ -456,6 +507,24 @@ public static class IsolatedRules
 			App.TapDialog("OK");
 			Assert.True(App.StepUntil(() => App.SplashGone));
 			Assert.False(FFBundleManager.AllowRemoteAssetDownloads);
+		}
+	}
+
+	// The list's entry is an image, so reading it throws as a parse error does.
+	public static void UnreadableQualityList()
+	{
+		using (TestCdn cdn = new TestCdn().Put("AssetManifest.txt", "[{\"name\":\"DeviceQualityList\",\"version\":9,\"size\":10,\"sizeLow\":10}]"))
+		{
+			cdn.Files["DeviceQualityList.bun"] = App.Bundle("DeviceQualityList.png");
+			App.Boot(cdn.Url, Closed);
+			Assert.True(App.StepUntil(() => App.Dialog != null));
+			Assert.Equal(App.Tag("ASSET BUNDLE FAILED").ToUpper(), App.Dialog);
+			App.Run(3f); // the rest of the start-up settles meanwhile
+			App.TapDialog("Button SKIP");
+			Assert.True(App.StepUntil(() => App.SplashGone));
+			Assert.Equal("XBLSignInPanel", App.Current("LoginSubscreenPanelManager"));
+			Assert.Single(App.Exceptions);
+			App.Exceptions.Clear();
 		}
 	}
 

@@ -88,6 +88,14 @@ namespace TelneTro
             base.OnDisable();
         }
 
+        private void OnLanguageChanged(Language lang)
+        {
+            if (m_ScrollList.gameObject.activeSelf)
+            {
+                m_ScrollList.RepositionItems();
+            }
+        }
+
         private void BringInDelegate(EZTransition transition)
         {
             // GetComponentsInChildren skips inactive objects. Once the image has been hidden it is

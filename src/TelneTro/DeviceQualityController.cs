@@ -167,10 +167,10 @@ namespace TelneTro
             finally
             {
                 // Unloading with true destroys the TextAsset too, so parsing must come first.
-                // Queued callbacks fire here even after a failure.
+                // Queued callbacks fire here once the list has loaded.
                 FFBundleManager.Instance.UnloadBundle(bundleName, true);
 
-                DeviceQuailityLoaded();
+                if (!m_isLoadingBundle) { DeviceQuailityLoaded(); }
             }
         }
 

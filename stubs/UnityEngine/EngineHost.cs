@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop (messages, Start/Update order, Invoke, coroutines, Destroy,
 // Instantiate, scene loading), written from the app's callers. EngineHost is not engine API: it is how the
-// host and the tests drive the stand-in (see notes/COMMON.md).
+// host and the tests drive the stand-in (see README.md).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,9 +1,10 @@
 # Stand-in for the game console: a TCP server that plays a session file to the connected app.
 # Usage: python3 stubs/console/console.py [--port 5050] [--host 127.0.0.1] <session.jsonl>
 # Session file: one JSON message per line, '#' lines are comments, 'sleep <seconds>' pauses.
-# While a client is connected the last HeartBeat sent is repeated every second; after the session
-# the connection stays open until the client leaves, then the next connection is awaited.
-import argparse, json, socket, threading
+# While a client is connected the last HeartBeat sent is repeated every second, its countdowns
+# lowered by the whole seconds since it was sent (not below 0); after the session the connection
+# stays open until the client leaves, then the next connection is awaited.
+import argparse, json, socket, threading, time
 
 
 def read_session(path):
@@ -40,13 +41,20 @@ def serve_client(conn, addr, session_path):
                 continue
             send(value)
             if json.loads(value).get('messageType') == 'HeartBeat':
-                last_heartbeat[0] = value
+                last_heartbeat[0] = [value, time.monotonic(), 1]  # line, when sent, seconds of the next repeat
         print('console: session played to %s:%d' % addr, flush=True)
 
     def beat():
-        while not stop.wait(1.0):
-            if last_heartbeat[0] is not None:
-                send(last_heartbeat[0])
+        # Repeats fall half a second off the whole seconds since their HeartBeat, so none meets the
+        # session's next HeartBeat with the same countdown.
+        while not stop.wait(0.05):
+            hb = last_heartbeat[0]
+            if hb is not None and time.monotonic() - hb[1] >= hb[2] + 0.5:
+                msg = json.loads(hb[0])
+                for k, v in msg.get('countdowns', {}).items():
+                    msg['countdowns'][k] = str(max(min(int(v), 0), int(v) - hb[2]))
+                send(json.dumps(msg, separators=(',', ':')))
+                hb[2] += 1
 
     threads = [threading.Thread(target=play, daemon=True), threading.Thread(target=beat, daemon=True)]
     for t in threads:
