@@ -179,6 +179,7 @@ public class ConnectByIp
 		string typed = Path.Combine(App.NewDataFolder(), "typed.txt");
 		File.WriteAllLines(typed, new[] { new string('9', 130), "127.0.0.1" });
 		App.SetEnv("SMARTGLASS_TEXTFIELD_FILE", typed);
+		App.Tap("ButtonXBDropdownLarge");
 		App.Tap("ButtonXBConnection");
 		App.TapDialog("DISCONNECT");
 		Assert.True(App.StepUntil(() => App.Current("LoginSubscreenPanelManager") == "XBConnectPanel" && App.Dialog == null));
