@@ -82,7 +82,6 @@ public static partial class SceneBuilder
 		Es(armCam, "PilotArm", "PilotArm/OffsetParent/ArmParent:n",
 			"PilotArm/OffsetParent/ArmParent/Device_Export_Glow:nr", "PilotArm/OffsetParent/ArmParent/DeviceRight",
 			"PilotArm/OffsetParent/ArmParent/DeviceRight/Map_Button_Parent/MapButton:3xr",
-			"PilotArm/OffsetParent/ArmParent/DeviceRight/PlayerClassLabel:L",
 			"FrozenScreenTransform", "FrozenScreenLeftTransform", "FrozenScreenRightTransform");
 		GameObject pilotArm = E(armCam, "PilotArm");
 		GameObject armParent = E(armCam, "PilotArm/OffsetParent/ArmParent");
@@ -95,8 +94,9 @@ public static partial class SceneBuilder
 		Add<UI3DMapButtonLogic>(mapButton).m_mapButton = E(uiManager, "MainPanelManager/MainFlowPanel/LiveMapPanelManager/ButtonLiveMap").GetComponent<UIBtnChangePanel>();
 		textures.pilotArm = pilotArm;
 
+		// The class label is set for titan classes only, just before the titan HUD shows.
 		GameObject titanHud = Go("TitanHud", null);
-		Es(titanHud, "TitanHudFrame:r");
+		Es(titanHud, "TitanHudFrame:r", "PlayerClassLabel:L");
 		UIPilotTitanHudLogic hud = Add<UIPilotTitanHudLogic>(Go("PilotTitanHud", null));
 		hud.armCamera = armCam.GetComponent<Camera>();
 		hud.armParent = armParent;

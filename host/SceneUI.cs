@@ -163,7 +163,8 @@ static partial class SceneBuilder
 		}
 		Btn(m, "ButtonLiveMap:B", m.GetComponent<UIPanelManager>(), null);
 
-		GameObject dead = E(flow, "UILiveMapDialogPanelManager:M");
+		// Inside the live map, so YOU ARE DEAD shows only with it.
+		GameObject dead = E(m, "LiveMapPanel/UILiveMapDialogPanelManager:M");
 		Es(dead, "YouAreDeadPanel:P", "YouAreDeadPanel/YouAreDeadText:L", "YouAreDeadPanel/QuadBlock:r");
 		QuadBlockAnimation q = Add<QuadBlockAnimation>(E(dead, "YouAreDeadPanel"));
 		q.quadBlockGO = E(dead, "YouAreDeadPanel/QuadBlock");

@@ -139,6 +139,7 @@ public class JobTests : System.IDisposable
 		App.Send(HB(8), App.Lines("GameData")[1], "{\"messageType\":\"Event\",\"eventName\":\"titanEmbark\",\"arg0\":\"atlas\"}");
 		Assert.True(App.Active("TitanHud") && !App.Active("PilotArmCamera/PilotArm"));
 		Assert.Equal(string.Format(App.Tag("TITAN SPEC V6.3"), App.Tag("Titan_Atlas")), App.Text("PlayerClassLabel"));
+		Assert.True(App.Active("PlayerClassLabel"));
 		App.Send("{\"messageType\":\"Event\",\"eventName\":\"titanDisembark\"}");
 		Assert.True(App.Active("PilotArmCamera/PilotArm") && !App.Active("TitanHud"));
 	}
