@@ -1,4 +1,6 @@
 // The start (the engine host's part): the main subscreen panels (lore, stats, armory, help) and their prefabs.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using TelneTro;
 using UnityEngine;
 using static SceneKit;
@@ -25,6 +27,7 @@ static partial class SceneBuilder
 		{
 			Es(E(prefab, p + ":P"), lists);
 		}
+		E(prefab, "ChallengesPanelManager/ChallengesDetailsPanel/ChallengeCategoryList:Q");
 		C<UIPanelManager>(prefab, "ChallengesPanelManager:M").initialPanel = C<UIPanel>(prefab, "ChallengesPanelManager/ChallengesCategorysPanel");
 		ch.challengeCategoriesPrefab = prefab;
 		ch.challengeCategoryButtonPrefab = Prefab("ChallengeCategoryButton", ":U", "control_text:L", "LockedIcon:U", "RadioButton:O");
@@ -39,6 +42,7 @@ static partial class SceneBuilder
 			"TitanTextGroup", "LoreImage:T", "CharacterImage:T", "GradientBottom:r", "NameAndButtons/ButtonPreviousLore:B",
 			"NameAndButtons/ButtonNextLore:B", "NameAndButtons/LoreName:L", "SpinnerParent:r", "SpinnerParentCharacter:r");
 		LoreInfoPanel lp = Add<LoreInfoPanel>(lore);
+		Back(lore);
 		lp.m_GameModePrefabTablet = lp.m_GameModePrefabPhone = Prefab("GameModeGroupPrefab", "GameModeScrollList:Q", "GameModeIcon:T",
 			"GameModeScrollList/Mover/GameModeName:L", "GameModeScrollList/Mover/GameModeDescription:L");
 		lp.m_StoryPrefabTablet = lp.m_StoryPrefabPhone = Prefab("StoryTextPrefab", "LoreScrollList:Q", "LoreScrollList/Mover/ScrollingLoreImage:T",
@@ -50,6 +54,7 @@ static partial class SceneBuilder
 		about.m_StoryPrefabTablet = about.m_StoryPrefabPhone = Prefab("AboutStoryPrefab", "LoreScrollList:Q",
 			"LoreScrollList/Mover/AboutText:L", "LoreScrollList/Mover/TechSupportListItem/TechSupportText:L",
 			"LoreScrollList/Mover/TechSupportListItem/HyperLink:A", "ScrollingLoreImage:T");
+		Label(about.m_StoryPrefabPhone, "LoreScrollList/Mover/TechSupportListItem/TechSupportText", "TECH_SUPPORT_TEXT");
 		MakingOfPanel making = Add<MakingOfPanel>(Es(E(sub, "MakingOfPanel"), "DescriptionTextGroup", "FinalHoursAppIcon:T",
 			"FinalHoursTitleImage:T", "SpinnerParent:r"));
 		making.m_DescriptionPrefabTablet = making.m_DescriptionPrefabPhone = Prefab("MakingOfDescriptionPrefab", "LoreScrollList:Q",
@@ -57,11 +62,33 @@ static partial class SceneBuilder
 			"LoreScrollList/Mover/MakingOfScrollListItemPrefab(Clone)/HyperLink:A");
 	}
 
-	// A StatisticViewText showing through the text on its object.
-	static void Stat(GameObject parent, string path)
+	// A StatisticViewText showing through the text on its object; one with a stat id shows it each time it shows.
+	static StatisticViewText Stat(GameObject parent, string path, string id = "")
 	{
 		StatisticViewText v = C<StatisticViewText>(parent, path + ":LV");
 		v.spriteText = C<WELRITECSpriteText>(parent, path);
+		v.m_Statistic1Id = id;
+		v.m_UpdateOnBecameVisible = id.Length > 0;
+		return v;
+	}
+
+	// Texts named by the stat each shows (prefix + name).
+	static GameObject Stats(GameObject parent, string prefix, params string[] names)
+	{
+		foreach (string n in names)
+		{
+			Stat(parent, prefix + n, prefix + n);
+		}
+		return parent;
+	}
+
+	// The stat names the console may send that match pattern, '*' any text; the filter holding them is made with the
+	// message controller.
+	static List<string> StatNames(string pattern)
+	{
+		Regex r = new Regex("^" + Regex.Escape(pattern).Replace("\\*", ".*") + "$");
+		System.GC.KeepAlive(TelneTroMessageController.Instance);
+		return TelneTroVariableNameFilter.GetAllActiveVariableNames().FindAll(r.IsMatch);
 	}
 
 	static GameObject StatPrefab(string name, params string[] statPaths)
@@ -76,6 +103,20 @@ static partial class SceneBuilder
 
 	static void BuildStatsPanels(GameObject sub)
 	{
+		// OVERVIEW sums the stats its debug setter fills, over the maps and modes or the weapons.
+		string[] overview = { "GamesJoined", "mapstats[*].gamesjoined[*]", "GamesCompleted", "mapstats[*].gamescompleted[*]",
+			"GamesWon", "mapstats[*].gameswon[*]", "GamesLost", "mapstats[*].gameslost[*]", "HoursPlayed", "mapstats[*].hoursplayed[*]",
+			"ShotsFired", "weaponstats[*].shotsfired", "ShotsHit", "weaponstats[*].shotshit", "Headshots", "weaponstats[*].headshots",
+			"Kills", "weaponkillstats[*].total", "PilotKills", "weaponkillstats[*].pilots", "TitanKills", "weaponkillstats[*].titanstotal" };
+		for (int i = 0; i < overview.Length; i += 2)
+		{
+			StatisticViewText v = Stat(E(sub, "StatsOverviewPanel"), overview[i]);
+			v.m_aggregatedStatistics = StatNames(overview[i + 1]);
+			v.m_FormatString = "{2:0.#}";
+			v.m_UpdateOnBecameVisible = true;
+		}
+		Stats(E(sub, "StatsMiscPanel"), "", StatNames("miscstats.*").ToArray());
+
 		string[] pieGroups = { "ClassPieChartGroup/ClassPieChart", "ClassPieChartGroup/ClassPieLegend", "ChassisPieChartGroup/ChassisPieChart",
 			"ChassisPieChartGroup/ChassisPieLegend", "ButtonPrevious:B", "ButtonNext:B", "SectionTitle:L" };
 		GameObject classPie = Prefab("ClassPieChart", "PieChart1:rc", "PieChart2:rc");
@@ -119,10 +160,14 @@ static partial class SceneBuilder
 		kl.m_KillDeathGraphPrefab = Prefab("KillDeathGraph", "KillDeathRatioGraph/PlaceholderLine:lk", "KillDeathRatioGraph/GraphBacking:T",
 			"Last10AverageDataText:L");
 		kl.m_KillDeathPVPGraphPrefab = Prefab("KillDeathPvpGraph", "PvpRatioGraph/PlaceholderLine:lk", "PvpLast10AverageDataText:L");
-		kl.m_KillsAsPilotPart1Prefab = StatPrefab("KillsAsPilotPart1", "KillsDataText");
-		kl.m_KillsAsPilotPart2Prefab = StatPrefab("KillsAsPilotPart2", "KillsDataText");
-		kl.m_KillsAsTitanPrefab = StatPrefab("KillsAsTitan", "KillsDataText");
-		kl.m_KillsPrefab = StatPrefab("Kills", "KillsDataText");
+		kl.m_KillsAsPilotPart1Prefab = Stats(Prefab("KillsAsPilotPart1"), "killstats.",
+			"aspilot ejectingpilots cloakedpilots wallrunningpilots wallhangingpilots rodeo_total".Split(' '));
+		kl.m_KillsAsPilotPart2Prefab = Stats(Prefab("KillsAsPilotPart2"), "killstats.", ("whileejecting whilecloaked whilewallrunning " +
+			"whilewallhanging pilotexecution pilotexecutepilot pilotkickmelee pilotkickmeleepilot").Split(' '));
+		kl.m_KillsAsTitanPrefab = Stats(Prefab("KillsAsTitan"), "killstats.", ("astitan[titan_atlas] astitan[titan_ogre] astitan[titan_stryder] " +
+			"titanmelee titanmeleepilot titanstepcrush titanstepcrushpilot titanexocutionatlas titanexocutionogre titanexocutionstryder " +
+			"pettitankillsfollowmode pettitankillsguardmode").Split(' '));
+		kl.m_KillsPrefab = Stats(Prefab("Kills"), "killstats.", "total totalpilots totaltitans firststrikes telnetrokill".Split(' '));
 
 		GameObject weapons = Es(E(sub, "StatsWeaponsPanel:P"), "WeaponTransform", "InputSurfaceQuad:r", "MainWeaponWindow/LockedOverlayBG:U",
 			"MainWeaponWindow/LockedOverlayText:L", "MainWeaponWindow/TopRowGroup", "MainWeaponWindow/TotalKillsGroup",
@@ -137,6 +182,13 @@ static partial class SceneBuilder
 		wl.m_generalElement = StatPrefab("WeaponGeneralStats", "ShotsFiredGroup/ShotsFiredDataText", "AccuracyGroup/AccuracyDataText",
 			"HeadshotsGroup/HeadshotsDataText", "HeadshotAccuracyGroup/HeadshotAccuracyDataText", "CriticalHitsGroup/CriticalHitsDataText",
 			"CriticalHitAccuracyGroup/CriticalHitAccuracyDataText", "TimeUsedGroup/TimeUsedDataText");
+		// Accuracies show as a percentage, at most 100 %.
+		foreach (string a in new string[] { "AccuracyGroup/AccuracyDataText", "HeadshotAccuracyGroup/HeadshotAccuracyDataText",
+			"CriticalHitAccuracyGroup/CriticalHitAccuracyDataText" })
+		{
+			StatisticViewText v = C<StatisticViewText>(wl.m_generalElement, a);
+			v.m_IsPercentage = v.m_CapPercentageAt100 = true;
+		}
 		wl.m_totalKillsElement = StatPrefab("WeaponTotalKills", "TotalKillsGroup/TotalKillsDataText", "PilotKillsGroup/PilotKillsDataText",
 			"GruntKillsGroup/GruntKillsDataText", "SpectreKillsGroup/SpectreKillsDataText", "MarvinKillsGroup/MarvinKillsDataText");
 		string[] titanKills = { "TotalGroup/TotalTitanKillsDataText", "StryderGroup/StryderTitanKillsDataText",
@@ -151,6 +203,12 @@ static partial class SceneBuilder
 		bl.m_BurnCardPrefab = Prefab("BurnCard", "IconBG:T", "BurnCardNameText:L", "BurnCardDescriptionText:L", "BurnCardFlavorText:L",
 			"BurnCardFlavorSpeakerText:L", "CardTypeIcon:T", "Image:T");
 		bl.m_BurnCardMaterialShader = Shader.Find("Custom/HologramShader");
+	}
+
+	// The code sets only the back button's panel: it backs out in the subscreen manager.
+	static void Back(GameObject panel)
+	{
+		C<UIBtnBack>(panel, "ButtonBack").panelManager = panel.transform.parent.GetComponent<UIPanelManager>();
 	}
 
 	static void Surface(GameObject parent, string path, string cameraPath)
@@ -195,8 +253,9 @@ static partial class SceneBuilder
 		Surface(weapons, "RenderSurface", "RenderCamera");
 		foreach (string g in new string[] { "Damage", "Accuracy", "Range", "FireRate" })
 		{
-			E(weapons, "ProgressBarGroup/" + g + "ProgressGroup/FillSpaceGroup");
+			Es(E(weapons, "ProgressBarGroup/" + g + "ProgressGroup/FillSpaceGroup"), "ProgressBarFill", "ProgressBarFillGreen", "ProgressBarFillRed");
 		}
+		UIWeaponsArmoryLogic wl = Add<UIWeaponsArmoryLogic>(weapons);
 		foreach (string w in new string[] { "AttachmentDialog/AttachmentWindow/", "ModificationDialog/ModificationWindow/" })
 		{
 			string kind = w.StartsWith("Attachment") ? "Attachment" : "Modification";
@@ -204,8 +263,17 @@ static partial class SceneBuilder
 				w + "ButtonPrevious" + kind + ":B", w + "ButtonNext" + kind + ":B", w + "ChallengeSection/ChallengeNameText:L",
 				w + "ChallengeSection/ChallengeDescriptionText:L", w + "ChallengeSection/ChallengeImage:T",
 				w.Substring(0, w.IndexOf('/')) + "/ButtonCloseDialog:C");
+			// The window's frame pieces, and Learn More bringing in the challenge that unlocks the shown item.
+			NineSliceOffsetTool frame = Add<NineSliceOffsetTool>(E(weapons, w.TrimEnd('/')));
+			foreach (string piece in "NW N NE E SE S SW W".Split(' '))
+			{
+				typeof(NineSliceOffsetTool).GetField(piece).SetValue(frame, C<UIStateToggleBtn>(weapons, w + piece + ":T"));
+			}
+			UIBtnChangePanel more = C<UIBtnChangePanel>(weapons, w + "ButtonLearnMore:B");
+			more.scriptWithMethodToInvoke = wl;
+			more.methodToInvoke = kind == "Attachment" ? "BringInLearnMoreForAttachment" : "BringInLearnMoreForMod";
 		}
-		UIWeaponsArmoryLogic wl = Add<UIWeaponsArmoryLogic>(weapons);
+		Back(weapons);
 		wl.m_WeaponsPanel = weapons.GetComponent<UIPanel>();
 		wl.m_IsMultiScreen = true;
 		wl.OrangeFontMaterial = Mat();
@@ -216,6 +284,7 @@ static partial class SceneBuilder
 		GameObject abilities = Es(E(sub, "AbilitiesPanel:P"), "ButtonTactical:R", "ButtonOrdnance:R", "ButtonKit:R",
 			"AbilitiesScrollList:Q", "ScrollListItemNumberText:L", "ButtonBack:K");
 		UIAbilitiesLogic al = Add<UIAbilitiesLogic>(abilities);
+		Back(abilities);
 		al.m_ListItemPrefab = ListItemPrefab("AbilityListItem");
 		al.m_ListItemOrdnancePrefab = ListItemPrefab("OrdnanceListItem");
 		al.m_ListItemKitPrefab = ListItemPrefab("KitListItem");

@@ -188,6 +188,15 @@ public class JobTests : System.IDisposable
 		App.Tap("ButtonTIME");
 		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "StatsTimePanel"));
 		Assert.True(App.StepUntil(() => App.Text("TimePlayedDataText") == "13H 47M"));
+		App.Tap("ButtonOVERVIEW");
+		Assert.True(App.StepUntil(() => App.Text("StatsOverviewPanel/GamesWon") == "54"));
+		App.Tap("ButtonMISC");
+		Assert.True(App.StepUntil(() => App.Text("StatsMiscPanel/miscstats.rodeos") == "174"));
+		App.Tap("ButtonKILLRECORDS");
+		Assert.True(App.StepUntil(() => App.Text("killstats.total") == "383"));
+		App.Tap("ButtonPILOTWEAPONS");
+		Assert.True(App.StepUntil(() => App.Active("AccuracyDataText") && App.Text("AccuracyDataText").StartsWith("40")));
+		Assert.EndsWith("%", App.Text("AccuracyDataText"));
 	}
 
 	[Fact] // 16
@@ -198,6 +207,11 @@ public class JobTests : System.IDisposable
 		App.Tap("ButtonCHALLENGES");
 		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "ChallengesPanel"));
 		Assert.Equal(ChallengeController.Instance.RootCategory.Children.Count, App.Find("ChallengesCategoryPanel/ScrollListGroupL1/ChallengeCategoryList").GetComponent<UIScrollList>().Count);
+		App.Tap("ScrollListGroupL1/ChallengeCategoryList/Mover/ChallengeCategoryButton(Clone)/RadioButton");
+		App.Tap("ScrollListGroupL2/ChallengeCategoryList/Mover/ChallengeCategoryButton(Clone)/RadioButton");
+		Assert.True(App.StepUntil(() => App.Current("ChallengesPanelManager") == "ChallengesDetailsPanel"));
+		ChallengeCategory first = ChallengeController.Instance.RootCategory.Children[0].AsChallengeCategory().Children[0].AsChallengeCategory();
+		Assert.Equal(first.Children.Count, App.Find("ChallengesDetailsPanel/ChallengeCategoryList").GetComponent<UIScrollList>().Count);
 	}
 
 	[Fact] // 17
@@ -209,6 +223,13 @@ public class JobTests : System.IDisposable
 		App.Tap("ButtonPILOTS");
 		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "PilotsPanelRT"));
 		Assert.True(App.StepUntil(() => App.Find("PilotsPanelRT/PilotTransform/pilot_IMC_Male(Clone)") != null));
+		App.Tap("ButtonPilotWeapons");
+		Assert.True(App.StepUntil(() => App.Find("ArmoryWeaponsPanelRT/WeaponTransform/w_carbine(Clone)") != null));
+		App.Tap("ButtonShowModWindow");
+		App.Tap("ButtonNextModification");
+		App.Tap("ModificationWindow/ButtonLearnMore");
+		Assert.Equal("ChallengeUnlockDialog", App.Current("UIDialogPanelManager"));
+		App.Tap("ChallengeUnlockDialog/ButtonCloseDialog");
 	}
 
 	[Fact]
