@@ -147,6 +147,7 @@ public class JobTests : System.IDisposable
 		App.Send(HB(8), App.Lines("GameData")[1], "{\"messageType\":\"Event\",\"eventName\":\"titanEmbark\",\"arg0\":\"atlas\"}");
 		Assert.True(App.Active("TitanHud") && !App.Active("PilotArmCamera/PilotArm"));
 		Assert.Equal(string.Format(App.Tag("TITAN SPEC V6.3"), App.Tag("Titan_Atlas")), App.Text("PlayerClassLabel"));
+		Assert.True(App.Active("PlayerClassLabel"));
 		App.Send("{\"messageType\":\"Event\",\"eventName\":\"titanDisembark\"}");
 		Assert.True(App.Active("PilotArmCamera/PilotArm") && !App.Active("TitanHud"));
 	}
@@ -201,6 +202,15 @@ public class JobTests : System.IDisposable
 		App.Tap("ButtonTIME");
 		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "StatsTimePanel"));
 		Assert.True(App.StepUntil(() => App.Text("TimePlayedDataText") == "13H 47M"));
+		App.Tap("ButtonOVERVIEW");
+		Assert.True(App.StepUntil(() => App.Text("StatsOverviewPanel/GamesWon") == "54"));
+		App.Tap("ButtonMISC");
+		Assert.True(App.StepUntil(() => App.Text("StatsMiscPanel/miscstats.rodeos") == "174"));
+		App.Tap("ButtonKILLRECORDS");
+		Assert.True(App.StepUntil(() => App.Text("killstats.total") == "383"));
+		App.Tap("ButtonPILOTWEAPONS");
+		Assert.True(App.StepUntil(() => App.Active("AccuracyDataText") && App.Text("AccuracyDataText").StartsWith("40")));
+		Assert.EndsWith("%", App.Text("AccuracyDataText"));
 	}
 
 	[Fact] // 16
@@ -211,6 +221,11 @@ public class JobTests : System.IDisposable
 		App.Tap("ButtonCHALLENGES");
 		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "ChallengesPanel"));
 		Assert.Equal(ChallengeController.Instance.RootCategory.Children.Count, App.Find("ChallengesCategoryPanel/ScrollListGroupL1/ChallengeCategoryList").GetComponent<UIScrollList>().Count);
+		App.Tap("ScrollListGroupL1/ChallengeCategoryList/Mover/ChallengeCategoryButton(Clone)/RadioButton");
+		App.Tap("ScrollListGroupL2/ChallengeCategoryList/Mover/ChallengeCategoryButton(Clone)/RadioButton");
+		Assert.True(App.StepUntil(() => App.Current("ChallengesPanelManager") == "ChallengesDetailsPanel"));
+		ChallengeCategory first = ChallengeController.Instance.RootCategory.Children[0].AsChallengeCategory().Children[0].AsChallengeCategory();
+		Assert.Equal(first.Children.Count, App.Find("ChallengesDetailsPanel/ChallengeCategoryList").GetComponent<UIScrollList>().Count);
 	}
 
 	[Fact] // 17
@@ -222,6 +237,13 @@ public class JobTests : System.IDisposable
 		App.Tap("ButtonPILOTS");
 		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "PilotsPanelRT"));
 		Assert.True(App.StepUntil(() => App.Find("PilotsPanelRT/PilotTransform/pilot_IMC_Male(Clone)") != null));
+		App.Tap("ButtonPilotWeapons");
+		Assert.True(App.StepUntil(() => App.Find("ArmoryWeaponsPanelRT/WeaponTransform/w_carbine(Clone)") != null));
+		App.Tap("ButtonShowModWindow");
+		App.Tap("ButtonNextModification");
+		App.Tap("ModificationWindow/ButtonLearnMore");
+		Assert.Equal("ChallengeUnlockDialog", App.Current("UIDialogPanelManager"));
+		App.Tap("ChallengeUnlockDialog/ButtonCloseDialog");
 	}
 
 	[Fact]
