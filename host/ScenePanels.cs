@@ -87,7 +87,7 @@ static partial class SceneBuilder
 	static List<string> StatNames(string pattern)
 	{
 		Regex r = new Regex("^" + Regex.Escape(pattern).Replace("\\*", ".*") + "$");
-		System.GC.KeepAlive(TelneTroMessageController.Instance);
+		_ = TelneTroMessageController.Instance;
 		return TelneTroVariableNameFilter.GetAllActiveVariableNames().FindAll(r.IsMatch);
 	}
 
