@@ -87,10 +87,14 @@ public class Commands
 	// tapped, else why not.
 	public static string Tap(string arg)
 	{
-		string[] parts = arg.Split(' ');
-		int n = 1;
-		string path = parts.Length > 1 && int.TryParse(parts[parts.Length - 1], out n) ? arg.Substring(0, arg.LastIndexOf(' ')) : arg;
-		GameObject go = Find(path, n);
+		int space = arg.LastIndexOf(' ');
+		int n;
+		if (space < 0 || !int.TryParse(arg.Substring(space + 1), out n))
+		{
+			space = arg.Length;
+			n = 1;
+		}
+		GameObject go = Find(arg.Substring(0, space), n);
 		ControlBase control = go != null ? go.GetComponent<ControlBase>() : null;
 		if (control == null || !go.activeInHierarchy)
 		{
