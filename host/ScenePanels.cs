@@ -116,6 +116,13 @@ static partial class SceneBuilder
 			v.m_UpdateOnBecameVisible = true;
 		}
 		Stats(E(sub, "StatsMiscPanel"), "", StatNames("miscstats.*").ToArray());
+		// Each page shows its menu item's title when it comes in.
+		string[] titles = { "StatsOverviewPanel", "OVERVIEW", "StatsKillRecordsPanel", "KILL RECORDS", "StatsTimePanel", "TIME",
+			"StatsDistancePanel", "STATS_DISTANCE", "StatsMiscPanel", "MISC" };
+		for (int i = 0; i < titles.Length; i += 2)
+		{
+			Add<UISetTitle>(E(sub, titles[i])).localizationKey = titles[i + 1];
+		}
 
 		string[] pieGroups = { "ClassPieChartGroup/ClassPieChart", "ClassPieChartGroup/ClassPieLegend", "ChassisPieChartGroup/ChassisPieChart",
 			"ChassisPieChartGroup/ChassisPieLegend", "ButtonPrevious:B", "ButtonNext:B", "SectionTitle:L" };

@@ -91,7 +91,9 @@ static partial class SceneBuilder
 			"GenericDialog/DualButton/ButtonLeft:B", "GenericDialog/DualButton/ButtonLeft/control_text:L",
 			"GenericDialog/DualButton/ButtonRight:B", "GenericDialog/DualButton/ButtonRight/control_text:L",
 			"GenericDialog/CloseButton:Bx", "GenericDialog/SpinnerParent:r", "GenericDialog/QuadBlock:r", "GenericDialog/XboxIcon:r");
-		C<UIBtnCloseDialog>(m, "ChallengeUnlockDialog/ButtonCloseDialog").panelManager = m.GetComponent<UIPanelManager>();
+		UIBtnCloseDialog close = C<UIBtnCloseDialog>(m, "ChallengeUnlockDialog/ButtonCloseDialog");
+		close.panelManager = m.GetComponent<UIPanelManager>();
+		close.changeType = UIBtnChangePanel.ChangeType.Dismiss;
 		GameObject d = E(m, "GenericDialog");
 		UIGenericDialog dialog = Add<UIGenericDialog>(Go("UIGenericDialog", ui));
 		dialog.uiDialogPanelManager = m.GetComponent<UIPanelManager>();

@@ -925,7 +925,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 			bool isLocked = TelneTroUnlockController.Instance.isModOrAttachmentLocked(m_CurrentlyDisplayedWeapon.dataId, attachment.dataId);
 			if (isLocked)
 			{
-				TelneTroModOrAttachmentChallenge challengeData = UniverseDataManager.Instance.GetChallengeForWeaponAndMod(m_CurrentlyDisplayedWeapon, m_CurrentlyDisplayedAttachment);
+				TelneTroModOrAttachmentChallenge challengeData = UniverseDataManager.Instance.GetChallengeForWeaponAndMod(m_CurrentlyDisplayedWeapon, attachment);
 				Challenge challenge = ChallengeController.Instance.GetChallengeForChallengeId(challengeData.challenge);
 				UIChallengesLogic.Instance.LoadChallengeIcon(challenge, m_AttachmentChallengeImage);
 			}

@@ -10,6 +10,15 @@ public class JobTests : System.IDisposable
 {
 	static string HB(int k) { return App.Lines("HeartBeat")[k]; }
 
+	static void OpenPilotArmory()
+	{
+		App.Send(HB(1));
+		App.Tap("ButtonINTEL");
+		App.Tap("ButtonARMORY");
+		App.Tap("ButtonPILOTS");
+		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "PilotsPanelRT"));
+	}
+
 	public JobTests()
 	{
 		App.Ready();
@@ -211,6 +220,13 @@ public class JobTests : System.IDisposable
 		App.Tap("ButtonPILOTWEAPONS");
 		Assert.True(App.StepUntil(() => App.Active("AccuracyDataText") && App.Text("AccuracyDataText").StartsWith("40")));
 		Assert.EndsWith("%", App.Text("AccuracyDataText"));
+		// Each page shows its own title, also after the weapons page has set its own.
+		foreach (string page in new string[] { "TIME", "OVERVIEW", "KILL RECORDS", "STATS_DISTANCE", "MISC" })
+		{
+			App.Tap("ButtonPILOTWEAPONS");
+			App.Tap("Button" + page.Replace(" ", ""));
+			Assert.True(App.StepUntil(() => App.Text("TitleText") == App.Tag(page)), page);
+		}
 	}
 
 	[Fact] // 16
@@ -231,11 +247,7 @@ public class JobTests : System.IDisposable
 	[Fact] // 17
 	public void PilotArmoryLoadsThePilotModel()
 	{
-		App.Send(HB(1));
-		App.Tap("ButtonINTEL");
-		App.Tap("ButtonARMORY");
-		App.Tap("ButtonPILOTS");
-		Assert.True(App.StepUntil(() => App.Current("UIMainSubscreenPanelManager") == "PilotsPanelRT"));
+		OpenPilotArmory();
 		Assert.True(App.StepUntil(() => App.Find("PilotsPanelRT/PilotTransform/pilot_IMC_Male(Clone)") != null));
 		App.Tap("ButtonPilotWeapons");
 		Assert.True(App.StepUntil(() => App.Find("ArmoryWeaponsPanelRT/WeaponTransform/w_carbine(Clone)") != null));
@@ -244,6 +256,18 @@ public class JobTests : System.IDisposable
 		App.Tap("ModificationWindow/ButtonLearnMore");
 		Assert.Equal("ChallengeUnlockDialog", App.Current("UIDialogPanelManager"));
 		App.Tap("ChallengeUnlockDialog/ButtonCloseDialog");
+		Assert.True(App.StepUntil(() => App.Current("UIDialogPanelManager") == null));
+	}
+
+	[Fact] // 17, the pilot's own weapon window: its preset mod and its locked Red Dot Sight
+	public void PilotWeaponWindowShowsTheLockedPresetAttachment()
+	{
+		OpenPilotArmory();
+		App.Tap("PilotsPanelRT/WindowButtonGroup/ButtonMainWeapon");
+		App.Tap("ButtonPrimaryWeaponWindow");
+		Assert.True(App.StepUntil(() => App.Find("ArmoryWeaponsPanelRT/WeaponTransform/w_carbine(Clone)") != null));
+		Assert.StartsWith(App.Tag("CLIP SIZE: "), App.Text("WeaponClipSizeText"));
+		Assert.Equal(App.Tag("LOCKED"), App.Text("AttachmentWindow/AttachmentTypeText"));
 	}
 
 	[Fact]

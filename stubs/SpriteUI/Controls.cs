@@ -107,15 +107,21 @@ public class UIActionBtn : UIButton { }
 
 public class UIButton3D : ControlBase { }
 
-// A tap brings in the panel named by panel on panelManager (nothing if either is unset).
+// A tap brings in the panel named by panel on panelManager (nothing if either is unset), or with
+// changeType Dismiss dismisses panelManager's current panel (a dialog's close button).
 public class UIBtnChangePanel : UIButton
 {
+	public enum ChangeType { BringIn, Dismiss }
+
 	public UIPanelManager panelManager;
 	public string panel;
+	public ChangeType changeType;
 
 	protected override void DoAction()
 	{
-		if (panelManager != null && !string.IsNullOrEmpty(panel))
+		if (panelManager != null && changeType == ChangeType.Dismiss)
+			panelManager.Dismiss();
+		else if (panelManager != null && !string.IsNullOrEmpty(panel))
 			panelManager.BringIn(panel);
 	}
 }
