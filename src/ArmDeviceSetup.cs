@@ -71,7 +71,7 @@ public class ArmDeviceSetup : MonoBehaviour
         float lZOffset = ArmParentTransform.localPosition.z;
 
         float lSize = Camera.main.orthographicSize;
-        float lTmp = lZOffset * Mathf.Sin(lFOV);
+        float lTmp = lZOffset * Mathf.Sin(lFOV * Mathf.Deg2Rad);
         float lHyp = -lTmp / lSize;
         return lHyp;
     }
