@@ -333,6 +333,11 @@ public class BackgroundUIQuad : MonoBehaviour
    void OnLoadFail(string bundleName, AssetBundle bundle)
    {
       Debug.LogError("Unexpected Loading BackgroundArt Failed: " + bundleName);
+      m_isTextureLoading = false;
+      if (TextureLoadedDelegateCallback != null)
+      {
+         TextureLoadedDelegateCallback(gameObject);
+      }
 	  m_loadBundleProxy = null;
    }
 
