@@ -307,9 +307,14 @@ public class FFBundleManager : MonoBehaviour
 
 	public void UnloadAllBundles()
 	{
-		// Pending loads are dropped without cancelling their requests or firing their failure
-		// callbacks. Their later results are ignored in OnBundleLoaded and OnBundleFailed.
+		// Pending loads are dropped and their requests cancelled, without firing their failure
+		// callbacks. Any later results are ignored in OnBundleLoaded and OnBundleFailed.
+		List<LoadingBundle> pendingLoads = new List<LoadingBundle>(m_loadingBundles.Values);
 		m_loadingBundles.Clear();
+		foreach (LoadingBundle pendingLoad in pendingLoads)
+		{
+			pendingLoad.m_request.Cancel();
+		}
 
 		while (m_loadedBundles.Count > 0)
 		{
