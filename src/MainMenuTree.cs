@@ -763,6 +763,7 @@ public class MainMenuTree : MonoBehaviour
         for (int i = 0; i < this.menuItems.Count; i++)
         {
             CascadeMenuItem n = menuItems[i];
+            int itemRow = displayIndex;
             if (n.isButtonActive)
             {
                 n.gameObject.SetActive(true);
@@ -827,7 +828,7 @@ public class MainMenuTree : MonoBehaviour
             }
 
             // set vertical line based on the depth reached so far
-            menuItems[i].setVerticalMultiplier(displayIndex - i - 1);
+            menuItems[i].setVerticalMultiplier(displayIndex - itemRow - 1);
         }
     }
     

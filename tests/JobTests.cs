@@ -371,6 +371,12 @@ public static class FreshStarts
 		Assert.NotEmpty(UniverseDataManager.Instance.GetAllMaps());
 		Assert.NotEmpty(ChallengeController.Instance.RootCategory.Children);
 		Assert.True(AppController.Instance.isAppControllerStarted);
+		// The tablet's menu opens INTEL in place; the line under STATS spans no rows
+		App.Tap("ButtonXBLSkip");
+		Assert.True(App.StepUntil(() => App.Active("ButtonINTEL")));
+		App.Tap("ButtonINTEL");
+		Assert.Equal(6f, App.Find("ButtonINTEL").GetComponent<CascadeMenuItem>().verticalMultiplier);
+		Assert.Equal(0f, App.Find("ButtonSTATS").GetComponent<CascadeMenuItem>().verticalMultiplier);
 	}
 
 	public static void LowQualityDevice()
