@@ -292,16 +292,18 @@ public class MapController : InputController
 	
 	void tapDelegate(Vector2 position)
 	{
-		// This stops every coroutine on this component, including a momentum run, a pending
-		// BringInMapWhenReady and a CreateMap still loading.
-		StopAllCoroutines();
+		// Once loaded, this stops every coroutine on this component, including a momentum run and
+		// a pending BringInMapWhenReady. A CreateMap still loading is left running.
+		if( MapState == MapLoadState.Loaded )
+			StopAllCoroutines();
 		camController.Follow(position);
 		camController.Momentum = Vector2.zero;
 	}
 	
 	void doubleTapDelegate(Vector2 position)
 	{
-		StopAllCoroutines();
+		if( MapState == MapLoadState.Loaded )
+			StopAllCoroutines();
 		StartCoroutine(camController.ZoomAbs());
 		camController.Follow(position);
 		camController.Momentum = Vector2.zero;
@@ -309,14 +311,16 @@ public class MapController : InputController
 	
 	void pinchDelegate(Vector2 delta)
 	{
-		StopAllCoroutines();
+		if( MapState == MapLoadState.Loaded )
+			StopAllCoroutines();
 		camController.ZoomRel(delta);
 		camController.Momentum = Vector2.zero;
 	}
 	
 	void panDelegate(Vector2 delta)
 	{
-		StopAllCoroutines();
+		if( MapState == MapLoadState.Loaded )
+			StopAllCoroutines();
 		// A zero delta keeps the current follow target. The momentum is still reset to zero below.
 		if(delta.x != 0 || delta.y != 0) {
 			camController.Follow(null);
