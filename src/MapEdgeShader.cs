@@ -6,8 +6,8 @@ public class MapEdgeShader : MonoBehaviour {
 	
 	void Update() {
 		renderer.material.SetVector("_color", colorize);
-		// The sine argument is time multiplied by frame delta, so the value changes with frame
-		// rate as well as with time.
-		renderer.material.SetFloat("_time", Mathf.Sin(Time.time * Time.deltaTime));
+		// The sine argument is time, so the value changes with time
+		// and not with frame rate.
+		renderer.material.SetFloat("_time", Mathf.Sin(Time.time));
 	}
 }
