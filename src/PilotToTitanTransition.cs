@@ -107,6 +107,7 @@ public class PilotToTitanTransition : MonoBehaviour {
 			
 			Vector3 pos = textBG.transform.position;
 			pos.y = (Mathf.Floor( (timeElapsed / UILINES_REVEAL_TOTAL_TIME) * heightOfBgToCover / UILINES_REVEAL_STEP_SIZE ) * UILINES_REVEAL_STEP_SIZE);
+			textBG.transform.position = pos;
 			
 			if(!UILinesRevealed)
 			{
