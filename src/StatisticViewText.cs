@@ -149,11 +149,17 @@ public class StatisticViewText : MonoBehaviour {
     protected void Stat1Changed(string name, string value){
 		// UpdateText re-reads the stored value whenever the id is non-empty. So this value is only
 		// kept when the id is empty.
+		if (this == null) {
+			return;
+		}
 		m_Statistic1String = value;
         UpdateText();
     }
 
     protected void Stat2Changed(string name, string value){
+        if (this == null) {
+            return;
+        }
         m_Statistic2String = value;
         UpdateText();
     }
