@@ -298,6 +298,7 @@ namespace TelneTro
         {
             Debug.LogError("Loading AboutPanel for " + m_imagePath + " in bundle " + bundleName + " failed");
             m_isLoadingBundle = false;
+            StopSpinner();
         }
 
         private void OnDismissTransitionStart(FFSUIPanel panel)
