@@ -200,6 +200,13 @@ public class JobTests : System.IDisposable
 		Assert.Equal("5", App.Pref("EndOfGameCachedStatsVersionNumber"));
 		App.Tap("SummaryLayoutPanel/ButtonBack");
 		Assert.True(App.StepUntil(() => App.Active("UIMainSubscreenPanelManager")));
+		// A game that goes back to the lobby: the stats came before the event
+		App.Send(HB(8));
+		App.Send(App.Baseline());
+		App.Run(1f);
+		App.Send("{\"messageType\":\"Event\",\"eventName\":\"GameSummary\"}", HB(2));
+		Assert.True(App.StepUntil(() => App.Current("UISummaryButtonsPanelManager") == "SummaryLayoutPanel"));
+		App.Tap("SummaryLayoutPanel/ButtonBack");
 	}
 
 	[Fact] // 15

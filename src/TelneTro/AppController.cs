@@ -415,7 +415,7 @@ namespace TelneTro
 		/// </remarks>
 		public void GameSummaryEvent()
 		{
-			EndOfGameDataManager.Instance.EndOfGameStatsIsNew = false;
+			EndOfGameDataManager.Instance.EndOfGameStatsIsNew = true;
 		}
 		
 		/// <summary>
