@@ -109,7 +109,7 @@ namespace TelneTro
 
       foreach (GameObject obj in m_dialogsThatCanBeBackedOut)
       {
-        if(obj.activeInHierarchy)
+        if(obj != null && obj.activeInHierarchy)
         {
           // Any active registered object triggers the same response: dismiss the unlock dialog if
           // it is found, and on phones close all three armory windows. This assumes the dialog's
