@@ -59,9 +59,13 @@ namespace TelneTro
         // before the callbacks run, so any registration made inside a callback runs at once.
         this.m_isLoadingBundle = false;
         TelneTroMessageController.Instance.AddVariableNames(this.ChallengeVarNames());
-        WELRITEC.ListUtil.ForEach<ChallengesLoadedCallbackDelegate>(this.m_challengesLoadedCallbacks, callback => callback());
-        // Cleared so each queued callback runs only once.
-        this.m_challengesLoadedCallbacks.Clear();
+        // Each queued callback is removed before it runs, so it runs only once.
+        while (this.m_challengesLoadedCallbacks.Count > 0)
+        {
+          ChallengesLoadedCallbackDelegate callback = this.m_challengesLoadedCallbacks[0];
+          this.m_challengesLoadedCallbacks.RemoveAt(0);
+          callback();
+        }
       }
       catch (Exception e)
       {
@@ -313,6 +317,10 @@ namespace TelneTro
           {
             Challenge challenge = child.AsChallenge();
             float[] teirValues = challenge.TeirValues;
+            if (teirValues.Length == 0)
+            {
+              continue;
+            }
             float teirValue = teirValues[teirValues.Length - 1];
             string varToLookup = CHALLENGE_DATA_PREFIX + challenge.ChallengeVarId + CHALLENGE_DATA_SUFFIX;
             TelneTroPersistentDataManager.Instance.Put(varToLookup, teirValue.ToString());
