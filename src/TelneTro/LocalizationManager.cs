@@ -176,6 +176,8 @@ namespace TelneTro
                 // dialog takes over.
                 m_IsLoadingBundle = false;
 
+                LocalizeViews();
+
             }
             catch (Exception e)
             {
@@ -252,7 +254,7 @@ namespace TelneTro
                 }
 
                 // Views and listeners are updated right after the base strings load. OnLoadSuccess
-                // does not call LocalizeViews itself.
+                // calls LocalizeViews again once the bundle strings are merged.
                 LocalizeViews();
                 LocalizationLanguageChanged(language);
             }
@@ -415,7 +417,7 @@ namespace TelneTro
 			if( wrappedAsset == null)
 			{
 				SmartGlassController.getInstance().NativeLog("Unable to load strings file named " + assetName + ", defaulting to ENGLISH");
-                wrappedAsset = (TextAsset)(Resources.Load("combined_strings_en", typeof(TextAsset)));
+                wrappedAsset = (TextAsset)(Resources.Load("LocalizationFiles/en/combined_strings_en", typeof(TextAsset)));
 			}
 			
 			ParseStringsFile(wrappedAsset, true);
