@@ -113,11 +113,12 @@ namespace TelneTro
 
 			// Every queued callback gets this one result. Logout queues none but still empties the
 			// list.
-			foreach( LoginStateChangedCallback loginStateChangedCallback in _callbacks )
+			List<LoginStateChangedCallback> callbacks = new List<LoginStateChangedCallback>( _callbacks );
+			_callbacks.Clear();
+			foreach( LoginStateChangedCallback loginStateChangedCallback in callbacks )
 			{
 				loginStateChangedCallback( state == SmartGlassController.LoginState.LoggedOutAndLoginCancelled );
 			}
-			_callbacks.Clear();
 		}
 	}
 }
