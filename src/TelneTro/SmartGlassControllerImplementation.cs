@@ -382,8 +382,9 @@ namespace TelneTro
                 if (getInstanceImplementation()._loginStateChangedCallback != null)
                 {
                     LoginState loginState = (LoginState)state;
-                    getInstanceImplementation()._loginStateChangedCallback(loginState);
+                    LoginStateChangedCallbackDelegate loginCallback = getInstanceImplementation()._loginStateChangedCallback;
                     getInstanceImplementation()._loginStateChangedCallback = null;
+                    loginCallback(loginState);
                 }
             }));
         }
@@ -408,8 +409,9 @@ namespace TelneTro
             {
                 if (getInstanceImplementation()._discoveredConsolesCallback != null)
                 {
-                    getInstanceImplementation()._discoveredConsolesCallback(consoles);
+                    DiscoveredConsolesCallbackDelegate discoveredCallback = getInstanceImplementation()._discoveredConsolesCallback;
                     getInstanceImplementation()._discoveredConsolesCallback = null;
+                    discoveredCallback(consoles);
                 }
             }));
         }
