@@ -27,8 +27,8 @@ namespace TelneTro
 			
 			int lineCount = spriteText.GetDisplayLineCount();
 			
-			// Shrinks by 0.05 per step with no lower bound until the text displays on one line.
-			while (lineCount > 1)
+			// Shrinks by 0.05 per step, keeping the size above zero, until the text displays on one line.
+			while (lineCount > 1 && newScale > 0.05f)
 			{
 				newScale -= 0.05f;
 			
