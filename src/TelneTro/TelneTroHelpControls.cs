@@ -136,13 +136,20 @@ namespace TelneTro
             m_controllerRightStickRight = m_panelTransformGroup.transform.Find("xbRightStickRight").GetComponent<WELRITECSpriteText>();
             m_controllerRightStickDown = m_panelTransformGroup.transform.Find("xbRightStickDown").GetComponent<WELRITECSpriteText>();
             m_controllerTitleText = m_panelTransformGroup.transform.Find("ControllerTitle").GetComponent<WELRITECSpriteText>();
+
+            // first draw, now that the panel lookups are set
+            m_xboxConfig = m_xboxButtonConfig;
+            m_appButtonConfig = m_xboxButtonConfig;
+            m_appStickConfig = m_xboxStickConfig;
+            m_displayButtonControllerLayout = true;
+
+            ResetControls();
         }
 
         private void OnEnable()
         {
             // OnEnable runs before Start on the first activation, so the panel lookups are still
-            // null and ResetControls cannot run yet. Until ControlsChanged, a language change or a
-            // panel button calls it, nothing is drawn.
+            // null and ResetControls cannot run yet. Start draws the panel once they are set.
             if (m_firstOnEnable)
             {
                 m_firstOnEnable = false;
