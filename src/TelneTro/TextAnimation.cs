@@ -99,6 +99,12 @@ namespace TelneTro
 
         void OnDisable()
         {
+            // While typing, put the whole string back so it is read again in full when enabled
+            if (m_animatedText != null && m_stringToAnimate != null && m_charactersToAnimate <= m_stringToAnimate.Length)
+            {
+                m_animatedText.Text = m_stringToAnimate;
+            }
+
             if (RESET_ON_DISABLE)
             {
                 Reset();
