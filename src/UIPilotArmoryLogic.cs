@@ -462,7 +462,7 @@ public class UIPilotArmoryLogic : MonoBehaviour
 	/// </summary>
 	private void TerminateCurrentLoad(bool weaponCards)
 	{
-		if (m_CurrentPilotTypeIndex >= 0)
+		if (m_CurrentPilotTypeIndex >= 0 && m_CurrentPilotTypeIndex < m_PilotTypeList.Count)
 		{
 			PilotType pilotType = m_PilotTypeList[m_CurrentPilotTypeIndex];
 			var bundleName = GetPilotModelName(pilotType, m_CurrentlyDisplayedPilotTeam, m_CurrentlyDisplayedPilotIsMale);
@@ -684,7 +684,7 @@ public class UIPilotArmoryLogic : MonoBehaviour
 				{
 					// get appropriate gear object
 					PilotGear pilotGear = UniverseDataManager.Instance.GetPilotGear(useGearSlot2 ? pilotType.gear2 : pilotType.gear1);
-					index = FindIndexInTelneTroObjectList(pilotGear, allGear.Cast<TelneTroUniverseObject>().ToList());
+					index = pilotGear != null ? FindIndexInTelneTroObjectList(pilotGear, allGear.Cast<TelneTroUniverseObject>().ToList()) : 0;
 				}
 				UIAbilitiesLogic.Instance.SetCurrentIndexAndAbilityClass(index, currentAbilityClass);
 			}
@@ -947,7 +947,7 @@ public class UIPilotArmoryLogic : MonoBehaviour
 		m_CurrentPilotTypeIndex = nextIndex;
 		m_CurrentlyDisplayedPilotIsMale = nextGender;
 		
-		if (m_CurrentPilotTypeIndex < m_PilotTypeList.Count)
+		if (m_CurrentPilotTypeIndex >= 0 && m_CurrentPilotTypeIndex < m_PilotTypeList.Count)
 		{
 			PilotType pilotType = m_PilotTypeList[m_CurrentPilotTypeIndex];
 			PilotWeapon weaponData = UniverseDataManager.Instance.GetPilotWeapon(pilotType.main_weapon);
