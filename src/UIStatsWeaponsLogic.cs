@@ -744,42 +744,45 @@ public class UIStatsWeaponsLogic : MonoBehaviour
 			m_LockedOverlayText.Text = TelneTroUnlockController.Instance.GetUnlockLevelLocalizedStringForLevel(level);
 			m_LockedOverlayText.ResetTargetPrintInString();
 
-			m_CurrentWeaponPreviewCard.renderer.material.shader = Shader.Find("Custom/HologramShader");
-			HoloDistortion holoDistortionScript = m_CurrentWeaponPreviewCard.AddComponent<HoloDistortion>();	
-			holoDistortionScript.setupAndTriggerWeaponCard();
+			if (m_CurrentWeaponPreviewCard != null)
+			{
+				m_CurrentWeaponPreviewCard.renderer.material.shader = Shader.Find("Custom/HologramShader");
+				HoloDistortion holoDistortionScript = m_CurrentWeaponPreviewCard.AddComponent<HoloDistortion>();	
+				holoDistortionScript.setupAndTriggerWeaponCard();
 
-			if (isLocked == true)
-			{
-				holoDistortionScript.overlayMinStrength = 0.4f;
-				holoDistortionScript.overlayNormalStrength = 0.4f;
-				holoDistortionScript.overlayMaxStrength = 0.5f;
-				holoDistortionScript.randomFlickerMinTime = 2.0f;
-				holoDistortionScript.randomFlickerMaxTime = 10.0f;
-				holoDistortionScript.randomFlickerStrength = 0.05f;
-				m_RenderSurface.renderer.material.color = new Color(1.0f, 1.0f, 1.0f, 0.65f);
-			}
-			else
-			{
-				holoDistortionScript.overlayMinStrength = 0.0f;
-				holoDistortionScript.overlayNormalStrength = 0.03f;
-				holoDistortionScript.overlayMaxStrength = 0.5f;
-				holoDistortionScript.randomFlickerStrength = 0.05f;
-				holoDistortionScript.randomFlickerMinTime = 0.5f;
-				holoDistortionScript.randomFlickerMaxTime = 3.0f;
-				m_RenderSurface.renderer.material.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
-			}
+				if (isLocked == true)
+				{
+					holoDistortionScript.overlayMinStrength = 0.4f;
+					holoDistortionScript.overlayNormalStrength = 0.4f;
+					holoDistortionScript.overlayMaxStrength = 0.5f;
+					holoDistortionScript.randomFlickerMinTime = 2.0f;
+					holoDistortionScript.randomFlickerMaxTime = 10.0f;
+					holoDistortionScript.randomFlickerStrength = 0.05f;
+					m_RenderSurface.renderer.material.color = new Color(1.0f, 1.0f, 1.0f, 0.65f);
+				}
+				else
+				{
+					holoDistortionScript.overlayMinStrength = 0.0f;
+					holoDistortionScript.overlayNormalStrength = 0.03f;
+					holoDistortionScript.overlayMaxStrength = 0.5f;
+					holoDistortionScript.randomFlickerStrength = 0.05f;
+					holoDistortionScript.randomFlickerMinTime = 0.5f;
+					holoDistortionScript.randomFlickerMaxTime = 3.0f;
+					m_RenderSurface.renderer.material.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+				}
 
-			if (BuildInfo.IsTabletBuild())
-			{
-				m_CurrentWeaponPreviewCard.transform.parent = transform.Find("MainWeaponWindow/WeaponPreviewCardTransform");
+				if (BuildInfo.IsTabletBuild())
+				{
+					m_CurrentWeaponPreviewCard.transform.parent = transform.Find("MainWeaponWindow/WeaponPreviewCardTransform");
+				}
+				else
+				{
+					m_CurrentWeaponPreviewCard.transform.parent = transform.Find("WeaponPreviewCardTransform");
+				}
+				m_CurrentWeaponPreviewCard.transform.localPosition = Vector3.zero;
+				m_CurrentWeaponPreviewCard.transform.localRotation = Quaternion.identity;
+				m_CurrentWeaponPreviewCard.transform.localScale = Vector3.one;
 			}
-			else
-			{
-				m_CurrentWeaponPreviewCard.transform.parent = transform.Find("WeaponPreviewCardTransform");
-			}
-			m_CurrentWeaponPreviewCard.transform.localPosition = Vector3.zero;
-			m_CurrentWeaponPreviewCard.transform.localRotation = Quaternion.identity;
-			m_CurrentWeaponPreviewCard.transform.localScale = Vector3.one;
 			 
 		}
 			
