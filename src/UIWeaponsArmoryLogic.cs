@@ -173,6 +173,8 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 	void LocalizationLanguageChanged(TelneTro.Language lang)
 	{
 		// Weapon header data depends on Mods and Attachments, so refreshing them will handle everything
+		if (m_CurrentlyDisplayedWeapon == null)
+			return;
 		UpdateModPanel();
 		UpdateAttachmentPanel();
 	}
@@ -833,9 +835,9 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 					m_WeaponModDescriptionText.Text = string.Empty;
 					m_WeaponModDescriptionText.Tag = string.Empty;
 
-					if (m_ModChallengeSection != null)
+					TelneTroModOrAttachmentChallenge challengeData = UniverseDataManager.Instance.GetChallengeForWeaponAndMod(m_CurrentlyDisplayedWeapon, m_CurrentlyDisplayedMod);
+					if (m_ModChallengeSection != null && challengeData.challenge != null && challengeData.challenge != "null")
 					{
-						TelneTroModOrAttachmentChallenge challengeData = UniverseDataManager.Instance.GetChallengeForWeaponAndMod(m_CurrentlyDisplayedWeapon, m_CurrentlyDisplayedMod);
 						Challenge challenge = ChallengeController.Instance.GetChallengeForChallengeId(challengeData.challenge);
 						int itemCountReq = 0;
 						WELRITECConvert.StringToInt(challengeData.goalIndex, out itemCountReq);
