@@ -18,6 +18,7 @@ public class MapCameraFocus : MonoBehaviour {
     }
 
     public void OnObject(GameObject go) {
+        if (_targetObject==null) { _targetObject=new GameObject("targetObject"); }
         if (go!=null) {
             _targetObject.transform.parent=go.transform;
             _targetObject.transform.localPosition=Vector3.zero;
@@ -29,6 +30,7 @@ public class MapCameraFocus : MonoBehaviour {
     }
 
     public void OnPosition(Vector2 po) {
+        if (_targetObject==null) { _targetObject=new GameObject("targetObject"); }
         _targetObject.transform.parent=null;
         // World position with z 0, detached from any object.
         _targetObject.transform.position=po;
