@@ -1,6 +1,6 @@
 # Stand-in for the game console's session data: writes session.jsonl, one sample game for console.py.
 # Usage: python3 stubs/console/make_session.py [output.jsonl]   (default: session.jsonl beside this file)
-# The baseline holds the fixed names of src/TelneTro/TelneTroVariableNameFilter.2.cs plus the challenge
+# The baseline holds the fixed names of src/TelneTro/TelneTroVariableNameFilter.AllowedNames.cs plus the challenge
 # and burn-card names from src/StreamingAssets/{Challenges,UniverseJsonData}; the app accepts it only at 2005.
 import glob, json, os, random, re, sys
 
@@ -11,7 +11,7 @@ EXPECTED = 2005
 
 def fixed_names():
     """Runs the allow-list constructor: string arrays, foreach/for loops and Add(a + b ...) calls."""
-    text = open(os.path.join(SRC, 'TelneTro', 'TelneTroVariableNameFilter.2.cs')).read()
+    text = open(os.path.join(SRC, 'TelneTro', 'TelneTroVariableNameFilter.AllowedNames.cs')).read()
     text = re.sub(r'//[^\n]*', '', text)
     body = text[text.index('{', text.index('public TelneTroVariableNameFilter()')):]
     toks = re.findall(r'"(?:[^"\\]|\\.)*"|\w+|\+\+|\S', body)
