@@ -53,7 +53,7 @@ namespace TelneTro
 			m_diskCheckState = DiskSpace.DISK_SPACE_NOT_CHECKED;
 		}
 
-		public bool HasInsufficentDiskSpace(float deltaTime)
+		public bool HasSufficientDiskSpace(float deltaTime)
 		{
 			if ( m_diskCheckState == DiskSpace.DISK_SPACE_NOT_CHECKED )
 			{

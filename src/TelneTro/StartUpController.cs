@@ -32,7 +32,7 @@ namespace TelneTro
             {
                 return(false);
             }
-            if (!DiskSpaceCheckController.Instance.HasInsufficentDiskSpace(Time.deltaTime))
+            if (!DiskSpaceCheckController.Instance.HasSufficientDiskSpace(Time.deltaTime))
             {
                 return(false);
             }
@@ -58,7 +58,7 @@ namespace TelneTro
 			{
                 return(false);
             }
-            if (!DiskSpaceCheckController.Instance.HasInsufficentDiskSpace(Time.deltaTime))
+            if (!DiskSpaceCheckController.Instance.HasSufficientDiskSpace(Time.deltaTime))
             {
                 return(false);
             }
