@@ -234,7 +234,7 @@ namespace TelneTro
 			return m_connectedPlayers[Player.CurrentPlayerIndex];
 		}
 
-		internal void CurrentPlayer(int newPlayerIndex)
+		internal void SetCurrentPlayerIndex(int newPlayerIndex)
 		{
 			if (newPlayerIndex != Player.CurrentPlayerIndex)
 			{

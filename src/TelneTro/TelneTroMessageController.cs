@@ -109,7 +109,7 @@ namespace TelneTro {
                 } else if (msgType == "GameData") {
                     JSONArray controlsArray = msg["controls"].AsArray;
                     detectGameControlsChanged(controlsArray);
-                    GameState.Instance.CurrentPlayer(msg["playerIndex"].AsInt);
+                    GameState.Instance.SetCurrentPlayerIndex(msg["playerIndex"].AsInt);
                     JSONClass connectedPlayers = msg["connectedPlayers"] as JSONClass;
                     GameState.Instance.ConnectedPlayersUpdate(connectedPlayers);
 
