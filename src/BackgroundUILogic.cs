@@ -146,8 +146,8 @@ public class BackgroundUILogic : MonoBehaviour {
         // destroys children 3 and 4.
         int lNumNotToFade = (int)(TelneTro.DeviceQualityController.Instance.CrrentQualityLevel == TelneTro.DeviceQualityController.Level.HIGH ? 2 : 1);
 
-        int lL = QuadsGroup.transform.childCount;
-        for (int i = 1 + lNumNotToFade; i < lL; ++i)
+        int lChildCount = QuadsGroup.transform.childCount;
+        for (int i = 1 + lNumNotToFade; i < lChildCount; ++i)
         {
             UnityEngine.Object.Destroy(QuadsGroup.transform.GetChild(i).gameObject);
         }
@@ -250,20 +250,20 @@ public class BackgroundUILogic : MonoBehaviour {
 
         while (QuadsGroup.transform.childCount > 0)
         {
-            Transform lT = QuadsGroup.transform.GetChild(0);
+            Transform lChild = QuadsGroup.transform.GetChild(0);
             // Detaching drops childCount at once. Destroy alone is deferred, so the loop would
             // never end.
-            lT.parent = null;
+            lChild.parent = null;
 
             // we need to clean it up since we cannot guarantee the order of when it will destroyed
-            BackgroundUIQuad lBackgroundQuad = lT.gameObject.GetComponent<BackgroundUIQuad>();
+            BackgroundUIQuad lBackgroundQuad = lChild.gameObject.GetComponent<BackgroundUIQuad>();
             if (lBackgroundQuad != null)
             {
                 lBackgroundQuad.CleanUpAndDestroy();
             }
             else
             {
-                UnityEngine.Object.Destroy(lT.gameObject);
+                UnityEngine.Object.Destroy(lChild.gameObject);
             }
         }
 
@@ -381,18 +381,18 @@ public class BackgroundUILogic : MonoBehaviour {
             return;
         }
 
-        bool lFadeQuads = false;
+        bool lIsSameBgImages = false;
         // True when the request matches the current list. In that case no new quad is made and
         // only the flags and the hatch change.
         if (bgImg == null && s_currentBgImgs.Length == 0)
         {
-            lFadeQuads = true;
+            lIsSameBgImages = true;
         }
         else if (bgImg != null && s_currentBgImgs.Length == 1 && s_currentBgImgs[0].Equals(bgImg))
         {
-            lFadeQuads = true;
+            lIsSameBgImages = true;
         }
-        if (!lFadeQuads)
+        if (!lIsSameBgImages)
         {
             s_currentBgImgs = bgImg == null ? new string[] { } : new string[] { bgImg };
 

@@ -37,10 +37,10 @@ public class MapIconController : MonoBehaviour {
 	/// Starts at int.MaxValue so IsLoadingBundles reads true before the first LoadIcons sets the
 	/// real pending count.
 	/// </summary>
-	private static int s_isLoadingBundles = int.MaxValue;
+	private static int s_pendingBundleCount = int.MaxValue;
 	public static bool IsLoadingBundles {
 		get {
-			return s_isLoadingBundles > 0;
+			return s_pendingBundleCount > 0;
 		}
 	}
 	public static void Initialize() {
@@ -70,7 +70,7 @@ public class MapIconController : MonoBehaviour {
 			iconBundles.Add("MapIcons");
 		}
 		
-		s_isLoadingBundles = iconBundles.Count;
+		s_pendingBundleCount = iconBundles.Count;
 		// Cleared before every load because onIconSuccess uses Add, which throws on a name that is
 		// already present.
 		IconDict.Clear();
@@ -91,7 +91,7 @@ public class MapIconController : MonoBehaviour {
 		// Make sure we Unload the bundle later
 		FFBundleReferenceTracker.AddReference(MapController.Instance.gameObject, bundle);
 		iconBundles.Remove(bundleName);
-		s_isLoadingBundles = s_isLoadingBundles - 1;
+		s_pendingBundleCount = s_pendingBundleCount - 1;
 	}
 	
 	private static void onIconFail(string bundleName, AssetBundle bundle) {
@@ -108,7 +108,7 @@ public class MapIconController : MonoBehaviour {
 		}
 		else {
 			iconBundles.Remove(bundleName);
-			s_isLoadingBundles = s_isLoadingBundles - 1;
+			s_pendingBundleCount = s_pendingBundleCount - 1;
 		}
 	}
 

@@ -49,20 +49,20 @@ public class TitanToPilotTransition : MonoBehaviour
 	private void AddStaticLines()
 	{
 		// The integer Range excludes its upper bound, so the defaults give 10 to 19 lines.
-		int num = UnityEngine.Random.Range(this.MIN_STATIC_LINES, this.MAX_STATIC_LINES);
-		for (int i = 0; i < num; i++)
+		int lineCount = UnityEngine.Random.Range(this.MIN_STATIC_LINES, this.MAX_STATIC_LINES);
+		for (int i = 0; i < lineCount; i++)
 		{
-			GameObject gameObject = (GameObject) UnityEngine.Object.Instantiate(this.staticLine);
+			GameObject line = (GameObject) UnityEngine.Object.Instantiate(this.staticLine);
 			// Copies share the template's parent, so the local position and scale below are in the
 			// template's space.
-			gameObject.transform.parent = this.staticLine.transform.parent;
-			Vector3 vector3 = gameObject.transform.localPosition;
+			line.transform.parent = this.staticLine.transform.parent;
+			Vector3 position = line.transform.localPosition;
 			// Offsets run from -0.40 to 0.39, because the integer Range stops at 39.
-			vector3.x = (float)UnityEngine.Random.Range(-40, 40) / 100f;
-			vector3.y = (float)UnityEngine.Random.Range(-40, 40) / 100f;
-			vector3.z = -1f;
-			gameObject.transform.localPosition = vector3;
-			gameObject.transform.localScale = this.staticLine.transform.localScale;
+			position.x = (float)UnityEngine.Random.Range(-40, 40) / 100f;
+			position.y = (float)UnityEngine.Random.Range(-40, 40) / 100f;
+			position.z = -1f;
+			line.transform.localPosition = position;
+			line.transform.localScale = this.staticLine.transform.localScale;
 		}
 	}
 	
@@ -88,7 +88,7 @@ public class TitanToPilotTransition : MonoBehaviour
 		Texture2D texture2D = null;
 		RenderTexture renderTexture = new RenderTexture(pixelWidth, pixelHeight, 24);
 		// Kept so the previously active render texture is restored even if rendering throws.
-		RenderTexture renderTexture1 = RenderTexture.active;
+		RenderTexture previousActive = RenderTexture.active;
 		try
 		{
 			try
@@ -110,7 +110,7 @@ public class TitanToPilotTransition : MonoBehaviour
 		}
 		finally
 		{
-			RenderTexture.active = renderTexture1;
+			RenderTexture.active = previousActive;
 		}
 		// The Texture2D holds its own copy of the pixels, so the render texture can go once the
 		// active one is restored.
@@ -188,13 +188,13 @@ public class TitanToPilotTransition : MonoBehaviour
 		this.fadeoutTimer = this.DELAY_UNTIL_FADEOUT;
 		this.endingTimer = this.DELAY_UNTIL_FINISHED;
 		this.m_mainCamera = Camera.main;
-		Vector3 vector3 = base.transform.position;
-		vector3.x = 0f;
-		base.transform.position = vector3;
-		Vector3 vector31 = this.frozenScreen.transform.localScale;
+		Vector3 position = base.transform.position;
+		position.x = 0f;
+		base.transform.position = position;
+		Vector3 frozenScale = this.frozenScreen.transform.localScale;
 		// Matches the screen aspect, e.g. 1920/1080 with y 1 gives x 1.78.
-		vector31.x = (float)this.m_mainCamera.pixelWidth / (float)this.m_mainCamera.pixelHeight * vector31.y;
-		this.frozenScreen.transform.localScale = vector31;
+		frozenScale.x = (float)this.m_mainCamera.pixelWidth / (float)this.m_mainCamera.pixelHeight * frozenScale.y;
+		this.frozenScreen.transform.localScale = frozenScale;
 		this.screenCap();
 		// GameObject.Find returns only active objects, so these must already be active or this
 		// line throws.
@@ -202,15 +202,15 @@ public class TitanToPilotTransition : MonoBehaviour
 		GameObject.Find("ArmParent").animation.Play();
 		GameObject.Find("Device_Export_Glow").animation.Play();
 		// Midpoint between the left and right markers.
-		Vector3 vector32 = Vector3.Lerp(GameObject.Find("FrozenScreenLeftTransform").transform.position, GameObject.Find("FrozenScreenRightTransform").transform.position, 0.5f);
-		Transform transform = GameObject.Find("FrozenScreenTransform").transform;
-		transform.position = new Vector3(vector32.x, transform.position.y, transform.position.z);
-		if (transform.Find("FrozenScreenParent") != null)
+		Vector3 frozenScreenCentre = Vector3.Lerp(GameObject.Find("FrozenScreenLeftTransform").transform.position, GameObject.Find("FrozenScreenRightTransform").transform.position, 0.5f);
+		Transform frozenScreenTransform = GameObject.Find("FrozenScreenTransform").transform;
+		frozenScreenTransform.position = new Vector3(frozenScreenCentre.x, frozenScreenTransform.position.y, frozenScreenTransform.position.z);
+		if (frozenScreenTransform.Find("FrozenScreenParent") != null)
 		{
-			UnityEngine.Object.Destroy(transform.Find("FrozenScreenParent").gameObject);
+			UnityEngine.Object.Destroy(frozenScreenTransform.Find("FrozenScreenParent").gameObject);
 		}
-		this.frozenScreenParent.transform.parent = transform;
-		this.frozenScreenParent.transform.position = vector32;
+		this.frozenScreenParent.transform.parent = frozenScreenTransform;
+		this.frozenScreenParent.transform.position = frozenScreenCentre;
 		// Keeps x along the parent and zeroes local y and z.
 		this.frozenScreenParent.transform.localPosition = new Vector3(this.frozenScreenParent.transform.localPosition.x, 0f, 0f);
 		this.frozenScreenParent.transform.localEulerAngles = new Vector3(270f, 180f, 0f);

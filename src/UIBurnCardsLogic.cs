@@ -223,11 +223,11 @@ public class UIBurnCardsLogic : MonoBehaviour {
 	{
 		m_BurnCardMaterialDictionary = new Dictionary<BurnCard.BURN_CARD_CATEGORY, Material>();
 		
-		Texture webImages = StartupLoadTexturesController.Instance.uiCoreMat.GetTexture("_MainTex");
+		Texture uiCoreTexture = StartupLoadTexturesController.Instance.uiCoreMat.GetTexture("_MainTex");
 		
 		// BONUS MATERIAL
 		Material bonusMat = new Material(m_BurnCardMaterialShader);
-		bonusMat.SetTexture("_MainTex", webImages);
+		bonusMat.SetTexture("_MainTex", uiCoreTexture);
 		bonusMat.color = BURN_CARD_GREEN_COLOUR;
 		bonusMat.name = "Bonus Material";
 		
@@ -235,7 +235,7 @@ public class UIBurnCardsLogic : MonoBehaviour {
 		
 		// INTEL MATERIAL
 		Material intelMat = new Material(m_BurnCardMaterialShader);
-		intelMat.SetTexture("_MainTex", webImages);
+		intelMat.SetTexture("_MainTex", uiCoreTexture);
 		intelMat.color = BURN_CARD_LIGHT_GREY_COLOUR;
 		intelMat.name = "Intel Material";
 		
@@ -243,7 +243,7 @@ public class UIBurnCardsLogic : MonoBehaviour {
 		
 		// MISC MATERIAL
 		Material miscMat = new Material(m_BurnCardMaterialShader);
-		miscMat.SetTexture("_MainTex", webImages);
+		miscMat.SetTexture("_MainTex", uiCoreTexture);
 		miscMat.color = BURN_CARD_YELLOW_COLOUR;
 		miscMat.name = "Misc Material";
 		
@@ -251,7 +251,7 @@ public class UIBurnCardsLogic : MonoBehaviour {
 		
 		// NPC MATERIAL
 		Material npcMat = new Material(m_BurnCardMaterialShader);
-		npcMat.SetTexture("_MainTex", webImages);
+		npcMat.SetTexture("_MainTex", uiCoreTexture);
 		npcMat.color = BURN_CARD_DARK_GREY_COLOUR;
 		npcMat.name = "NPC Material";
 		
@@ -259,7 +259,7 @@ public class UIBurnCardsLogic : MonoBehaviour {
 
 		// SPEED MATERIAL
 		Material speedMaterial = new Material(m_BurnCardMaterialShader);
-		speedMaterial.SetTexture("_MainTex", webImages);
+		speedMaterial.SetTexture("_MainTex", uiCoreTexture);
 		speedMaterial.color = BURN_CARD_RED_COLOUR;
 		speedMaterial.name = "Speed Material";
 		
@@ -267,7 +267,7 @@ public class UIBurnCardsLogic : MonoBehaviour {
 		
 		// STEALTH MATERIAL
 		Material stealthMaterial = new Material(m_BurnCardMaterialShader);
-		stealthMaterial.SetTexture("_MainTex", webImages);
+		stealthMaterial.SetTexture("_MainTex", uiCoreTexture);
 		stealthMaterial.color = BURN_CARD_TEAL_COLOUR;
 		stealthMaterial.name = "Stealth Material";
 		
@@ -275,7 +275,7 @@ public class UIBurnCardsLogic : MonoBehaviour {
 		
 		// WEAPON MATERIAL
 		Material weaponMaterial = new Material(m_BurnCardMaterialShader);
-		weaponMaterial.SetTexture("_MainTex", webImages);
+		weaponMaterial.SetTexture("_MainTex", uiCoreTexture);
 		weaponMaterial.color = BURN_CARD_DARK_BLUE_COLOUR;
 		weaponMaterial.name = "Weapon Material";
 		
@@ -283,7 +283,7 @@ public class UIBurnCardsLogic : MonoBehaviour {
 
 		// Common materials
 		Material commonMaterial = new Material(m_BurnCardMaterialShader);
-		commonMaterial.SetTexture("_MainTex", webImages);
+		commonMaterial.SetTexture("_MainTex", uiCoreTexture);
 		commonMaterial.color = Color.black;
 		commonMaterial.name = "CommonIconMaterial";
 

@@ -356,19 +356,19 @@ public class UISummaryUnlockedLogic : MonoBehaviour {
 
         if (m_pilotWeaponBundle != null)
         {
-            UnityEngine.Object weaponInstance = m_pilotWeaponBundle.Load(model_id);
-            if (weaponInstance != null)
+            UnityEngine.Object weaponPrefab = m_pilotWeaponBundle.Load(model_id);
+            if (weaponPrefab != null)
             {
-                weaponObject = Instantiate(weaponInstance) as GameObject;
+                weaponObject = Instantiate(weaponPrefab) as GameObject;
             }
         }
 
         if (weaponObject == null && m_titanWeaponBundle != null)
         {
-            UnityEngine.Object weaponInstance = m_titanWeaponBundle.Load(model_id);
-            if (weaponInstance != null)
+            UnityEngine.Object weaponPrefab = m_titanWeaponBundle.Load(model_id);
+            if (weaponPrefab != null)
             {
-                weaponObject = Instantiate(weaponInstance) as GameObject;
+                weaponObject = Instantiate(weaponPrefab) as GameObject;
             }
         }
 

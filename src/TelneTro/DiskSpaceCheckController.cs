@@ -61,11 +61,11 @@ namespace TelneTro
 				
 				if ( m_diskCheckRetryTimer < 0.0f )
 				{
-					long availGuard = SmartGlassController.DeviceFreeBytes();
+					long freeBytes = SmartGlassController.DeviceFreeBytes();
 					
 					// A negative result is treated as enough space. 1048576 bytes is 1 MB, which
 					// is why the body text gets 1.
-					if ( availGuard >= 0 && availGuard < 1048576 ) // 1mb
+					if ( freeBytes >= 0 && freeBytes < 1048576 ) // 1mb
 					{
 						UIGenericDialog.Instance.ShowDialog(
 							UIGenericDialog.Instance.uiDialogPanelManager, // dialog panel

@@ -371,21 +371,21 @@ namespace TelneTro
 
         // A small grey texture replaces the previous entry's picture on all three image renderers
         // while the new one loads.
-        Texture2D black = new Texture2D( 16, 7 );
-        Color[] colors = black.GetPixels();
+        Texture2D greyTexture = new Texture2D( 16, 7 );
+        Color[] colors = greyTexture.GetPixels();
         for( var i = 0; i < colors.Length; i++ )
         {
           colors[ i ] = Color.grey;
         }
-        black.SetPixels( colors );
-        black.Apply();
+        greyTexture.SetPixels( colors );
+        greyTexture.Apply();
 
         if( m_LoreImage != null )
-          m_LoreImage.renderer.material.mainTexture = black;
+          m_LoreImage.renderer.material.mainTexture = greyTexture;
         if( m_ScrollingLoreImage != null )
-          m_ScrollingLoreImage.renderer.material.mainTexture = black;
+          m_ScrollingLoreImage.renderer.material.mainTexture = greyTexture;
         if( m_CharacterImagePhone != null )
-          m_CharacterImagePhone.renderer.material.mainTexture  = black ;
+          m_CharacterImagePhone.renderer.material.mainTexture  = greyTexture ;
 
         // With no image path there is nothing to load, so the spinner is stopped straight away.
         if ( !String.IsNullOrEmpty( m_imagePath ) )
@@ -487,10 +487,10 @@ namespace TelneTro
 
       try
       {
-        Texture2D tex2 = bundle.Load( "GameModeIcon" ) as Texture2D;
-        if( tex2 != null )
+        Texture2D gameModeIconTexture = bundle.Load( "GameModeIcon" ) as Texture2D;
+        if( gameModeIconTexture != null )
         {
-          m_GameModeIcon.renderer.material.mainTexture = tex2;
+          m_GameModeIcon.renderer.material.mainTexture = gameModeIconTexture;
           m_GameModeIcon.SetActive( true );
         }
       }
@@ -539,7 +539,7 @@ namespace TelneTro
 
       try
       {
-        Texture2D tex2 = bundle.Load( m_imagePath ) as Texture2D;
+        Texture2D loreTexture = bundle.Load( m_imagePath ) as Texture2D;
 
         Transform imageTransform = null;
         // On phone, characters and titans use the close-up image and story entries use the
@@ -565,7 +565,7 @@ namespace TelneTro
 
         if( imageTransform != null )
         {
-          imageTransform.gameObject.renderer.material.mainTexture  = tex2;
+          imageTransform.gameObject.renderer.material.mainTexture  = loreTexture;
           imageTransform.gameObject.SetActive( true );
         }
         return;

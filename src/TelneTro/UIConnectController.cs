@@ -62,10 +62,10 @@ namespace TelneTro
 			for(int i = 0; i < cnt; i++)
 			{
                 // Next(0,5) returns 0 to 4, so connectButtonPrefabs needs at least five entries.
-                int ranPrefab = m_rand.Next(0,5);
+                int prefabIndex = m_rand.Next(0,5);
 
                 //gets random prefab
-				GameObject container = Instantiate(connectButtonPrefabs[ranPrefab]) as GameObject;
+				GameObject container = Instantiate(connectButtonPrefabs[prefabIndex]) as GameObject;
 
                 // Returning here also skips RepositionItems for buttons already added.
                 if(container == null)

@@ -509,12 +509,12 @@ namespace TelneTro
                     // failure.
                     if (field.Name == "order")
                     {
-                        string removeNewLine = _node[field.Name].Value;
-                        if(string.IsNullOrEmpty(removeNewLine))
+                        string orderText = _node[field.Name].Value;
+                        if(string.IsNullOrEmpty(orderText))
                         {
-                            removeNewLine = "0";
+                            orderText = "0";
                         }
-                        field.SetValue(item, System.Int32.Parse(removeNewLine));
+                        field.SetValue(item, System.Int32.Parse(orderText));
                     }
                     else
                     {
@@ -996,18 +996,18 @@ namespace TelneTro
         {
             // Titan abilities are searched first, so a titan entry wins over a pilot entry with
             // the same dataId.
-            foreach (TitanAbility ordnanceModel in m_titanAbilities)
+            foreach (TitanAbility ability in m_titanAbilities)
             {
-                if (ordnanceModel.dataId.Equals(dataId))
+                if (ability.dataId.Equals(dataId))
                 {
-                    return ordnanceModel;
+                    return ability;
                 }
             }
-            foreach (PilotAbility ordnanceModel in m_pilotAbilities)
+            foreach (PilotAbility ability in m_pilotAbilities)
             {
-                if (ordnanceModel.dataId.Equals(dataId))
+                if (ability.dataId.Equals(dataId))
                 {
-                    return ordnanceModel;
+                    return ability;
                 }
             }
             return null;
