@@ -144,7 +144,7 @@ public class BackgroundUILogic : MonoBehaviour {
     {
         // Child 0 plus one more quad (two on HIGH) survive. For example, HIGH with 5 children
         // destroys children 3 and 4.
-        int lNumNotToFade = (int)(TelneTro.DeviceQualityController.Instance.CrrentQualityLevel == TelneTro.DeviceQualityController.Level.HIGH ? 2 : 1);
+        int lNumNotToFade = TelneTro.DeviceQualityController.Instance.CrrentQualityLevel == TelneTro.DeviceQualityController.Level.HIGH ? 2 : 1;
 
         int lChildCount = QuadsGroup.transform.childCount;
         for (int i = 1 + lNumNotToFade; i < lChildCount; ++i)

@@ -58,8 +58,8 @@ public class TitanToPilotTransition : MonoBehaviour
 			line.transform.parent = this.staticLine.transform.parent;
 			Vector3 position = line.transform.localPosition;
 			// Offsets run from -0.40 to 0.39, because the integer Range stops at 39.
-			position.x = (float)UnityEngine.Random.Range(-40, 40) / 100f;
-			position.y = (float)UnityEngine.Random.Range(-40, 40) / 100f;
+			position.x = UnityEngine.Random.Range(-40, 40) / 100f;
+			position.y = UnityEngine.Random.Range(-40, 40) / 100f;
 			position.z = -1f;
 			line.transform.localPosition = position;
 			line.transform.localScale = this.staticLine.transform.localScale;
@@ -83,8 +83,8 @@ public class TitanToPilotTransition : MonoBehaviour
 	{
 		// Captures at reduced resolution, e.g. 1920x1080 with factor 2 gives 960x540. The factor
 		// must not be zero.
-		int pixelWidth = (int)((float)this.m_mainCamera.pixelWidth / this.CAPTURE_FACTOR);
-		int pixelHeight = (int)((float)this.m_mainCamera.pixelHeight / this.CAPTURE_FACTOR);
+		int pixelWidth = (int)(this.m_mainCamera.pixelWidth / this.CAPTURE_FACTOR);
+		int pixelHeight = (int)(this.m_mainCamera.pixelHeight / this.CAPTURE_FACTOR);
 		Texture2D texture2D = null;
 		RenderTexture renderTexture = new RenderTexture(pixelWidth, pixelHeight, 24);
 		// Kept so the previously active render texture is restored even if rendering throws.
@@ -99,7 +99,7 @@ public class TitanToPilotTransition : MonoBehaviour
 				// ReadPixels copies from the active render texture, so this must follow Render and
 				// precede ReadPixels.
 				RenderTexture.active = renderTexture;
-				texture2D.ReadPixels(new Rect(0f, 0f, (float)pixelWidth, (float)pixelHeight), 0, 0);
+				texture2D.ReadPixels(new Rect(0f, 0f, pixelWidth, pixelHeight), 0, 0);
 				texture2D.Apply();
 			}
 			finally

@@ -27,7 +27,7 @@ namespace BrimeVo
     {
       Invoker.s_instance = this;
       // Keeps the queue alive across scene loads.
-      UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) ((Component) this).gameObject);
+      UnityEngine.Object.DontDestroyOnLoad(this.gameObject);
     }
 
     public void Add(Invoker.InvokeRequest.FunxRequest funx)
@@ -64,16 +64,16 @@ namespace BrimeVo
         lock (this.queue)
         {
           List<Invoker.InvokeRequest> invokeRequestList = new List<Invoker.InvokeRequest>();
-          invokeRequestList.AddRange((IEnumerable<Invoker.InvokeRequest>) this.queue);
+          invokeRequestList.AddRange(this.queue);
           this.queue.Clear();
-          WELRITEC.ListUtil.ForEach<Invoker.InvokeRequest>(invokeRequestList, (Action<Invoker.InvokeRequest>) (item =>
+          WELRITEC.ListUtil.ForEach<Invoker.InvokeRequest>(invokeRequestList, item =>
           {
             try
             {
               // In FixedUpdate, deltaTime is the fixed step, so a 0.1 delay with a 0.02 step runs
               // after about five steps.
               item.DelayTime -= Time.deltaTime;
-              if ((double) item.DelayTime <= 0.0)
+              if (item.DelayTime <= 0f)
                 item.funx();
               else
                 requestList.Add(item);
@@ -81,24 +81,24 @@ namespace BrimeVo
             catch (Exception ex)
             {
               // A failing request is logged, and the rest of the batch still runs.
-              SmartGlassController.Instance.NativeLog(SmartGlassController.LogLevel.ERROR, this.GetType() + " error: " + (object) ex);
+              SmartGlassController.Instance.NativeLog(SmartGlassController.LogLevel.ERROR, this.GetType() + " error: " + ex);
             }
-          }));
+          });
         }
       }
       if (requestList.Count <= 0)
         return;
       lock (this.queue)
-        this.queue.AddRange((IEnumerable<Invoker.InvokeRequest>) requestList);
+        this.queue.AddRange(requestList);
     }
 
     /// <summary>
-    /// Starts the coroutine by method name, so InvokeCoroutine must keep that name; the cast
-    /// selects the MonoBehaviour overload instead of this method.
+    /// Starts the coroutine by method name, so InvokeCoroutine must keep that name; with two
+    /// arguments the call resolves to MonoBehaviour's (string, object) overload, not this method.
     /// </summary>
     public void StartCoroutine(Invoker.CoroutineRequestDelegate coRequest)
     {
-      ((MonoBehaviour) this).StartCoroutine("InvokeCoroutine", (object) coRequest);
+      this.StartCoroutine("InvokeCoroutine", coRequest);
     }
 
     private IEnumerator InvokeCoroutine(Invoker.CoroutineRequestDelegate coRequest)
@@ -117,9 +117,9 @@ namespace BrimeVo
         lock (this.queue)
         {
           List<Invoker.InvokeRequest> invokeRequestList = new List<Invoker.InvokeRequest>();
-          invokeRequestList.AddRange((IEnumerable<Invoker.InvokeRequest>) this.queue);
+          invokeRequestList.AddRange(this.queue);
           this.queue.Clear();
-          WELRITEC.ListUtil.ForEach<Invoker.InvokeRequest>(invokeRequestList, (Action<Invoker.InvokeRequest>) (item =>
+          WELRITEC.ListUtil.ForEach<Invoker.InvokeRequest>(invokeRequestList, item =>
           {
             try
             {
@@ -130,9 +130,9 @@ namespace BrimeVo
             }
             catch (Exception ex)
             {
-              SmartGlassController.Instance.NativeLog(SmartGlassController.LogLevel.ERROR, this.GetType() + " error: " + (object) ex);
+              SmartGlassController.Instance.NativeLog(SmartGlassController.LogLevel.ERROR, this.GetType() + " error: " + ex);
             }
-          }));
+          });
         }
       }
       int purgedCount = count - requestList.Count;
@@ -140,7 +140,7 @@ namespace BrimeVo
       if (requestList.Count <= 0)
         return;
       lock (this.queue)
-        this.queue.AddRange((IEnumerable<Invoker.InvokeRequest>) requestList);
+        this.queue.AddRange(requestList);
     }
 
     public delegate IEnumerator CoroutineRequestDelegate();

@@ -170,7 +170,7 @@ namespace TelneTro
         if (scoreboardGameObject != null && scoreboardGameObject.activeInHierarchy)
         {
           // transform.Find searches only below the scoreboard panel, by child name.
-          GameObject btnBack = scoreboardGameObject.gameObject.transform.Find("ButtonBack").gameObject;
+          GameObject btnBack = scoreboardGameObject.transform.Find("ButtonBack").gameObject;
           if (btnBack != null)
           {
             POINTER_INFO ptr = new POINTER_INFO();
@@ -185,10 +185,9 @@ namespace TelneTro
       // Pressing the back button will invoke a back press for the LiveMapPanel if it is currently active
       if (!handled)
       {
-        object handleObject = GameObject.Find("LiveMapPanel");
-        if (handleObject != null)
+        GameObject liveMapPanel = GameObject.Find("LiveMapPanel");
+        if (liveMapPanel != null)
         {
-          GameObject liveMapPanel = (GameObject)handleObject;
           // Only the first UIPanel component on the object is checked.
           UIPanel uiPanel = liveMapPanel.GetComponents<UIPanel>()[0];
           if (uiPanel != null && uiPanel.enabled == true)

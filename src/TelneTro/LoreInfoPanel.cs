@@ -99,20 +99,20 @@ namespace TelneTro
 
       // Each instantiated group is placed under its same-named placeholder child at the
       // placeholder's origin.
-      m_GameModeGroup.transform.parent = this.transform.Find( "GameModeGroup").gameObject.transform;
+      m_GameModeGroup.transform.parent = this.transform.Find( "GameModeGroup");
       m_GameModeGroup.transform.localPosition = Vector3.zero;
       m_GameModeScrollList = m_GameModeGroup.transform.Find("GameModeScrollList" ).GetComponent<UIScrollList>();
       // Automatic repositioning is off. The list is reset explicitly after the text is filled in.
       m_GameModeScrollList.repositionOnEnable = false;
       m_GameModeIcon = m_GameModeGroup.transform.FindChild( "GameModeIcon" ).gameObject;
 
-      m_StoryTextGroup.transform.parent = this.transform.Find( "StoryTextGroup").gameObject.transform;
+      m_StoryTextGroup.transform.parent = this.transform.Find( "StoryTextGroup");
       m_StoryTextGroup.transform.localPosition = Vector3.zero;
 
-      m_CharacterTextGroup.transform.parent = this.transform.Find( "CharacterTextGroup").gameObject.transform;
+      m_CharacterTextGroup.transform.parent = this.transform.Find( "CharacterTextGroup");
       m_CharacterTextGroup.transform.localPosition = Vector3.zero;
 
-      m_TitanTextGroup.transform.parent = this.transform.Find( "TitanTextGroup").gameObject.transform;
+      m_TitanTextGroup.transform.parent = this.transform.Find( "TitanTextGroup");
       m_TitanTextGroup.transform.localPosition = Vector3.zero;
 
       m_LoreImage = transform.FindChild( "LoreImage" ).gameObject;
@@ -122,7 +122,7 @@ namespace TelneTro
       // and the name label must be active when Awake runs.
       m_previousButton = GameObject.Find( "ButtonPreviousLore" ).GetComponent<UIBtnChangePanel>();
       m_nextButton = GameObject.Find( "ButtonNextLore" ).GetComponent<UIBtnChangePanel>();
-      m_LoreNameText = GameObject.Find( "LoreName" ).gameObject;
+      m_LoreNameText = GameObject.Find( "LoreName" );
     }
 
 
@@ -273,12 +273,12 @@ namespace TelneTro
           {
             case LorePanelType.CHARACTER:
               // On phone the bottom gradient shows only behind characters.
-              m_CharacterBottomGradient.gameObject.SetActive( true );
+              m_CharacterBottomGradient.SetActive( true );
               break;
 
             case LorePanelType.TITAN:
             default:
-              m_CharacterBottomGradient.gameObject.SetActive( false );
+              m_CharacterBottomGradient.SetActive( false );
               break;
 
           }

@@ -18,7 +18,7 @@ namespace TelneTro
       float result;
       // Null or unparsable text leaves 0; '.' is the decimal separator whatever the device
       // culture.
-      float.TryParse(this.mapScale, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result);
+      float.TryParse(this.mapScale, NumberStyles.Any, new NumberFormatInfo(), out result);
       return result;
     }
 
@@ -28,9 +28,9 @@ namespace TelneTro
     public Vector2 Position()
     {
       float x;
-      float.TryParse(this.mapX, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out x);
+      float.TryParse(this.mapX, NumberStyles.Any, new NumberFormatInfo(), out x);
       float y;
-      float.TryParse(this.mapY, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out y);
+      float.TryParse(this.mapY, NumberStyles.Any, new NumberFormatInfo(), out y);
       return new Vector2(x, y);
     }
   }

@@ -14,8 +14,7 @@ namespace TelneTro
 		
 		protected override void runAdjustment()
 		{
-			bool flag = this.shouldDoAdjustment();
-			if (flag)
+			if (this.shouldDoAdjustment())
 			{
 				Vector3 vector = base.gameObject.transform.localScale;
 				vector.x = this.xScale;

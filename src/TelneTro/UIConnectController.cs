@@ -78,8 +78,7 @@ namespace TelneTro
 
 				UIBtnChangePanel button = container.GetComponent<UIBtnChangePanel>();
 
-				string str = console.GetUiString(false, false);
-				button.Text = str;
+				button.Text = console.GetUiString(false, false);
 				
 				//center label
 				LocalizedSpriteText st = button.transform.FindChild("control_text").GetComponent<LocalizedSpriteText>();

@@ -734,9 +734,9 @@ namespace TelneTro
                 {
                     TelneTroModOrAttachment attachment = GetPilotModOrAttachmentByDataId(mapping.mod);
 
-                    if ((attachment as TelneTroModOrAttachment).IsAttachment())
+                    if (attachment.IsAttachment())
                     {
-                        attachments.Add(attachment as TelneTroModOrAttachment);
+                        attachments.Add(attachment);
                     }
                 }
             }
@@ -747,9 +747,9 @@ namespace TelneTro
                 {
                     TelneTroModOrAttachment attachment = GetTitanModOrAttachmentByDataId(mapping.mod);
 
-                    if ((attachment as TelneTroModOrAttachment).IsAttachment())
+                    if (attachment.IsAttachment())
                     {
-                        attachments.Add(attachment as TelneTroModOrAttachment);
+                        attachments.Add(attachment);
                     }
                 }
             }
@@ -771,9 +771,9 @@ namespace TelneTro
                 {
                     TelneTroModOrAttachment mod = GetPilotModOrAttachmentByDataId(mapping.mod);
 
-                    if (!(mod as TelneTroModOrAttachment).IsAttachment())
+                    if (!mod.IsAttachment())
                     {
-                        mods.Add(mod as TelneTroModOrAttachment);
+                        mods.Add(mod);
                     }
                 }
             }
@@ -784,9 +784,9 @@ namespace TelneTro
                 {
                     TelneTroModOrAttachment mod = GetTitanModOrAttachmentByDataId(mapping.mod);
 
-                    if (!(mod as TelneTroModOrAttachment).IsAttachment())
+                    if (!mod.IsAttachment())
                     {
-                        mods.Add(mod as TelneTroModOrAttachment);
+                        mods.Add(mod);
                     }
                 }
             }
@@ -854,7 +854,7 @@ namespace TelneTro
             {
                 if (mapping.challenge == challenge.ChallengeVarId)
                 {
-                    mappings.Add(mapping as TelneTroModOrAttachmentChallenge);
+                    mappings.Add(mapping);
                 }
             }
 
@@ -862,7 +862,7 @@ namespace TelneTro
             {
                 if (mapping.challenge == challenge.ChallengeVarId)
                 {
-                    mappings.Add(mapping as TelneTroModOrAttachmentChallenge);
+                    mappings.Add(mapping);
                 }
             }
 
@@ -1411,86 +1411,86 @@ namespace TelneTro
         {
             if (current is Frontier)
             {
-                return (Frontier)GetNextItem<Frontier>(current, m_frontiers);
+                return GetNextItem<Frontier>(current, m_frontiers);
             }
             if (current is History)
             {
-                return (History)GetNextItem<History>(current, m_histories);
+                return GetNextItem<History>(current, m_histories);
             }
             if (current is Character)
             {
-                return (Character)GetNextItem<Character>(current, m_characters);
+                return GetNextItem<Character>(current, m_characters);
             }
             if (current is Faction)
             {
-                return (Faction)GetNextItem<Faction>(current, m_factions);
+                return GetNextItem<Faction>(current, m_factions);
             }
             if (current is Tech)
             {
-                return (Tech)GetNextItem<Tech>(current, m_tech);
+                return GetNextItem<Tech>(current, m_tech);
             }
             if (current is GameplayTip)
             {
-                return (GameplayTip)GetNextItem<GameplayTip>(current, m_gameplayTips);
+                return GetNextItem<GameplayTip>(current, m_gameplayTips);
             }
             if (current is TitanChassis)
             {
-                return (TitanChassis)GetNextItem<TitanChassis>(current, m_titanChassis);
+                return GetNextItem<TitanChassis>(current, m_titanChassis);
             }
             if (current is TitanWeapon)
             {
-                return (TitanWeapon)GetNextItem<TitanWeapon>(current, m_titanWeapons);
+                return GetNextItem<TitanWeapon>(current, m_titanWeapons);
             }
             if (current is TitanOrdnance)
             {
-                return (TitanOrdnance)GetNextItem<TitanOrdnance>(current, m_titanOrdnance);
+                return GetNextItem<TitanOrdnance>(current, m_titanOrdnance);
             }
             if (current is TitanAbility)
             {
-                return (TitanAbility)GetNextItem<TitanAbility>(current, m_titanAbilities);
+                return GetNextItem<TitanAbility>(current, m_titanAbilities);
             }
             if (current is TitanGear)
             {
-                return (TitanGear)GetNextItem<TitanGear>(current, m_titanGear);
+                return GetNextItem<TitanGear>(current, m_titanGear);
             }
             if (current is PilotType)
             {
-                return (PilotType)GetNextItem<PilotType>(current, m_pilotTypes);
+                return GetNextItem<PilotType>(current, m_pilotTypes);
             }
             if (current is PilotWeapon)
             {
-                return (PilotWeapon)GetNextItem<PilotWeapon>(current, m_pilotWeapons);
+                return GetNextItem<PilotWeapon>(current, m_pilotWeapons);
             }
             if (current is PilotOrdnance)
             {
-                return (PilotOrdnance)GetNextItem<PilotOrdnance>(current, m_pilotOrdnance);
+                return GetNextItem<PilotOrdnance>(current, m_pilotOrdnance);
             }
             if (current is PilotAbility)
             {
-                return (PilotAbility)GetNextItem<PilotAbility>(current, m_pilotAbilities);
+                return GetNextItem<PilotAbility>(current, m_pilotAbilities);
             }
             if (current is PilotGear)
             {
-                return (PilotGear)GetNextItem<PilotGear>(current, m_pilotGear);
+                return GetNextItem<PilotGear>(current, m_pilotGear);
             }
             if (current is GameMode)
             {
-                return (GameMode)GetNextItem<GameMode>(current, m_gameModes);
+                return GetNextItem<GameMode>(current, m_gameModes);
             }
 
             if (current is UnlockLevelMapping)
             {
-                return (UnlockLevelMapping)GetNextItem<UnlockLevelMapping>(current, m_unlockLevelMappings);
+                return GetNextItem<UnlockLevelMapping>(current, m_unlockLevelMappings);
             }
 
             if (current is Generation)
             {
-                return (Generation)GetNextItem<Generation>(current, m_generations);
+                return GetNextItem<Generation>(current, m_generations);
             }
 
             if (current is BurnCard)
             {
-                return (BurnCard)GetNextItem<BurnCard>(current, m_burnCards);
+                return GetNextItem<BurnCard>(current, m_burnCards);
             }
 
             if (current is Map)
@@ -1503,7 +1503,7 @@ namespace TelneTro
                 {
                     item = (Map)GetNextItem<Map>(item, m_maps);
                 }
-                return (Map)item;
+                return item;
             }
 
             // Types without a branch above, such as mods, map elements and map icons, come back
@@ -1515,95 +1515,95 @@ namespace TelneTro
         {
             if (current is Frontier)
             {
-                return (Frontier)GetPreviousItem<Frontier>(current, m_frontiers);
+                return GetPreviousItem<Frontier>(current, m_frontiers);
             }
             if (current is History)
             {
-                return (History)GetPreviousItem<History>(current, m_histories);
+                return GetPreviousItem<History>(current, m_histories);
             }
             if (current is Character)
             {
-                return (Character)GetPreviousItem<Character>(current, m_characters);
+                return GetPreviousItem<Character>(current, m_characters);
             }
             if (current is Faction)
             {
-                return (Faction)GetPreviousItem<Faction>(current, m_factions);
+                return GetPreviousItem<Faction>(current, m_factions);
             }
             if (current is Tech)
             {
-                return (Tech)GetPreviousItem<Tech>(current, m_tech);
+                return GetPreviousItem<Tech>(current, m_tech);
             }
             if (current is GameplayTip)
             {
-                return (GameplayTip)GetPreviousItem<GameplayTip>(current, m_gameplayTips);
+                return GetPreviousItem<GameplayTip>(current, m_gameplayTips);
             }
             if (current is TitanChassis)
             {
-                return (TitanChassis)GetPreviousItem<TitanChassis>(current, m_titanChassis);
+                return GetPreviousItem<TitanChassis>(current, m_titanChassis);
             }
             if (current is TitanWeapon)
             {
-                return (TitanWeapon)GetPreviousItem<TitanWeapon>(current, m_titanWeapons);
+                return GetPreviousItem<TitanWeapon>(current, m_titanWeapons);
             }
             if (current is TitanOrdnance)
             {
-                return (TitanOrdnance)GetPreviousItem<TitanOrdnance>(current, m_titanOrdnance);
+                return GetPreviousItem<TitanOrdnance>(current, m_titanOrdnance);
             }
             if (current is TitanAbility)
             {
-                return (TitanAbility)GetPreviousItem<TitanAbility>(current, m_titanAbilities);
+                return GetPreviousItem<TitanAbility>(current, m_titanAbilities);
             }
             if (current is TitanGear)
             {
-                return (TitanGear)GetPreviousItem<TitanGear>(current, m_titanGear);
+                return GetPreviousItem<TitanGear>(current, m_titanGear);
             }
             if (current is PilotType)
             {
-                return (PilotType)GetPreviousItem<PilotType>(current, m_pilotTypes);
+                return GetPreviousItem<PilotType>(current, m_pilotTypes);
             }
             if (current is PilotWeapon)
             {
-                return (PilotWeapon)GetPreviousItem<PilotWeapon>(current, m_pilotWeapons);
+                return GetPreviousItem<PilotWeapon>(current, m_pilotWeapons);
             }
             if (current is PilotOrdnance)
             {
-                return (PilotOrdnance)GetPreviousItem<PilotOrdnance>(current, m_pilotOrdnance);
+                return GetPreviousItem<PilotOrdnance>(current, m_pilotOrdnance);
             }
             if (current is PilotAbility)
             {
-                return (PilotAbility)GetPreviousItem<PilotAbility>(current, m_pilotAbilities);
+                return GetPreviousItem<PilotAbility>(current, m_pilotAbilities);
             }
             if (current is PilotGear)
             {
-                return (PilotGear)GetPreviousItem<PilotGear>(current, m_pilotGear);
+                return GetPreviousItem<PilotGear>(current, m_pilotGear);
             }
             if (current is GameMode)
             {
-                return (GameMode)GetPreviousItem<GameMode>(current, m_gameModes);
+                return GetPreviousItem<GameMode>(current, m_gameModes);
             }
 
             if (current is UnlockLevelMapping)
             {
-                return (UnlockLevelMapping)GetPreviousItem<UnlockLevelMapping>(current, m_unlockLevelMappings);
+                return GetPreviousItem<UnlockLevelMapping>(current, m_unlockLevelMappings);
             }
 
             if (current is Generation)
             {
-                return (Generation)GetPreviousItem<Generation>(current, m_generations);
+                return GetPreviousItem<Generation>(current, m_generations);
             }
             if (current is BurnCard)
             {
-                return (BurnCard)GetPreviousItem<BurnCard>(current, m_burnCards);
+                return GetPreviousItem<BurnCard>(current, m_burnCards);
             }
             if (current is Map)
             {
                 //We do not want to stop on unknown_map, it is a fake one that needs to exist for other reasons.
-                Map item = (Map)GetPreviousItem<Map>(current as Map, m_maps);
+                Map item = (Map)GetPreviousItem<Map>(current, m_maps);
                 if (item.dataId.Equals("unknown_map"))
                 {
                     item = (Map)GetPreviousItem<Map>(item, m_maps);
                 }
-                return (Map)item;
+                return item;
             }
 
             return current;
