@@ -9,7 +9,7 @@ public class TelnetroSpinner : MonoBehaviour
 	/// <summary>
 	/// Starting at the lowest float makes the first frame rotate at once.
 	/// </summary>
-	private float m_timeOfLastUpdate = -3.4028235E+38f;
+	private float m_timeOfLastUpdate = float.MinValue;
 	
 	private void Update()
 	{

@@ -1,4 +1,4 @@
-// The rules the jobs rest on, related cases grouped.
+// Tests of the app's rules, related cases grouped in one class each.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -68,18 +68,18 @@ namespace TelneTro
 					if ( freeBytes >= 0 && freeBytes < 1048576 ) // 1mb
 					{
 						UIGenericDialog.Instance.ShowDialog(
-							UIGenericDialog.Instance.uiDialogPanelManager, // dialog panel
-							UIGenericDialog.DialogLayout.DualTextSingleButton, // layout
-							LocalizationManager.Instance.GetStringByTag( "NotEnoughSpace" ).ToUpper(), // title
-							false, // title is not nerd font
-							LocalizationManager.Instance.GetStringByTag( "Button RETRY" ), // button one text
-							RetryDiskSpaceCallback, // button one delegate
-							null, // button two text
-							null, // button two delegate
-							null, // button three delegate
-							true, // buttons are nerd font
-							false, // body is not nerd font
-							LocalizationManager.Instance.GetStringByTag( "NotEnoughSpace_Description" ).Replace( "{0}", 1.ToString() ), // body
+							UIGenericDialog.Instance.uiDialogPanelManager, // parentPanelManager
+							UIGenericDialog.DialogLayout.DualTextSingleButton, // dialogLayout
+							LocalizationManager.Instance.GetStringByTag( "NotEnoughSpace" ).ToUpper(), // primaryTextStr
+							false, // forceCapitalizationOnPrimaryText
+							LocalizationManager.Instance.GetStringByTag( "Button RETRY" ), // buttonLeftText
+							RetryDiskSpaceCallback, // buttonLeftCallback
+							null, // buttonRightText
+							null, // buttonRightCallback
+							null, // closeButtonCallback
+							true, // dismissOnButton
+							false, // useDimOutBackground
+							LocalizationManager.Instance.GetStringByTag( "NotEnoughSpace_Description" ).Replace( "{0}", 1.ToString() ), // secondaryTextStr
 							"ERROR"
 						);
 						// Stays in this state, returning false with no further dialogs, until
