@@ -242,12 +242,12 @@ public class InputController : MonoBehaviour
 			Vector2 f0 = TouchToSurface(TouchManager.touches[0].position);
 			Vector2 f1 = TouchToSurface(TouchManager.touches[1].position);
 			Vector2 v = f0 - f1;
-			float m = v.magnitude;
+			float spacing = v.magnitude;
 			// Example: spacing grows from 0.30 to 0.35, so onPinch gets (1.05, 1.05). Fingers that
 			// do not change spacing give 1.0.
-			float TD = m - m_fTwoFingerDist;
-			m_fTwoFingerDist = m;
-			float delta = (1.0f + TD);
+			float spacingChange = spacing - m_fTwoFingerDist;
+			m_fTwoFingerDist = spacing;
+			float delta = (1.0f + spacingChange);
 			onPinch(new Vector2(delta, delta));
 			
 			f0Start = f0;

@@ -760,7 +760,7 @@ public class MapController : InputController
 
 			MapIconController controller = MapIconController.FindIconById(key);
 			string name = "bot";
-			GameState.Team state = GameState.Team.None;
+			GameState.Team team = GameState.Team.None;
 
 			if (iconKind == MapIconController.IconKind.Pilot || iconKind == MapIconController.IconKind.Titan)
 			{
@@ -772,9 +772,9 @@ public class MapController : InputController
 				if (playerAI == MapController.PlayerType.AIOnly)
 				{
 					if (friendFoe == MapController.FriendlyType.FriendOnly)
-						state = IsFriendly(GameState.Team.IMC) ? GameState.Team.IMC : GameState.Team.Militia;
+						team = IsFriendly(GameState.Team.IMC) ? GameState.Team.IMC : GameState.Team.Militia;
 					else
-						state = IsFriendly(GameState.Team.IMC) ? GameState.Team.Militia : GameState.Team.IMC;
+						team = IsFriendly(GameState.Team.IMC) ? GameState.Team.Militia : GameState.Team.IMC;
 
 					if (a.Count >= 4)
 						firing = a[3].AsInt;
@@ -788,7 +788,7 @@ public class MapController : InputController
 					if (player == null)
 						return;
 
-					state = player.CurrentTeam;
+					team = player.CurrentTeam;
 				}
 			}
 			else if (iconKind == MapIconController.IconKind.Dropship)
@@ -799,11 +799,11 @@ public class MapController : InputController
 				{
 					// Dropship, flag and turret teams arrive as 0 for IMC and 1 for Militia. Any
 					// other value stays neutral.
-					int team = a[3].AsInt;
-					if (team == 0)
-						state = GameState.Team.IMC;
-					if (team == 1)
-						state = GameState.Team.Militia;
+					int teamCode = a[3].AsInt;
+					if (teamCode == 0)
+						team = GameState.Team.IMC;
+					if (teamCode == 1)
+						team = GameState.Team.Militia;
 				}
 			}
 			else if (iconKind == MapIconController.IconKind.Flag)
@@ -812,11 +812,11 @@ public class MapController : InputController
 
 				if (a.Count >= 3)
 				{
-					int team = a[2].AsInt;
-					if (team == 0)
-						state = GameState.Team.IMC;
-					if (team == 1)
-						state = GameState.Team.Militia;
+					int teamCode = a[2].AsInt;
+					if (teamCode == 0)
+						team = GameState.Team.IMC;
+					if (teamCode == 1)
+						team = GameState.Team.Militia;
 				}
 			}
 			else if (iconKind == MapIconController.IconKind.Turret)
@@ -825,19 +825,19 @@ public class MapController : InputController
 
 				if (a.Count >= 4)
 				{
-					int team =  a[3].AsInt;
-					if (team == 0)
-						state = GameState.Team.IMC;
-					if (team == 1)
-						state = GameState.Team.Militia;
+					int teamCode =  a[3].AsInt;
+					if (teamCode == 0)
+						team = GameState.Team.IMC;
+					if (teamCode == 1)
+						team = GameState.Team.Militia;
 				}
 			}
 			else if (iconKind == MapIconController.IconKind.Bot)
 			{
 				if (friendFoe == MapController.FriendlyType.FriendOnly)
-					state = IsFriendly(GameState.Team.IMC) ? GameState.Team.IMC : GameState.Team.Militia;
+					team = IsFriendly(GameState.Team.IMC) ? GameState.Team.IMC : GameState.Team.Militia;
 				else
-					state = IsFriendly(GameState.Team.IMC) ? GameState.Team.Militia : GameState.Team.IMC;
+					team = IsFriendly(GameState.Team.IMC) ? GameState.Team.Militia : GameState.Team.IMC;
 
 				// By default Bots are firing
 				firing = 1;
@@ -892,7 +892,7 @@ public class MapController : InputController
 				}
 			}
 			
-			ControlChanged(controller, state);
+			ControlChanged(controller, team);
 
 			// Marking As Active before we can apply a ping effect
 			controller.Active = true;
@@ -909,7 +909,7 @@ public class MapController : InputController
 			}
 			
 			// Notify only if these are enemies
-			if (!IsFriendly(state) && controller.Firing)
+			if (!IsFriendly(team) && controller.Firing)
 			{
 				switch (iconKind)
 				{
@@ -1058,12 +1058,12 @@ public class MapController : InputController
 		return faction == GameState.Instance.CurrentTeam;
 	}
 
-	Color ControlColor(GameState.Team state)
+	Color ControlColor(GameState.Team team)
 	{
 		Color c;
-		if (state == GameState.Team.None)
+		if (team == GameState.Team.None)
 			c = NeutralColor;
-		else if (IsFriendly(state))
+		else if (IsFriendly(team))
 			c = FriendColor;
 		else
 			c = EnemyColor;

@@ -354,9 +354,9 @@ public class UIChallengesLogic : MonoBehaviour
 	{
 		// The root fills the L1 list and every deeper level refills the single L2 list, so picking
 		// in L2 replaces L2's own contents.
-		string nameScrollListList = category.Depth() == 0 ? "ScrollListGroupL1/ChallengeCategoryList" : "ScrollListGroupL2/ChallengeCategoryList";
+		string scrollListPath = category.Depth() == 0 ? "ScrollListGroupL1/ChallengeCategoryList" : "ScrollListGroupL2/ChallengeCategoryList";
 
-		UIScrollList levelList = challengesCategoryPanelGO.transform.Find(nameScrollListList).GetComponent<UIScrollList>();
+		UIScrollList levelList = challengesCategoryPanelGO.transform.Find(scrollListPath).GetComponent<UIScrollList>();
 		
 		levelList.ClearList(true);
 
@@ -364,7 +364,7 @@ public class UIChallengesLogic : MonoBehaviour
 
 		// On tablet the first item is auto-selected and opened. That recursively fills the next
 		// level and, in the end, the details list.
-		bool clicked = true;
+		bool isFirstItem = true;
 		foreach (var challengeBase in category.Children)
 		{
 			// The regen requirements category is hidden once the shown regen level is "10".
@@ -408,9 +408,9 @@ public class UIChallengesLogic : MonoBehaviour
 			button.data = challengeBase;
 			// Grouping by list path keeps the L1 and L2 radio buttons exclusive only within their
 			// own list.
-			button.SetGroup(nameScrollListList.GetHashCode());
+			button.SetGroup(scrollListPath.GetHashCode());
 
-			if (clicked && BuildInfo.IsTabletBuild())
+			if (isFirstItem && BuildInfo.IsTabletBuild())
 			{
 				button.Value = true;
 				if (BuildInfo.IsTabletBuild())
@@ -421,7 +421,7 @@ public class UIChallengesLogic : MonoBehaviour
 
 			button.AddInputDelegate(NavigateToCategoryOnInput);
 
-			clicked = false;
+			isFirstItem = false;
 		}
 		
 		levelList.gameObject.SetActive(false);
@@ -451,8 +451,8 @@ public class UIChallengesLogic : MonoBehaviour
 
 		// On tablet the details list sits inside its own group. On phone it is at the details
 		// panel's root.
-		string nameScrollListList = BuildInfo.IsTabletBuild() ? "ScrollListGroupLDetails/ChallengeCategoryList" : "ChallengeCategoryList";
-		UIScrollList levelList = challengesCategoryPanelGO.transform.Find(nameScrollListList).GetComponent<UIScrollList>();
+		string scrollListPath = BuildInfo.IsTabletBuild() ? "ScrollListGroupLDetails/ChallengeCategoryList" : "ChallengeCategoryList";
+		UIScrollList levelList = challengesCategoryPanelGO.transform.Find(scrollListPath).GetComponent<UIScrollList>();
 		levelList.ClearList(true);
 
 		// Only show the items for the current regen level if this is the regen super category.

@@ -116,12 +116,12 @@ public class UIStatsTimeLogic : MonoBehaviour
 	/// </summary>
 	private Transform Find(string child)
 	{
-		Transform transform = base.transform.FindChild(child);
-		if (transform == null)
+		Transform found = base.transform.FindChild(child);
+		if (found == null)
 		{
 			Debug.LogError("ERROR: Missing " + child + " in " + base.transform.name);
 		}
-		return transform;
+		return found;
 	}
 
 	private void Start()
@@ -171,7 +171,7 @@ public class UIStatsTimeLogic : MonoBehaviour
 		this.m_WallHangingTimeText = timeHanging.transform.FindChild("WallhangingDataText").GetComponent<TelneTro.WELRITECSpriteText>();
 		// The panel's value-changed event reloads the stats, so the figures are re-read each time
 		// it fires.
-		base.gameObject.GetComponent<UIPanel>().AddValueChangedDelegate(new EZValueChangedDelegate(this.TransitionDelegate2));
+		base.gameObject.GetComponent<UIPanel>().AddValueChangedDelegate(new EZValueChangedDelegate(this.OnPanelValueChanged));
 		base.GetComponent<UIPanel>().GetTransition(UIPanelManager.SHOW_MODE.DismissForward).AddTransitionStartDelegate(new EZTransition.OnTransitionStartDelegate(this.dismissDelegate));
 		if (TelneTro.BuildInfo.IsPhoneBuild())
 		{
@@ -260,7 +260,7 @@ public class UIStatsTimeLogic : MonoBehaviour
 		this.UpdateStatData();
 	}
 
-	private void TransitionDelegate2(IUIObject obj)
+	private void OnPanelValueChanged(IUIObject obj)
 	{
 		this.UpdateStatData();
 	}
@@ -332,15 +332,15 @@ public class UIStatsTimeLogic : MonoBehaviour
 		{
 			this.m_Class1TimeText.Text = pilotText;
 			this.m_Class2TimeText.Text = titanText;
-			this.m_Class1TimeCircleTarget = this.SetCircleGraphTarget(this.m_Class1TimeCircle, pilotTime, fTotal);
-			this.m_Class2TimeCircleTarget = this.SetCircleGraphTarget(this.m_Class2TimeCircle, titanTime, fTotal);
+			this.m_Class1TimeCircleTarget = this.ComputeCircleGraphTarget(this.m_Class1TimeCircle, pilotTime, fTotal);
+			this.m_Class2TimeCircleTarget = this.ComputeCircleGraphTarget(this.m_Class2TimeCircle, titanTime, fTotal);
 		}
 		else
 		{
 			this.m_Class1TimeText.Text = titanText;
 			this.m_Class2TimeText.Text = pilotText;
-			this.m_Class1TimeCircleTarget = this.SetCircleGraphTarget(this.m_Class1TimeCircle, titanTime, fTotal);
-			this.m_Class2TimeCircleTarget = this.SetCircleGraphTarget(this.m_Class2TimeCircle, pilotTime, fTotal);
+			this.m_Class1TimeCircleTarget = this.ComputeCircleGraphTarget(this.m_Class1TimeCircle, titanTime, fTotal);
+			this.m_Class2TimeCircleTarget = this.ComputeCircleGraphTarget(this.m_Class2TimeCircle, pilotTime, fTotal);
 		}
 	}
 
@@ -423,9 +423,9 @@ public class UIStatsTimeLogic : MonoBehaviour
 		this.m_Titan1TimeText.Text = sortedInfos[0].m_TimeDescription;
 		this.m_Titan2TimeText.Text = sortedInfos[1].m_TimeDescription;
 		this.m_Titan3TimeText.Text = sortedInfos[2].m_TimeDescription;
-		this.m_Titan1TimeCircleTarget = this.SetCircleGraphTarget(this.m_Titan1TimeCircle, sortedInfos[0].m_TimeUsed, fTotal);
-		this.m_Titan2TimeCircleTarget = this.SetCircleGraphTarget(this.m_Titan2TimeCircle, sortedInfos[1].m_TimeUsed, fTotal);
-		this.m_Titan3TimeCircleTarget = this.SetCircleGraphTarget(this.m_Titan3TimeCircle, sortedInfos[2].m_TimeUsed, fTotal);
+		this.m_Titan1TimeCircleTarget = this.ComputeCircleGraphTarget(this.m_Titan1TimeCircle, sortedInfos[0].m_TimeUsed, fTotal);
+		this.m_Titan2TimeCircleTarget = this.ComputeCircleGraphTarget(this.m_Titan2TimeCircle, sortedInfos[1].m_TimeUsed, fTotal);
+		this.m_Titan3TimeCircleTarget = this.ComputeCircleGraphTarget(this.m_Titan3TimeCircle, sortedInfos[2].m_TimeUsed, fTotal);
 	}
 
 	/// <summary>
@@ -433,7 +433,7 @@ public class UIStatsTimeLogic : MonoBehaviour
 	/// 0.123 of the total, 4.43 rounds to 4 segments, giving 40 degrees. The return value is only a
 	/// target; endAngle changes here only when the denominator is 0.
 	/// </summary>
-	private float SetCircleGraphTarget(BuildCircleMesh circle, float numerator, float denominator)
+	private float ComputeCircleGraphTarget(BuildCircleMesh circle, float numerator, float denominator)
 	{
 		// An empty total zeroes the slice at once instead of dividing by zero, so no animation
 		// runs.

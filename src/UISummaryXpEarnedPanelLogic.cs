@@ -132,10 +132,10 @@ public class UISummaryXpEarnedPanelLogic : MonoBehaviour
 
   private void Start()
   {
-    UIPanel component = gameObject.GetComponent<UIPanel>();
+    UIPanel panel = gameObject.GetComponent<UIPanel>();
     // The list is rebuilt every time the panel is brought forward, so it reflects the latest
     // end-of-game stats.
-    component.GetTransition(UIPanelManager.SHOW_MODE.BringInForward).AddTransitionStartDelegate(new EZTransition.OnTransitionStartDelegate(this.bringinDelegate));
+    panel.GetTransition(UIPanelManager.SHOW_MODE.BringInForward).AddTransitionStartDelegate(new EZTransition.OnTransitionStartDelegate(this.bringinDelegate));
 
     m_EarningEntryScrollList = transform.Find("CenterGroup/XpDataScrollList").GetComponent<UIScrollList>();
     m_TotalXPEarnedText = transform.Find("CenterGroup/TotalXPGainedDataText").GetComponent<LocalizedSpriteText>();
@@ -205,7 +205,7 @@ public class UISummaryXpEarnedPanelLogic : MonoBehaviour
     {
       int totalCategoryXP = 0;
 
-      List<GameObject> xpEntryXpEntryList = new List<GameObject>();
+      List<GameObject> categoryEntries = new List<GameObject>();
       // Types with no entry or with zero XP get no row, but the category header is always added.
       foreach (EOGStats.XP_TYPE xpTypeEntry in g_eogXPCategoryDict[xpCategoryEntry])
       {
@@ -233,10 +233,10 @@ public class UISummaryXpEarnedPanelLogic : MonoBehaviour
 
         // Shows the XP before the generation multiplier: 150 XP at a 1.5 multiplier displays as
         // 100.
-        int xpReduction = Mathf.RoundToInt(foundXPEarnedEntry.Value.xpEarned / generation.getMultiplier());
-        earnedXpValueText.SetLocalizedTextAndTag("{0} XP", xpReduction);
-        xpEntryXpEntryList.Add(xpEntry);
-        totalCategoryXP += xpReduction;
+        int unscaledXp = Mathf.RoundToInt(foundXPEarnedEntry.Value.xpEarned / generation.getMultiplier());
+        earnedXpValueText.SetLocalizedTextAndTag("{0} XP", unscaledXp);
+        categoryEntries.Add(xpEntry);
+        totalCategoryXP += unscaledXp;
 
         Vector3 textfieldPos = earnedXpText.transform.localPosition;
         // Indents the type name so child rows sit visibly under their category header.
@@ -259,13 +259,13 @@ public class UISummaryXpEarnedPanelLogic : MonoBehaviour
       // height.
       categoryListItem.height = 1.1f;
 
-      Vector3 localPosition = categoryXpText.transform.localPosition;
-      Vector3 localPosition2 = categoryXpValueText.transform.localPosition;
-      localPosition.y = -0.15f;
-      localPosition2.y = -0.15f;
+      Vector3 textPos = categoryXpText.transform.localPosition;
+      Vector3 valuePos = categoryXpValueText.transform.localPosition;
+      textPos.y = -0.15f;
+      valuePos.y = -0.15f;
 
-      categoryXpText.transform.localPosition = localPosition;
-      categoryXpValueText.transform.localPosition = localPosition2;
+      categoryXpText.transform.localPosition = textPos;
+      categoryXpValueText.transform.localPosition = valuePos;
 
       xpEntryItemList.Add(categoryEntry);
       // The total re-applies the multiplier to the rounded subtotal, so it can differ from the raw
@@ -279,7 +279,7 @@ public class UISummaryXpEarnedPanelLogic : MonoBehaviour
 
       // Per category the order is header, separator, then its entries; the double-wide pairing
       // below depends on this order.
-      xpEntryItemList.AddRange(xpEntryXpEntryList);
+      xpEntryItemList.AddRange(categoryEntries);
     }
 
     // Add the generation XP bonus
@@ -398,14 +398,14 @@ public class UISummaryXpEarnedPanelLogic : MonoBehaviour
         // Separators are moved left and narrowed to fit the single-wide column.
         if (string.Equals(entryItem.tag, SEPARATOR_TAG))
         {
-          var vect1 = entryItem.transform.localPosition;
-          var vect2 = entryItem.transform.localScale;
+          var separatorPos = entryItem.transform.localPosition;
+          var separatorScale = entryItem.transform.localScale;
 
-          vect1.x = -5.2f;
-          vect2.x = 0.75f;
+          separatorPos.x = -5.2f;
+          separatorScale.x = 0.75f;
 
-          entryItem.transform.localPosition = vect1;
-          entryItem.transform.localScale = vect2;
+          entryItem.transform.localPosition = separatorPos;
+          entryItem.transform.localScale = separatorScale;
         }
       }
     }

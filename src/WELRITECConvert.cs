@@ -12,23 +12,23 @@ public class WELRITECConvert
   /// </summary>
   public static bool StringToBool(string stringToConvert, out bool result, bool printIfFailed = true)
   {
-    bool flag;
+    bool succeeded;
     if (stringToConvert == null)
     {
       result = false;
-      flag = false;
+      succeeded = false;
     }
     else if (stringToConvert.Equals("true"))
     {
       result = true;
-      flag = true;
+      succeeded = true;
     }
     else
     {
       result = false;
-      flag = true;
+      succeeded = true;
     }
-    return flag;
+    return succeeded;
   }
 
   public static bool StringToUint(string stringToConvert, out uint result, bool printIfFailed = true)
@@ -44,27 +44,27 @@ public class WELRITECConvert
       result = 0U;
       return true;
     }
-    uint result1;
+    uint uintValue;
     // NumberStyles.Any with a new NumberFormatInfo reads '.' as the decimal point on every device
     // culture.
-    if (uint.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result1))
+    if (uint.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out uintValue))
     {
-      result = result1;
+      result = uintValue;
       return true;
     }
-    int result2;
+    int intValue;
     // Negative text reaches this branch and wraps: "-1" becomes 4294967295.
-    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result2))
+    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out intValue))
     {
-      result = (uint) result2;
+      result = (uint) intValue;
       return true;
     }
-    float result3;
+    float floatValue;
     // Fractions truncate toward zero: "2.7" gives 2, because integer parsing rejects a non-zero
     // fraction.
-    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result3))
+    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out floatValue))
     {
-      result = (uint) result3;
+      result = (uint) floatValue;
       return true;
     }
     if (printIfFailed)
@@ -85,17 +85,17 @@ public class WELRITECConvert
       result = 0;
       return true;
     }
-    int result1;
-    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result1))
+    int intValue;
+    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out intValue))
     {
-      result = result1;
+      result = intValue;
       return true;
     }
-    float result2;
-    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result2))
+    float floatValue;
+    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out floatValue))
     {
       // Truncates toward zero: "-2.7" gives -2.
-      result = (int) result2;
+      result = (int) floatValue;
       return true;
     }
     if (printIfFailed)
@@ -116,17 +116,17 @@ public class WELRITECConvert
       result = 0.0f;
       return true;
     }
-    float result1;
-    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result1))
+    float floatValue;
+    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out floatValue))
     {
-      result = result1;
+      result = floatValue;
       return true;
     }
-    int result2;
-    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result2))
+    int intValue;
+    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out intValue))
     {
       // Only text that float parsing rejects reaches this branch.
-      result = (float) result2;
+      result = (float) intValue;
       return true;
     }
     if (printIfFailed)
@@ -147,23 +147,23 @@ public class WELRITECConvert
       result = 0L;
       return true;
     }
-    long result1;
-    if (long.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result1))
+    long longValue;
+    if (long.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out longValue))
     {
-      result = result1;
+      result = longValue;
       return true;
     }
-    float result2;
-    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result2))
+    float floatValue;
+    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out floatValue))
     {
       // Truncates toward zero: "2.5" gives 2.
-      result = (long) result2;
+      result = (long) floatValue;
       return true;
     }
-    int result3;
-    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out result3))
+    int intValue;
+    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out intValue))
     {
-      result = (long) result3;
+      result = (long) intValue;
       return true;
     }
     if (printIfFailed)

@@ -193,12 +193,12 @@ namespace TelneTro
       foreach (SimpleJSON.JSONNode challenge in challenges)
       {
         string challengeVarId = challenge["challengeVarId"];
-        SimpleJSON.JSONArray categories = challenge["children"] as SimpleJSON.JSONArray;
-        if (categories != null)
+        SimpleJSON.JSONArray children = challenge["children"] as SimpleJSON.JSONArray;
+        if (children != null)
         {
           ChallengeCategory challengeCategory = new ChallengeCategory(challengeVarId, challenge["locNameKey"], challenge["locDescKey"], challenge["weaponId"]);
           parentCategory.Add(challengeCategory);
-          this.BuildChallengesObjects(challengeCategory, categories);
+          this.BuildChallengesObjects(challengeCategory, children);
         }
         else
         {

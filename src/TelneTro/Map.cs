@@ -21,11 +21,11 @@ namespace TelneTro
     public List<MapElement> Elements()
     {
       List<MapElement> mapElementList = new List<MapElement>();
-      foreach (MapElement allMapElement in UniverseDataManager.Instance.GetAllMapElements())
+      foreach (MapElement element in UniverseDataManager.Instance.GetAllMapElements())
       {
         // An element with a null mapName throws NullReferenceException here.
-        if (allMapElement.mapName.Equals(this.mapName))
-          mapElementList.Add(allMapElement);
+        if (element.mapName.Equals(this.mapName))
+          mapElementList.Add(element);
       }
       return mapElementList;
     }

@@ -375,7 +375,7 @@ namespace TelneTro
 
                 // Appended to the titles of the even, LEFTY styles. For example, style 0 shows the
                 // Default title followed by a space and the uppercased LEFTY string.
-                string label = " " + LocalizationManager.Instance.GetStringByTag("LEFTY").ToUpper();
+                string leftySuffix = " " + LocalizationManager.Instance.GetStringByTag("LEFTY").ToUpper();
 
                 // Stick styles 13 and 15 are the southpaw ones, and for them the button page swaps
                 // Move and Look on the stick labels. This reads the applied stick setting, not the
@@ -408,7 +408,7 @@ namespace TelneTro
                     m_controllerButtonX.Text = GetColoredStringByTag("Controls_Use[P]/Reload/Disembark Titan[T]");
                     m_controllerButtonA.Text = GetColoredStringByTag("Controls_Jump[P]/Dash[T]");
                     m_controllerButtonB.Text = GetColoredStringByTag("Controls_Crouch");
-                    m_controllerTitleText.Text = GetColoredStringByTag("Controls_Default") + label;
+                    m_controllerTitleText.Text = GetColoredStringByTag("Controls_Default") + leftySuffix;
                 }
                 if (m_xboxConfig == 1)
                 {
@@ -458,7 +458,7 @@ namespace TelneTro
                     m_controllerButtonX.Text = GetColoredStringByTag("Controls_Use[P]/Reload/Disembark Titan[T]");
                     m_controllerButtonA.Text = GetColoredStringByTag("Controls_Tactical Ability");
                     m_controllerButtonB.Text = GetColoredStringByTag("Controls_Crouch");
-                    m_controllerTitleText.Text = GetColoredStringByTag("BUMPER_JUMPER").ToUpper() + label;
+                    m_controllerTitleText.Text = GetColoredStringByTag("BUMPER_JUMPER").ToUpper() + leftySuffix;
                 }
                 if (m_xboxConfig == 3)
                 {
@@ -508,7 +508,7 @@ namespace TelneTro
                     m_controllerButtonX.Text = GetColoredStringByTag("Controls_Use/Reload/Disembark Titan");
                     m_controllerButtonA.Text = GetColoredStringByTag("Controls_Tactical Ability[P]/Dash[T]");
                     m_controllerButtonB.Text = GetColoredStringByTag("Controls_Crouch");
-                    m_controllerTitleText.Text = GetColoredStringByTag("BUMPER_JUMPER_ALT").ToUpper() + label;
+                    m_controllerTitleText.Text = GetColoredStringByTag("BUMPER_JUMPER_ALT").ToUpper() + leftySuffix;
                 }
                 if (m_xboxConfig == 5)
                 {
@@ -558,7 +558,7 @@ namespace TelneTro
                     m_controllerButtonX.Text = GetColoredStringByTag("Controls_Use[P]/Reload/Disembark Titan[T]");
                     m_controllerButtonA.Text = GetColoredStringByTag("Controls_Tactical Ability[P]/Dash[T]");
                     m_controllerButtonB.Text = GetColoredStringByTag("Controls_Melee");
-                    m_controllerTitleText.Text = GetColoredStringByTag("Controls_Evolved") + label;
+                    m_controllerTitleText.Text = GetColoredStringByTag("Controls_Evolved") + leftySuffix;
                 }
                 if (m_xboxConfig == 7)
                 {
@@ -608,7 +608,7 @@ namespace TelneTro
                     m_controllerButtonX.Text = GetColoredStringByTag("Controls_Use[P]/Reload/Disembark Titan[T]");
                     m_controllerButtonA.Text = GetColoredStringByTag("Controls_Jump[P]/Dash[T]");
                     m_controllerButtonB.Text = GetColoredStringByTag("Controls_Melee");
-                    m_controllerTitleText.Text = GetColoredStringByTag("BUTTON_KICKER").ToUpper() + label;
+                    m_controllerTitleText.Text = GetColoredStringByTag("BUTTON_KICKER").ToUpper() + leftySuffix;
                 }
                 if (m_xboxConfig == 9)
                 {
@@ -658,7 +658,7 @@ namespace TelneTro
                     m_controllerButtonX.Text = GetColoredStringByTag("Controls_Use[P]/Reload/Disembark Titan[T]");
                     m_controllerButtonA.Text = GetColoredStringByTag("Controls_Jump[P]/Dash[T]");
                     m_controllerButtonB.Text = GetColoredStringByTag("Controls_Crouch");
-                    m_controllerTitleText.Text = GetColoredStringByTag("CIRCLE").ToUpper() + label;
+                    m_controllerTitleText.Text = GetColoredStringByTag("CIRCLE").ToUpper() + leftySuffix;
                 }
                 if (m_xboxConfig == 11)
                 {

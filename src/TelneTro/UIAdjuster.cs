@@ -78,25 +78,24 @@ namespace TelneTro
 		
 		protected virtual void runAdjustment()
 		{
-			bool flag = this.shouldDoAdjustment();
-			if (flag)
+			if (this.shouldDoAdjustment())
 			{
 				// Set position replaces the local position; offsets add to the world position.
 				if (this.useSetPosition)
 				{
-					Vector3 vector = base.gameObject.transform.localPosition;
-					vector.x = this.setX;
-					vector.y = this.setY;
-					vector.z = this.setZ;
-					base.transform.localPosition = vector;
+					Vector3 localPos = base.gameObject.transform.localPosition;
+					localPos.x = this.setX;
+					localPos.y = this.setY;
+					localPos.z = this.setZ;
+					base.transform.localPosition = localPos;
 				}
 				else
 				{
-					Vector3 vector1 = base.gameObject.transform.position;
-					vector1.x += this.xOffset;
-					vector1.y += this.yOffset;
-					vector1.z += this.zOffset;
-					base.transform.position = vector1;
+					Vector3 worldPos = base.gameObject.transform.position;
+					worldPos.x += this.xOffset;
+					worldPos.y += this.yOffset;
+					worldPos.z += this.zOffset;
+					base.transform.position = worldPos;
 				}
 			}
 			// Runs even when the platform does not match. If the adjuster is kept with ON_ENABLE,

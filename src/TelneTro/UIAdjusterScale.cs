@@ -15,15 +15,14 @@ namespace TelneTro
 		
 		protected override void runAdjustment()
 		{
-			bool flag = this.shouldDoAdjustment();
 			// With useScale false, only the base position step runs.
-			if (flag && this.useScale)
+			if (this.shouldDoAdjustment() && this.useScale)
 			{
-				Vector3 vector = base.gameObject.transform.localScale;
-				vector.x = this.xScale;
-				vector.y = this.yScale;
-				vector.z = this.zScale;
-				base.transform.localScale = vector;
+				Vector3 scale = base.gameObject.transform.localScale;
+				scale.x = this.xScale;
+				scale.y = this.yScale;
+				scale.z = this.zScale;
+				base.transform.localScale = scale;
 			}
 			base.runAdjustment();
 		}

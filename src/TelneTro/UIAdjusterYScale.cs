@@ -12,12 +12,11 @@ namespace TelneTro
 		/// </summary>
 		protected override void runAdjustment()
 		{
-			bool flag = this.shouldDoAdjustment();
-			if (flag)
+			if (this.shouldDoAdjustment())
 			{
-				Vector3 vector = base.gameObject.transform.localScale;
-				vector.y = this.yScale;
-				base.transform.localScale = vector;
+				Vector3 scale = base.gameObject.transform.localScale;
+				scale.y = this.yScale;
+				base.transform.localScale = scale;
 			}
 			base.runAdjustment();
 		}
