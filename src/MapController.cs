@@ -261,24 +261,24 @@ public class MapController : InputController
 			panelRef.GetTransition(UIPanelManager.SHOW_MODE.DismissForward).AddTransitionEndDelegate( dismissDelegate );
 			panelRef.GetTransition(UIPanelManager.SHOW_MODE.DismissBack   ).AddTransitionEndDelegate( dismissDelegate );
 
-			locateToggleButton = (UIStateToggleBtn)panelRef.transform.FindChild("RightButtonClusterGroup/LocateToggle").GetComponent<UIStateToggleBtn>();
+			locateToggleButton = panelRef.transform.FindChild("RightButtonClusterGroup/LocateToggle").GetComponent<UIStateToggleBtn>();
 			locateToggleButton.SetToggleState("False");
 			locateToggleButton.AddValueChangedDelegate(LocateToggle);
 
-			nameToggleButton = (UIStateToggleBtn)panelRef.transform.FindChild("RightButtonClusterGroup/NameToggle").GetComponent<UIStateToggleBtn>();
+			nameToggleButton = panelRef.transform.FindChild("RightButtonClusterGroup/NameToggle").GetComponent<UIStateToggleBtn>();
 			nameToggleButton.SetToggleState("False");
 			nameToggleButton.AddValueChangedDelegate(NameToggle);
 
-			zoneAToggleButton = (UIStateToggleBtn)panelRef.transform.FindChild("TopScoreClusterGroup/ZoneAIcon").GetComponent<UIStateToggleBtn>();
+			zoneAToggleButton = panelRef.transform.FindChild("TopScoreClusterGroup/ZoneAIcon").GetComponent<UIStateToggleBtn>();
 			zoneAToggleButton.AddValueChangedDelegate(FollowA);
 
-			zoneBToggleButton = (UIStateToggleBtn)panelRef.transform.FindChild("TopScoreClusterGroup/ZoneBIcon").GetComponent<UIStateToggleBtn>();
+			zoneBToggleButton = panelRef.transform.FindChild("TopScoreClusterGroup/ZoneBIcon").GetComponent<UIStateToggleBtn>();
 			zoneBToggleButton.AddValueChangedDelegate(FollowB);
 
-			zoneCToggleButton = (UIStateToggleBtn)panelRef.transform.FindChild("TopScoreClusterGroup/ZoneCIcon").GetComponent<UIStateToggleBtn>();
+			zoneCToggleButton = panelRef.transform.FindChild("TopScoreClusterGroup/ZoneCIcon").GetComponent<UIStateToggleBtn>();
 			zoneCToggleButton.AddValueChangedDelegate(FollowC);
 
-			roundTimeText = (SpriteText)panelRef.transform.FindChild("TopScoreClusterGroup/RoundTimerText").GetComponent<SpriteText>();
+			roundTimeText = panelRef.transform.FindChild("TopScoreClusterGroup/RoundTimerText").GetComponent<SpriteText>();
 
 			RoundTimeUpdate(0);
 		}
@@ -658,9 +658,9 @@ public class MapController : InputController
 
 	public void GameModeSetup(bool hardpointsactive)
 	{
-		((GameObject)zoneAToggleButton.gameObject).SetActive(hardpointsactive);
-		((GameObject)zoneBToggleButton.gameObject).SetActive(hardpointsactive);
-		((GameObject)zoneCToggleButton.gameObject).SetActive(hardpointsactive);
+		zoneAToggleButton.gameObject.SetActive(hardpointsactive);
+		zoneBToggleButton.gameObject.SetActive(hardpointsactive);
+		zoneCToggleButton.gameObject.SetActive(hardpointsactive);
 
 		MapIconController c = MapIconController.FindIconByName("hardpoint_a");
 		if (c != null) c.Enabled = hardpointsactive;

@@ -224,8 +224,7 @@ public class UIChallengesLogic : MonoBehaviour
 
 	private string NavPathForCurrentLanguage(string subcategoryTag)
 	{
-		string formatter = "{0} > {1} > {2} > {3}";
-		return string.Format(formatter,
+		return string.Format("{0} > {1} > {2} > {3}",
 		                     LocalizationManager.Instance.GetStringByTag("MAIN MENU"),
 		                     LocalizationManager.Instance.GetStringByTag("STATS"),
 		                     LocalizationManager.Instance.GetStringByTag("CHALLENGES"),
@@ -234,8 +233,7 @@ public class UIChallengesLogic : MonoBehaviour
 
 	private string NavPathForCurrentLanguage(string challengeSupercategoryTag, string subcategoryTag)
 	{
-		string formatter = "{0} > {1} > {2} > {3} > {4}";
-		return string.Format(formatter,
+		return string.Format("{0} > {1} > {2} > {3} > {4}",
 		                     LocalizationManager.Instance.GetStringByTag("MAIN MENU"),
 		                     LocalizationManager.Instance.GetStringByTag("STATS"),
 		                     LocalizationManager.Instance.GetStringByTag("CHALLENGES"),

@@ -442,7 +442,7 @@ public class UIStatsTimeLogic : MonoBehaviour
 			circle.endAngle = 0f;
 			return 0f;
 		}
-		float scaledElements = (float)circle.elements * (numerator / denominator);
+		float scaledElements = circle.elements * (numerator / denominator);
 		int roundedElements = Mathf.RoundToInt(scaledElements);
 		return (float)roundedElements / (float)circle.elements * 360f;
 	}

@@ -351,9 +351,7 @@ public class UISummaryXpEarnedPanelLogic : MonoBehaviour
           {
             entrySpot = doubleWideListEntryItem.transform.Find("Entry1Transform");
             entryItem.transform.parent = entrySpot;
-            Vector3 vector = Vector3.zero;
-
-            entryItem.transform.localPosition = vector;
+            entryItem.transform.localPosition = Vector3.zero;
             ++entryCount;
           }
 

@@ -47,14 +47,14 @@ public class WELRITECConvert
     uint uintValue;
     // NumberStyles.Any with a new NumberFormatInfo reads '.' as the decimal point on every device
     // culture.
-    if (uint.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out uintValue))
+    if (uint.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out uintValue))
     {
       result = uintValue;
       return true;
     }
     int intValue;
     // Negative text reaches this branch and wraps: "-1" becomes 4294967295.
-    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out intValue))
+    if (int.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out intValue))
     {
       result = (uint) intValue;
       return true;
@@ -62,13 +62,13 @@ public class WELRITECConvert
     float floatValue;
     // Fractions truncate toward zero: "2.7" gives 2, because integer parsing rejects a non-zero
     // fraction.
-    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out floatValue))
+    if (float.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out floatValue))
     {
       result = (uint) floatValue;
       return true;
     }
     if (printIfFailed)
-      Debug.LogWarning((object) ("WELRITECConvert.StringToInt: Unable to convert string \"" + stringToConvert + "\" to an int!"));
+      Debug.LogWarning("WELRITECConvert.StringToInt: Unable to convert string \"" + stringToConvert + "\" to an int!");
     result = 0U;
     return false;
   }
@@ -86,20 +86,20 @@ public class WELRITECConvert
       return true;
     }
     int intValue;
-    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out intValue))
+    if (int.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out intValue))
     {
       result = intValue;
       return true;
     }
     float floatValue;
-    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out floatValue))
+    if (float.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out floatValue))
     {
       // Truncates toward zero: "-2.7" gives -2.
       result = (int) floatValue;
       return true;
     }
     if (printIfFailed)
-      Debug.LogWarning((object) ("WELRITECConvert.StringToInt: Unable to convert string \"" + stringToConvert + "\" to an int!"));
+      Debug.LogWarning("WELRITECConvert.StringToInt: Unable to convert string \"" + stringToConvert + "\" to an int!");
     result = 0;
     return false;
   }
@@ -117,20 +117,20 @@ public class WELRITECConvert
       return true;
     }
     float floatValue;
-    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out floatValue))
+    if (float.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out floatValue))
     {
       result = floatValue;
       return true;
     }
     int intValue;
-    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out intValue))
+    if (int.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out intValue))
     {
       // Only text that float parsing rejects reaches this branch.
-      result = (float) intValue;
+      result = intValue;
       return true;
     }
     if (printIfFailed)
-      Debug.LogWarning((object) ("WELRITECConvert.StringToFloat: Unable to convert string \"" + stringToConvert + "\" to a float!"));
+      Debug.LogWarning("WELRITECConvert.StringToFloat: Unable to convert string \"" + stringToConvert + "\" to a float!");
     result = 0.0f;
     return false;
   }
@@ -148,26 +148,26 @@ public class WELRITECConvert
       return true;
     }
     long longValue;
-    if (long.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out longValue))
+    if (long.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out longValue))
     {
       result = longValue;
       return true;
     }
     float floatValue;
-    if (float.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out floatValue))
+    if (float.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out floatValue))
     {
       // Truncates toward zero: "2.5" gives 2.
       result = (long) floatValue;
       return true;
     }
     int intValue;
-    if (int.TryParse(stringToConvert, NumberStyles.Any, (IFormatProvider) new NumberFormatInfo(), out intValue))
+    if (int.TryParse(stringToConvert, NumberStyles.Any, new NumberFormatInfo(), out intValue))
     {
-      result = (long) intValue;
+      result = intValue;
       return true;
     }
     if (printIfFailed)
-      Debug.LogWarning((object) ("WELRITECConvert.StringToLong: Unable to convert string \"" + stringToConvert + "\" to a long!"));
+      Debug.LogWarning("WELRITECConvert.StringToLong: Unable to convert string \"" + stringToConvert + "\" to a long!");
     result = 0L;
     return false;
   }
@@ -178,9 +178,8 @@ public class WELRITECConvert
     int red = (int) (colorToConvert.r * 255f);
     int green = (int) (colorToConvert.g * 255f);
     int blue = (int) (colorToConvert.b * 255f);
-    string str = string.Format("{0}", (object) (red.ToString("X2") + green.ToString("X2") + blue.ToString("X2")));
-    hexString = str;
-    // str is never null here, so this always returns true.
-    return str != null;
+    hexString = string.Format("{0}", red.ToString("X2") + green.ToString("X2") + blue.ToString("X2"));
+    // hexString is never null here, so this always returns true.
+    return hexString != null;
   }
 }

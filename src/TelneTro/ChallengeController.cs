@@ -171,8 +171,7 @@ namespace TelneTro
           if (child.AsChallenge() != null)
           {
             Challenge challenge = child.AsChallenge();
-            int playercompletedTeirForChallenge = challenge.playersCompletedTeirForChallenge();
-            challengesCompleted += playercompletedTeirForChallenge;
+            challengesCompleted += challenge.playersCompletedTeirForChallenge();
             challengeCount += challenge.TeirValues.Length;
           }
         }
@@ -248,8 +247,7 @@ namespace TelneTro
       }
 
       float progress = 0.0f;
-      bool success = WELRITECConvert.StringToFloat(progressStr, out progress, true);
-      if (success)
+      if (WELRITECConvert.StringToFloat(progressStr, out progress, true))
       {
         return progress;
       }
