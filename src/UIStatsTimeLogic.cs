@@ -444,7 +444,7 @@ public class UIStatsTimeLogic : MonoBehaviour
 		}
 		float scaledElements = circle.elements * (numerator / denominator);
 		int roundedElements = Mathf.RoundToInt(scaledElements);
-		return (float)roundedElements / (float)circle.elements * 360f;
+		return (float)roundedElements / (float)circle.elements * CIRCLE_GRAPH_MULTIPLIER;
 	}
 
 	/// <summary>
