@@ -183,8 +183,8 @@ public class UIStatsDistanceLogic : MonoBehaviour
 		m_FriendlyTitanDistanceText = distanceFriendlyTitanGo.transform.FindChild ("FriendlyTitanDataText").GetComponent<WELRITECSpriteText> ();
 		
 		// Stats are re-read each time the panel's value changes.
-		gameObject.GetComponent<UIPanel>().AddValueChangedDelegate (TransitionDelegate2);
-		// DONT USE TransitionDelegate, USE TransitionDelegate2 because otherwise it will begin to animate before transition begins
+		gameObject.GetComponent<UIPanel>().AddValueChangedDelegate (OnPanelValueChanged);
+		// DONT USE TransitionDelegate, USE OnPanelValueChanged because otherwise it will begin to animate before transition begins
 		GetComponent<UIPanel>().GetTransition(UIPanelManager.SHOW_MODE.DismissForward).AddTransitionStartDelegate(dismissDelegate);
 
 		// On phones, only one of the two chart groups is shown at a time. Previous and next
@@ -286,7 +286,7 @@ public class UIStatsDistanceLogic : MonoBehaviour
 	}
 
 	
-	private void TransitionDelegate2(IUIObject obj)
+	private void OnPanelValueChanged(IUIObject obj)
 	{
 		UpdateStatData();
 	}
@@ -346,13 +346,13 @@ public class UIStatsDistanceLogic : MonoBehaviour
 	    if(pilotDistance > titanDistance) {
 	        m_Class1DistanceText.Text = pilotDistanceStr;
 	        m_Class2DistanceText.Text = titanDistanceStr;
-	        m_Class1DistanceCircleTarget = SetCircleGraphTarget(m_Class1DistanceCircle, pilotDistance, totalDistance);
-	        m_Class2DistanceCircleTarget = SetCircleGraphTarget(m_Class2DistanceCircle, titanDistance, totalDistance);
+	        m_Class1DistanceCircleTarget = ComputeCircleGraphTarget(m_Class1DistanceCircle, pilotDistance, totalDistance);
+	        m_Class2DistanceCircleTarget = ComputeCircleGraphTarget(m_Class2DistanceCircle, titanDistance, totalDistance);
 	    } else {
             m_Class1DistanceText.Text = titanDistanceStr;
             m_Class2DistanceText.Text = pilotDistanceStr;
-            m_Class1DistanceCircleTarget = SetCircleGraphTarget(m_Class1DistanceCircle, titanDistance, totalDistance);
-            m_Class2DistanceCircleTarget = SetCircleGraphTarget(m_Class2DistanceCircle, pilotDistance, totalDistance);
+            m_Class1DistanceCircleTarget = ComputeCircleGraphTarget(m_Class1DistanceCircle, titanDistance, totalDistance);
+            m_Class2DistanceCircleTarget = ComputeCircleGraphTarget(m_Class2DistanceCircle, pilotDistance, totalDistance);
 	    }
 	}
 
@@ -436,9 +436,9 @@ public class UIStatsDistanceLogic : MonoBehaviour
         m_Titan2DistanceText.Text = sortedInfos[1].m_distanceDescription;
         m_Titan3DistanceText.Text = sortedInfos[2].m_distanceDescription;
 
-        m_Titan1DistanceCircleTarget = SetCircleGraphTarget(m_Titan1DistanceCircle, sortedInfos[0].m_distance, totalDistance);
-        m_Titan2DistanceCircleTarget = SetCircleGraphTarget(m_Titan2DistanceCircle, sortedInfos[1].m_distance, totalDistance);
-        m_Titan3DistanceCircleTarget = SetCircleGraphTarget(m_Titan3DistanceCircle, sortedInfos[2].m_distance, totalDistance);
+        m_Titan1DistanceCircleTarget = ComputeCircleGraphTarget(m_Titan1DistanceCircle, sortedInfos[0].m_distance, totalDistance);
+        m_Titan2DistanceCircleTarget = ComputeCircleGraphTarget(m_Titan2DistanceCircle, sortedInfos[1].m_distance, totalDistance);
+        m_Titan3DistanceCircleTarget = ComputeCircleGraphTarget(m_Titan3DistanceCircle, sortedInfos[2].m_distance, totalDistance);
     }
     
     /// <summary>
@@ -446,7 +446,7 @@ public class UIStatsDistanceLogic : MonoBehaviour
     /// clears the circle at once. Example: 3333 of 6666 with 90 elements gives vertex 45, which is
     /// 180 degrees.
     /// </summary>
-    private float SetCircleGraphTarget(BuildCircleMesh circle, float numerator, float denominator)
+    private float ComputeCircleGraphTarget(BuildCircleMesh circle, float numerator, float denominator)
 	{
 		// we are going to quantize the circle mesh to the closest vert.  lets say there are 90 verts, and offsetangle is 0
 		// and this is the first time building the circle (vert 0 and 1 for sliceA)

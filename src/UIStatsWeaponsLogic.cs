@@ -118,60 +118,60 @@ public class UIStatsWeaponsLogic : MonoBehaviour
 		// Cleanup runs as soon as the forward dismiss transition starts.
 		GetComponent<UIPanel>().GetTransition( UIPanelManager.SHOW_MODE.DismissForward ).AddTransitionStartDelegate( dismissDelegate );
 
-		var testGroup = transform.FindChild( "MainWeaponWindow/TopRowGroup" ).gameObject;
+		var generalStatsGroup = transform.FindChild( "MainWeaponWindow/TopRowGroup" ).gameObject;
 		
-		GameObject testElement = Instantiate(m_generalElement) as GameObject;
+		GameObject statElement = Instantiate(m_generalElement) as GameObject;
 
 		//set chart properties
-		testElement.transform.parent = testGroup.transform;
-		testElement.transform.localPosition = Vector3.zero;			
+		statElement.transform.parent = generalStatsGroup.transform;
+		statElement.transform.localPosition = Vector3.zero;			
 		
 		//cache title and values
-		m_ShotsFiredStatText = testElement.transform.Find("ShotsFiredGroup/ShotsFiredDataText").GetComponent<StatisticViewText>();
-		m_AccuracyStatText = testElement.transform.Find("AccuracyGroup/AccuracyDataText").GetComponent<StatisticViewText>();
-		m_HeadshotsStatText = testElement.transform.Find("HeadshotsGroup/HeadshotsDataText").GetComponent<StatisticViewText>();
-		m_HeadshotAccuracyStatText = testElement.transform.Find("HeadshotAccuracyGroup/HeadshotAccuracyDataText").GetComponent<StatisticViewText>();
-		m_CriticalHitsStatText = testElement.transform.Find("CriticalHitsGroup/CriticalHitsDataText").GetComponent<StatisticViewText>();
-		m_CriticalHitAccuractStatText = testElement.transform.Find("CriticalHitAccuracyGroup/CriticalHitAccuracyDataText").GetComponent<StatisticViewText>();
-		m_TimeUsedStatText = testElement.transform.Find("TimeUsedGroup/TimeUsedDataText").GetComponent<StatisticViewText>();
+		m_ShotsFiredStatText = statElement.transform.Find("ShotsFiredGroup/ShotsFiredDataText").GetComponent<StatisticViewText>();
+		m_AccuracyStatText = statElement.transform.Find("AccuracyGroup/AccuracyDataText").GetComponent<StatisticViewText>();
+		m_HeadshotsStatText = statElement.transform.Find("HeadshotsGroup/HeadshotsDataText").GetComponent<StatisticViewText>();
+		m_HeadshotAccuracyStatText = statElement.transform.Find("HeadshotAccuracyGroup/HeadshotAccuracyDataText").GetComponent<StatisticViewText>();
+		m_CriticalHitsStatText = statElement.transform.Find("CriticalHitsGroup/CriticalHitsDataText").GetComponent<StatisticViewText>();
+		m_CriticalHitAccuractStatText = statElement.transform.Find("CriticalHitAccuracyGroup/CriticalHitAccuracyDataText").GetComponent<StatisticViewText>();
+		m_TimeUsedStatText = statElement.transform.Find("TimeUsedGroup/TimeUsedDataText").GetComponent<StatisticViewText>();
 
 
 		var totalKillsGroup = transform.FindChild ("MainWeaponWindow/TotalKillsGroup").gameObject;
-		testElement = Instantiate(m_totalKillsElement) as GameObject;
+		statElement = Instantiate(m_totalKillsElement) as GameObject;
 		
-		testElement.transform.parent = totalKillsGroup.transform;
-		testElement.transform.localPosition = Vector3.zero;
+		statElement.transform.parent = totalKillsGroup.transform;
+		statElement.transform.localPosition = Vector3.zero;
 
-		m_TotalKillsStatText = testElement.transform.Find ("TotalKillsGroup/TotalKillsDataText").GetComponent<StatisticViewText> ();
-		m_PilotKillsStatText = testElement.transform.Find ("PilotKillsGroup/PilotKillsDataText").GetComponent<StatisticViewText> ();                     
-		m_GruntKillsStatText = testElement.transform.Find ("GruntKillsGroup/GruntKillsDataText").GetComponent<StatisticViewText> ();
-		m_SpectreKillsStatText = testElement.transform.Find ("SpectreKillsGroup/SpectreKillsDataText").GetComponent<StatisticViewText> ();
-		m_MarvinKillsStatText = testElement.transform.Find ("MarvinKillsGroup/MarvinKillsDataText").GetComponent<StatisticViewText> ();
+		m_TotalKillsStatText = statElement.transform.Find ("TotalKillsGroup/TotalKillsDataText").GetComponent<StatisticViewText> ();
+		m_PilotKillsStatText = statElement.transform.Find ("PilotKillsGroup/PilotKillsDataText").GetComponent<StatisticViewText> ();                     
+		m_GruntKillsStatText = statElement.transform.Find ("GruntKillsGroup/GruntKillsDataText").GetComponent<StatisticViewText> ();
+		m_SpectreKillsStatText = statElement.transform.Find ("SpectreKillsGroup/SpectreKillsDataText").GetComponent<StatisticViewText> ();
+		m_MarvinKillsStatText = statElement.transform.Find ("MarvinKillsGroup/MarvinKillsDataText").GetComponent<StatisticViewText> ();
 
 		var titanKillsGroup = transform.FindChild ("MainWeaponWindow/TitanKillsGroup").gameObject;
-		testElement = Instantiate(m_titanKillsElement) as GameObject;
+		statElement = Instantiate(m_titanKillsElement) as GameObject;
 		
 		//set chart properties
-		testElement.transform.parent = titanKillsGroup.transform;
-		testElement.transform.localPosition = Vector3.zero;
+		statElement.transform.parent = titanKillsGroup.transform;
+		statElement.transform.localPosition = Vector3.zero;
 		
-		m_TitanKillsStatText = testElement.transform.Find ("TotalGroup/TotalTitanKillsDataText").GetComponent<StatisticViewText> ();
-		m_StryderKillsStatText = testElement.transform.Find ("StryderGroup/StryderTitanKillsDataText").GetComponent<StatisticViewText> ();                     
-		m_AtlasKillsStatText = testElement.transform.Find ("AtlasGroup/AtlasTitanKillsDataText").GetComponent<StatisticViewText> ();
-		m_OgreKillsStatText = testElement.transform.Find ("OgreGroup/OgreTitanKillsDataText").GetComponent<StatisticViewText> ();
+		m_TitanKillsStatText = statElement.transform.Find ("TotalGroup/TotalTitanKillsDataText").GetComponent<StatisticViewText> ();
+		m_StryderKillsStatText = statElement.transform.Find ("StryderGroup/StryderTitanKillsDataText").GetComponent<StatisticViewText> ();                     
+		m_AtlasKillsStatText = statElement.transform.Find ("AtlasGroup/AtlasTitanKillsDataText").GetComponent<StatisticViewText> ();
+		m_OgreKillsStatText = statElement.transform.Find ("OgreGroup/OgreTitanKillsDataText").GetComponent<StatisticViewText> ();
 		
 		
 		var npcKillsGroup = transform.FindChild ("MainWeaponWindow/NpcKillsGroup").gameObject;
-		testElement = Instantiate(m_npcTitanKillsElement) as GameObject;
+		statElement = Instantiate(m_npcTitanKillsElement) as GameObject;
 		
 		//set chart properties
-		testElement.transform.parent = npcKillsGroup.transform;
-		testElement.transform.localPosition = Vector3.zero;
+		statElement.transform.parent = npcKillsGroup.transform;
+		statElement.transform.localPosition = Vector3.zero;
 		
-		m_NPCTitanKillsStatText = testElement.transform.Find ("TotalGroup/TotalTitanKillsDataText").GetComponent<StatisticViewText> ();
-		m_NPCStryderKillsStatText = testElement.transform.Find ("StryderGroup/StryderTitanKillsDataText").GetComponent<StatisticViewText> ();                     
-		m_NPCAtlasKillsStatText = testElement.transform.Find ("AtlasGroup/AtlasTitanKillsDataText").GetComponent<StatisticViewText> ();
-		m_NPCOgreKillsStatText = testElement.transform.Find ("OgreGroup/OgreTitanKillsDataText").GetComponent<StatisticViewText> ();
+		m_NPCTitanKillsStatText = statElement.transform.Find ("TotalGroup/TotalTitanKillsDataText").GetComponent<StatisticViewText> ();
+		m_NPCStryderKillsStatText = statElement.transform.Find ("StryderGroup/StryderTitanKillsDataText").GetComponent<StatisticViewText> ();                     
+		m_NPCAtlasKillsStatText = statElement.transform.Find ("AtlasGroup/AtlasTitanKillsDataText").GetComponent<StatisticViewText> ();
+		m_NPCOgreKillsStatText = statElement.transform.Find ("OgreGroup/OgreTitanKillsDataText").GetComponent<StatisticViewText> ();
 		
 		// A null scroll list marks a phone build; ClearList is guarded by this check.
 		m_WeaponScrollList = null;
@@ -182,13 +182,13 @@ public class UIStatsWeaponsLogic : MonoBehaviour
 			m_WeaponNameText = transform.FindChild( "WeaponSelectGroup/WeaponName" ).GetComponent<LocalizedSpriteText>(); //< = (Scene Object) – A reference to the text that displays the name of the currently selected weapon.
 
 			string[] availableStatKeys = {"GENERAL STATS", "TOTAL KILLS", "TITAN KILLS", "NPC TITAN KILLS" };
-			GameObject[] availableStatGroups = { testGroup, totalKillsGroup, titanKillsGroup, npcKillsGroup };
+			GameObject[] availableStatGroups = { generalStatsGroup, totalKillsGroup, titanKillsGroup, npcKillsGroup };
 				
 			UIBtnChangePanel prevBtn = transform.FindChild( "StatSelectGroup/ButtonPrevious" ).GetComponent<UIBtnChangePanel>();
 			UIBtnChangePanel nextBtn = transform.FindChild( "StatSelectGroup/ButtonNext" ).GetComponent<UIBtnChangePanel>();
 			LocalizedSpriteText statTitle = transform.FindChild( "StatSelectGroup/StatName" ).GetComponent<LocalizedSpriteText>();
 
-			testGroup.SetActive(false);
+			generalStatsGroup.SetActive(false);
 			totalKillsGroup.SetActive(false);
 			titanKillsGroup.SetActive(false);
 			npcKillsGroup.SetActive(false);
@@ -375,24 +375,24 @@ public class UIStatsWeaponsLogic : MonoBehaviour
 			// A delegate is passed rather than a fixed string, so the path text is rebuilt from
 			// the localization tables each time it is requested.
 			UINavigationPathController.Instance.SetNavPathAndShow( 
-				NavPathForCurrentLanguage0, true );
+				PilotNavPathForCurrentLanguage, true );
 		}
 		else
 		{
 			UINavigationPathController.Instance.SetNavPathAndShow( 
-				NavPathForCurrentLanguage1, true );
+				TitanNavPathForCurrentLanguage, true );
 		}
 	}
 	
 	/// <summary>
 	/// Wrappers exist because the path delegate takes no arguments.
 	/// </summary>
-	private string NavPathForCurrentLanguage0()
+	private string PilotNavPathForCurrentLanguage()
 	{
 		return NavPathForCurrentLanguage( (int)WEAPON_TYPE.PILOT );
 	}
 	
-	private string NavPathForCurrentLanguage1()
+	private string TitanNavPathForCurrentLanguage()
 	{
 		return NavPathForCurrentLanguage( (int)WEAPON_TYPE.TITAN );
 	}
@@ -848,24 +848,24 @@ public class UIStatsWeaponsLogic : MonoBehaviour
 			m_SpectreKillsStatText.m_Statistic1Id = "weaponkillstats[" + dataId + "].spectres";
 			m_MarvinKillsStatText.m_Statistic1Id = "weaponkillstats[" + dataId + "].marvins";
 
-			List<string> aggregatedStatistics = new List<string>();
-			aggregatedStatistics.Add("weaponkillstats[" + dataId + "].titans[titan_stryder]");
-			aggregatedStatistics.Add("weaponkillstats[" + dataId + "].titans[titan_atlas]");
-			aggregatedStatistics.Add("weaponkillstats[" + dataId + "].titans[titan_ogre]");
+			List<string> titanKillStats = new List<string>();
+			titanKillStats.Add("weaponkillstats[" + dataId + "].titans[titan_stryder]");
+			titanKillStats.Add("weaponkillstats[" + dataId + "].titans[titan_atlas]");
+			titanKillStats.Add("weaponkillstats[" + dataId + "].titans[titan_ogre]");
 			// The total titan text is built from the three per-class titan stats rather than a
 			// single stat id.
-			m_TitanKillsStatText.m_aggregatedStatistics = aggregatedStatistics;			
+			m_TitanKillsStatText.m_aggregatedStatistics = titanKillStats;			
 			m_TitanKillsStatText.m_FormatString = "{2}";
 			m_StryderKillsStatText.m_Statistic1Id = "weaponkillstats[" + dataId + "].titans[titan_stryder]";
 			m_AtlasKillsStatText.m_Statistic1Id = "weaponkillstats[" + dataId + "].titans[titan_atlas]";
 			m_OgreKillsStatText.m_Statistic1Id = "weaponkillstats[" + dataId + "].titans[titan_ogre]";
 
-			List<string> aggregatedStatistics2 = new List<string>();
-			aggregatedStatistics2.Add("weaponkillstats[" + dataId + "].npctitans[titan_stryder]");
-			aggregatedStatistics2.Add("weaponkillstats[" + dataId + "].npctitans[titan_atlas]");
-			aggregatedStatistics2.Add("weaponkillstats[" + dataId + "].npctitans[titan_ogre]");
+			List<string> npcTitanKillStats = new List<string>();
+			npcTitanKillStats.Add("weaponkillstats[" + dataId + "].npctitans[titan_stryder]");
+			npcTitanKillStats.Add("weaponkillstats[" + dataId + "].npctitans[titan_atlas]");
+			npcTitanKillStats.Add("weaponkillstats[" + dataId + "].npctitans[titan_ogre]");
 			// Same aggregation as the pilot titan total, but over the npctitans stats.
-			m_NPCTitanKillsStatText.m_aggregatedStatistics = aggregatedStatistics2;
+			m_NPCTitanKillsStatText.m_aggregatedStatistics = npcTitanKillStats;
 			m_NPCTitanKillsStatText.m_FormatString = "{2}";
 			m_NPCStryderKillsStatText.m_Statistic1Id = "weaponkillstats[" + dataId + "].npctitans[titan_stryder]";
 			m_NPCAtlasKillsStatText.m_Statistic1Id = "weaponkillstats[" + dataId + "].npctitans[titan_atlas]";

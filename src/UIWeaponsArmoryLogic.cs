@@ -220,46 +220,46 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 
 
 		// Attachments.
-		string modsWindowName = "AttachmentWindow/";
+		string attachmentWindowName = "AttachmentWindow/";
 		// With the dialog layout, the window is not a direct child of the panel but sits under its
 		// dialog, so the path is prefixed.
 		if (Find("AttachmentWindow", false) == null)
-			modsWindowName = "AttachmentDialog/" + modsWindowName;
+			attachmentWindowName = "AttachmentDialog/" + attachmentWindowName;
 
-		m_WeaponAttachmentImage				= Find(modsWindowName + "Image", true).GetComponent<UIStateToggleBtn>();
-		m_WeaponAttachmentTypeText			= Find(modsWindowName + "AttachmentTypeText", true).GetComponent<TelneTro.LocalizedSpriteText>();
-		m_WeaponAttachmentDescriptionText	= Find(modsWindowName + "AttachmentDescriptionText", true).GetComponent<TelneTro.LocalizedSpriteText>();
-		m_WeaponAttachmentTitleText			= Find(modsWindowName + "WindowTitleText", true).GetComponent<TelneTro.LocalizedSpriteText>();
-		m_AttachmentBackBtn					= Find(modsWindowName + "ButtonPreviousAttachment", true).GetComponent<UIBtnChangePanel>();
-		m_AttachmentNextBtn					= Find(modsWindowName + "ButtonNextAttachment", true).GetComponent<UIBtnChangePanel>();
+		m_WeaponAttachmentImage				= Find(attachmentWindowName + "Image", true).GetComponent<UIStateToggleBtn>();
+		m_WeaponAttachmentTypeText			= Find(attachmentWindowName + "AttachmentTypeText", true).GetComponent<TelneTro.LocalizedSpriteText>();
+		m_WeaponAttachmentDescriptionText	= Find(attachmentWindowName + "AttachmentDescriptionText", true).GetComponent<TelneTro.LocalizedSpriteText>();
+		m_WeaponAttachmentTitleText			= Find(attachmentWindowName + "WindowTitleText", true).GetComponent<TelneTro.LocalizedSpriteText>();
+		m_AttachmentBackBtn					= Find(attachmentWindowName + "ButtonPreviousAttachment", true).GetComponent<UIBtnChangePanel>();
+		m_AttachmentNextBtn					= Find(attachmentWindowName + "ButtonNextAttachment", true).GetComponent<UIBtnChangePanel>();
 
 		// This is a silent probe, because the Learn More button is optional. The field stays null
 		// when the button is absent, and later uses test it before touching it.
-		if (Find(modsWindowName + "ButtonLearnMore", false) != null)
-			m_AttachmentLearnMoreBtn			= Find(modsWindowName + "ButtonLearnMore", true).GetComponent<UIBtnChangePanel>();
+		if (Find(attachmentWindowName + "ButtonLearnMore", false) != null)
+			m_AttachmentLearnMoreBtn			= Find(attachmentWindowName + "ButtonLearnMore", true).GetComponent<UIBtnChangePanel>();
 
 		m_AttachmentBackBtn.AddValueChangedDelegate(PreviousAttachment);
 		m_AttachmentNextBtn.AddValueChangedDelegate(NextAttachment);
 
 
 		// Mods.
-		string attachmentsWindowName = "ModificationWindow/";
+		string modWindowName = "ModificationWindow/";
 		// With the dialog layout, the window is not a direct child of the panel but sits under its
 		// dialog, so the path is prefixed.
 		if (Find("ModificationWindow", false) == null)
-			attachmentsWindowName = "ModificationDialog/" + attachmentsWindowName;
+			modWindowName = "ModificationDialog/" + modWindowName;
 
 
-		m_WeaponModImage					= Find(attachmentsWindowName + "Image", true).GetComponent<UIStateToggleBtn>();
-		m_WeaponModTypeText					= Find(attachmentsWindowName + "ModificationTypeText", true).GetComponent<TelneTro.LocalizedSpriteText>();
-		m_WeaponModDescriptionText			= Find(attachmentsWindowName + "ModificationDescriptionText", true).GetComponent<TelneTro.LocalizedSpriteText>();
-		m_WeaponModTitleText				= Find(attachmentsWindowName + "WindowTitleText", true).GetComponent<TelneTro.LocalizedSpriteText>();
+		m_WeaponModImage					= Find(modWindowName + "Image", true).GetComponent<UIStateToggleBtn>();
+		m_WeaponModTypeText					= Find(modWindowName + "ModificationTypeText", true).GetComponent<TelneTro.LocalizedSpriteText>();
+		m_WeaponModDescriptionText			= Find(modWindowName + "ModificationDescriptionText", true).GetComponent<TelneTro.LocalizedSpriteText>();
+		m_WeaponModTitleText				= Find(modWindowName + "WindowTitleText", true).GetComponent<TelneTro.LocalizedSpriteText>();
 
-		m_ModBackBtn						= Find(attachmentsWindowName + "ButtonPreviousModification", true).GetComponent<UIBtnChangePanel>();
-		m_ModNextBtn						= Find(attachmentsWindowName + "ButtonNextModification", true).GetComponent<UIBtnChangePanel>();
+		m_ModBackBtn						= Find(modWindowName + "ButtonPreviousModification", true).GetComponent<UIBtnChangePanel>();
+		m_ModNextBtn						= Find(modWindowName + "ButtonNextModification", true).GetComponent<UIBtnChangePanel>();
 
-		if (Find(attachmentsWindowName + "ButtonLearnMore", false) != null)
-			m_ModLearnMoreBtn					= Find(attachmentsWindowName + "ButtonLearnMore", true).GetComponent<UIBtnChangePanel>();
+		if (Find(modWindowName + "ButtonLearnMore", false) != null)
+			m_ModLearnMoreBtn					= Find(modWindowName + "ButtonLearnMore", true).GetComponent<UIBtnChangePanel>();
 		
 		// Add callbacks for Mod buttons.
 		m_ModBackBtn.AddValueChangedDelegate(PreviousMod);
@@ -565,7 +565,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 		m_CurrentlyDisplayedWeaponModel.transform.parent = m_WeaponBaseTransform;
 		m_CurrentlyDisplayedWeaponModel.transform.localPosition = Vector3.zero;
 		m_CurrentlyDisplayedWeaponModel.transform.localRotation = Quaternion.identity;
- 		ModelController docontrol = m_CurrentlyDisplayedWeaponModel.AddComponent<ModelController>();
+ 		ModelController modelController = m_CurrentlyDisplayedWeaponModel.AddComponent<ModelController>();
 		
 		HoloDistortion renderEffect = Find("RenderSurface", true).gameObject.GetComponent<HoloDistortion>();
 
@@ -573,9 +573,9 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 		// alpha.
 		if( TelneTroUnlockController.Instance.IsWeaponLocked(weapon.dataId) == false )
 		{
-			docontrol.inputSurface = m_WeaponModelControllerInputSurface;
-			docontrol.SetupWithPanelRef(m_WeaponsPanel);
-			docontrol.Activate();
+			modelController.inputSurface = m_WeaponModelControllerInputSurface;
+			modelController.SetupWithPanelRef(m_WeaponsPanel);
+			modelController.Activate();
 
 			renderEffect.overlayMinStrength = 0.0f;
 			renderEffect.overlayNormalStrength = 0.03f;
@@ -590,7 +590,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 		{
 			// Locked weapons get a controller that is never activated, no auto-rotation, a heavier
 			// overlay of at least 0.4, slower flicker every 2 to 10 seconds, and 0.65 alpha.
-			docontrol.autoRotationSpeed = 0;
+			modelController.autoRotationSpeed = 0;
 			renderEffect.overlayMinStrength = 0.4f;
 			renderEffect.overlayNormalStrength = 0.4f;
 			renderEffect.overlayMaxStrength = 0.5f;
@@ -936,7 +936,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 
 	void UpdateAttachmentPanel()
 	{
-		NineSliceOffsetTool modWindowNSOT = m_AttachmentWindow.GetComponent<NineSliceOffsetTool>();
+		NineSliceOffsetTool attachmentWindowNSOT = m_AttachmentWindow.GetComponent<NineSliceOffsetTool>();
 
 		// Cleared first so that stock, locked and empty-list states all fall back to no stat
 		// change and a hidden challenge section.
@@ -947,7 +947,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 		// For weapons with no attachments, gray out the panel.
 		if (m_WeaponAttachmentList.Count > 0)
 		{
-			modWindowNSOT.updateMaterials(StartupLoadTexturesController.Instance.uiCoreMat);
+			attachmentWindowNSOT.updateMaterials(StartupLoadTexturesController.Instance.uiCoreMat);
 			m_WeaponAttachmentTitleText.renderer.material = OrangeFontMaterial;
 			m_WeaponAttachmentTypeText.renderer.material = BlueFontMaterial;
 
@@ -989,13 +989,13 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 			{
 				m_WeaponAttachmentImage.gameObject.SetActive(true);
 				
-				TelneTroModOrAttachment mod = m_WeaponAttachmentList[m_currentAttachmentIndex];
-				m_CurrentlyDisplayedAttachment = mod;
+				TelneTroModOrAttachment attachment = m_WeaponAttachmentList[m_currentAttachmentIndex];
+				m_CurrentlyDisplayedAttachment = attachment;
 		
-				m_WeaponAttachmentTypeText.SetLocalizedTextAndTag(mod.name);
-				m_WeaponAttachmentDescriptionText.SetLocalizedTextAndTag(mod.description);
+				m_WeaponAttachmentTypeText.SetLocalizedTextAndTag(attachment.name);
+				m_WeaponAttachmentDescriptionText.SetLocalizedTextAndTag(attachment.description);
 				
-				Texture2D image = Resources.Load("Textures/WeaponModIcons/" + mod.dataId) as Texture2D;
+				Texture2D image = Resources.Load("Textures/WeaponModIcons/" + attachment.dataId) as Texture2D;
 				
 				if (image != null)
 				{
@@ -1008,7 +1008,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 				}
 					
 				// Check for locked status to update UI stats modifiers and challenge info.
-				bool isLocked = TelneTroUnlockController.Instance.isModOrAttachmentLocked(m_CurrentlyDisplayedWeapon.dataId, mod.dataId);
+				bool isLocked = TelneTroUnlockController.Instance.isModOrAttachmentLocked(m_CurrentlyDisplayedWeapon.dataId, attachment.dataId);
 				
 				if (isLocked)
 				{
@@ -1043,7 +1043,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 				else
 				{
 					// Check for weapon/mod mods and apply them. (Also unlocked mod UI changes.)
-					TelneTroModOrAttachmentChallenge tfModData = TelneTroUnlockController.Instance.getModDataForWeaponAndMod(m_CurrentlyDisplayedWeapon.dataId, mod.dataId);
+					TelneTroModOrAttachmentChallenge tfModData = TelneTroUnlockController.Instance.getModDataForWeaponAndMod(m_CurrentlyDisplayedWeapon.dataId, attachment.dataId);
 					
 					m_CurrentlyDisplayedAttachmentChallenge = tfModData;
 
@@ -1064,7 +1064,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 				m_AttachmentWindowButton.SetActive(false);
 			}
 
-	      	modWindowNSOT.updateMaterials(m_uiCorePartialAlpha);
+	      	attachmentWindowNSOT.updateMaterials(m_uiCorePartialAlpha);
 			m_WeaponAttachmentTitleText.renderer.material = DarkOrangeFontMaterial;
 			m_WeaponAttachmentTypeText.renderer.material = DarkGrayFontMaterial;
 	
@@ -1121,29 +1121,29 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 			WELRITECConvert.StringToInt(m_CurrentlyDisplayedModChallenge.clipSizeMod, out MClipSize);
 		}
 		
-		float FDamage = 0.0f;
-		float FAccuracy = 0.0f;
-		float FRange = 0.0f;
-		float FFireRate = 0.0f;
-		int FClipSize = 0; 
+		float ADamage = 0.0f;
+		float AAccuracy = 0.0f;
+		float ARange = 0.0f;
+		float AFireRate = 0.0f;
+		int AClipSize = 0; 
 		
 		if (m_CurrentlyDisplayedAttachmentChallenge != null)
 		{
-			WELRITECConvert.StringToFloat(m_CurrentlyDisplayedAttachmentChallenge.damageMod, out FDamage);
-			WELRITECConvert.StringToFloat(m_CurrentlyDisplayedAttachmentChallenge.accuracyMod, out FAccuracy);
-			WELRITECConvert.StringToFloat(m_CurrentlyDisplayedAttachmentChallenge.rangeMod, out FRange);
-			WELRITECConvert.StringToFloat(m_CurrentlyDisplayedAttachmentChallenge.fireRateMod, out FFireRate);
-			WELRITECConvert.StringToInt(m_CurrentlyDisplayedAttachmentChallenge.clipSizeMod, out FClipSize);
+			WELRITECConvert.StringToFloat(m_CurrentlyDisplayedAttachmentChallenge.damageMod, out ADamage);
+			WELRITECConvert.StringToFloat(m_CurrentlyDisplayedAttachmentChallenge.accuracyMod, out AAccuracy);
+			WELRITECConvert.StringToFloat(m_CurrentlyDisplayedAttachmentChallenge.rangeMod, out ARange);
+			WELRITECConvert.StringToFloat(m_CurrentlyDisplayedAttachmentChallenge.fireRateMod, out AFireRate);
+			WELRITECConvert.StringToInt(m_CurrentlyDisplayedAttachmentChallenge.clipSizeMod, out AClipSize);
 		}
 
-		UpdateWeaponStatBarWithModifier(m_DamageBarFillGroup, WDamage, FDamage + MDamage);
-		UpdateWeaponStatBarWithModifier(m_AccuracyBarFillGroup, WAccuracy, FAccuracy + MAccuracy);
-		UpdateWeaponStatBarWithModifier(m_RangeBarFillGroup, WRange, FRange + MRange);
-		UpdateWeaponStatBarWithModifier(m_FireRateBarFillGroup, WFireRate, FFireRate + MFireRate);
+		UpdateWeaponStatBarWithModifier(m_DamageBarFillGroup, WDamage, ADamage + MDamage);
+		UpdateWeaponStatBarWithModifier(m_AccuracyBarFillGroup, WAccuracy, AAccuracy + MAccuracy);
+		UpdateWeaponStatBarWithModifier(m_RangeBarFillGroup, WRange, ARange + MRange);
+		UpdateWeaponStatBarWithModifier(m_FireRateBarFillGroup, WFireRate, AFireRate + MFireRate);
 		
 		// Clip size adds the weapon, mod and attachment values. For example, a base of 30 with a
 		// mod of +5 and an attachment of -2 shows 33.
-		m_WeaponClipSizeText.Text = LocalizationManager.Instance.GetStringByTag("CLIP SIZE: ") + (WClipSize + MClipSize + FClipSize).ToString();
+		m_WeaponClipSizeText.Text = LocalizationManager.Instance.GetStringByTag("CLIP SIZE: ") + (WClipSize + MClipSize + AClipSize).ToString();
 	}
 	
 	void UpdateWeaponStatBarWithModifier(GameObject barGroup, float baseStat, float modifier)

@@ -29,11 +29,11 @@ public class MapCameraFocus : MonoBehaviour {
         }
     }
 
-    public void OnPosition(Vector2 po) {
+    public void OnPosition(Vector2 position) {
         if (_targetObject==null) { _targetObject=new GameObject("targetObject"); }
         _targetObject.transform.parent=null;
         // World position with z 0, detached from any object.
-        _targetObject.transform.position=po;
+        _targetObject.transform.position=position;
         Target=_targetObject;
 	}
 }

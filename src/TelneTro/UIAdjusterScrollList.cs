@@ -28,8 +28,8 @@ namespace TelneTro
 			bool flag = this.shouldDoAdjustment();
 			if (flag)
 			{
-				UIScrollList uIScrollList = base.gameObject.GetComponent<UIScrollList>();
-				if (uIScrollList == null)
+				UIScrollList scrollList = base.gameObject.GetComponent<UIScrollList>();
+				if (scrollList == null)
 				{
 					// Even with no list, the base call still moves the object and may remove this
 					// adjuster.
@@ -39,18 +39,18 @@ namespace TelneTro
 				{
 					if (this.useScrollListViewableAreaOffset)
 					{
-						Vector2 vector2 = uIScrollList.viewableArea;
-						vector2.x += this.scrollListViewableAreaXOffset;
-						vector2.y += this.scrollListViewableAreaYOffset;
-						uIScrollList.viewableArea = vector2;
+						Vector2 viewableArea = scrollList.viewableArea;
+						viewableArea.x += this.scrollListViewableAreaXOffset;
+						viewableArea.y += this.scrollListViewableAreaYOffset;
+						scrollList.viewableArea = viewableArea;
 					}
 					if (this.setItemSpacing)
 					{
-						uIScrollList.itemSpacing = this.itemSpacing;
+						scrollList.itemSpacing = this.itemSpacing;
 					}
 					if (this.setSpacingAtEnds)
 					{
-						uIScrollList.extraEndSpacing = this.extraEndSpacing;
+						scrollList.extraEndSpacing = this.extraEndSpacing;
 					}
 				}
 			}
