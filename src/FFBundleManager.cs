@@ -533,7 +533,7 @@ public class FFBundleManager : MonoBehaviour
 	{
 		// Requires a main camera. The readout is parented to it at localPos.
 		GameObject go = new GameObject( "FFBundleManagerHud" ){ transform = { parent = Camera.main.gameObject.transform, localPosition = localPos } };
-		FFBundleManagerHud hud = go.AddComponent<FFBundleManagerHud>();
+		go.AddComponent<FFBundleManagerHud>();
 	}
 
     /// <summary>

@@ -512,8 +512,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 	void BringInDelegate(EZTransition transition)
 	{
 		GameObject renderSurface = Find("RenderSurface", true).gameObject;
-		RenderSurface rs = renderSurface.GetComponent<RenderSurface>();
-		rs.AttachRenderTexture();
+		renderSurface.GetComponent<RenderSurface>().AttachRenderTexture();
 		// The surface stays hidden until onWeaponModelLoadSuccess shows it with the new model.
 		renderSurface.SetActive(false);
 
@@ -533,8 +532,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 			System.GC.Collect();
 		}
  		GameObject renderSurface = Find("RenderSurface", true).gameObject;
-		RenderSurface rs = renderSurface.GetComponent<RenderSurface>();
-		rs.DetachRenderTexture();
+		renderSurface.GetComponent<RenderSurface>().DetachRenderTexture();
 	}
 
 	void DismissDelegate(EZTransition transition)

@@ -13,7 +13,7 @@ namespace BrimeVo
     {
       // Distance along z from the main camera to the plane; this matches the view depth only when
       // the camera faces along z.
-      float distance = depthZ - ((Component) Camera.main).transform.position.z;
+      float distance = depthZ - Camera.main.transform.position.z;
       Vector3 position = new Vector3(0.0f, 0.0f, distance);
       Vector3 bottomLeft = Camera.main.ViewportToWorldPoint(position);
       position.x = 1f;

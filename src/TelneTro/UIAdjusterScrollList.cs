@@ -25,8 +25,7 @@ namespace TelneTro
 		
 		protected override void runAdjustment()
 		{
-			bool flag = this.shouldDoAdjustment();
-			if (flag)
+			if (this.shouldDoAdjustment())
 			{
 				UIScrollList scrollList = base.gameObject.GetComponent<UIScrollList>();
 				if (scrollList == null)

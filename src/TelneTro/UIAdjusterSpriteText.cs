@@ -18,8 +18,7 @@ namespace TelneTro
 		/// </summary>
 		protected override void runAdjustment()
 		{
-			bool flag = this.shouldDoAdjustment();
-			if (flag)
+			if (this.shouldDoAdjustment())
 			{
 				SpriteText spriteText = base.transform.GetComponent<SpriteText>();
 				if (spriteText == null)
