@@ -17,7 +17,7 @@ using UnityEngine;
  * This "ChassisPieChartGroup" gameobject will have another child called "ChassisPieChart"
  * 	which will have circle graphs for the pie chart, denoted by "PieChart#"
  * This "ChassisPieChartGroup" gameobject will have another child called "ChassisPieLegend"
- * 	which will have 2 text sprites for the labels, denoted by "Legend#Text" -- it will also have the blip denoted by "Quad######"
+ * 	which will have 3 text sprites for the labels, denoted by "Legend#Text" -- it will also have the blip denoted by "Quad######"
  * 
  * Finally there is another gameobject called "MidPanelGroup"
  * This goes over all the distance stats

@@ -526,7 +526,7 @@ public class UIWeaponsArmoryLogic : MonoBehaviour
 
 	void DismissStartDelegate(EZTransition transition)
 	{
-		// Forces a garbage collection only on the MOBILE quality level.
+		// Forces a garbage collection only on the LOW quality level.
 		if( DeviceQualityController.Instance.CrrentQualityLevel == DeviceQualityController.Level.LOW )
 		{
 			System.GC.Collect();

@@ -1,4 +1,4 @@
-// One test for each job of JOBS.md section 4, on the shared app or on a fresh start.
+// One test for each thing the app does for the person using it, on the shared app or on a fresh start.
 using System.IO;
 using System.Linq;
 using TelneTro;
@@ -30,37 +30,37 @@ public class JobTests : System.IDisposable
 		Assert.Empty(App.Exceptions);
 	}
 
-	[Fact] // 1
+	[Fact]
 	public void StartUpPicksTheLayoutLoadsTheDataAndLeavesTheSplash()
 	{
 		Isolated.Run("FreshStarts", "StartUp");
 	}
 
-	[Fact] // 1, on a device the quality list names Low: the _low bundles
+	[Fact] // on a device the quality list names Low: the _low bundles
 	public void LowQualityDeviceStartsOnTheLowBundles()
 	{
 		Isolated.Run("FreshStarts", "LowQualityDevice");
 	}
 
-	[Fact] // 2
+	[Fact]
 	public void NewerStoreVersionForcesTheUpdate()
 	{
 		Isolated.Run("FreshStarts", "VersionCheck");
 	}
 
-	[Fact] // 3
+	[Fact]
 	public void NewerRemoteBundleIsDownloadedOnConfirmation()
 	{
 		Isolated.Run("FreshStarts", "DownloadConfirmation");
 	}
 
-	[Fact] // 4
+	[Fact]
 	public void FailedBundleOffersRetryAndSkipToTheLocalCopy()
 	{
 		Isolated.Run("FreshStarts", "BundleFailure");
 	}
 
-	[Fact] // 5
+	[Fact]
 	public void SignOutThenSignInAgain()
 	{
 		App.Tap("ButtonXBDropdownLarge");
@@ -74,7 +74,7 @@ public class JobTests : System.IDisposable
 		Assert.Equal("T", App.Pref("XBOXLIVE_AUTO_SIGNIN"));
 	}
 
-	[Fact] // 6
+	[Fact]
 	public void DisconnectThenPickTheConsoleFromTheList()
 	{
 		App.Tap("ButtonXBDropdownLarge");
@@ -88,7 +88,7 @@ public class JobTests : System.IDisposable
 		Assert.True(App.StepUntil(() => XboxConnectionManager.Instance.isConnectedToXbox && App.Current("MainPanelManager") == "MainFlowPanel"));
 	}
 
-	[Fact] // 7
+	[Fact]
 	public void ActivateMakesThisThePrimaryDevice()
 	{
 		App.Send("{\"messageType\":\"Activate\"}");
@@ -99,7 +99,7 @@ public class JobTests : System.IDisposable
 		Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
 	}
 
-	[Fact] // 8
+	[Fact]
 	public void MissingHeartbeatsLoseTheTitleAndTheRetryReconnects()
 	{
 		App.Send(HB(1));
@@ -111,7 +111,7 @@ public class JobTests : System.IDisposable
 		Assert.Equal(accepted + 1, App.Console.Accepted);
 	}
 
-	[Fact] // 9
+	[Fact]
 	public void LobbyAndLoadingStatesDriveTheMainMenu()
 	{
 		App.Send(HB(2));
@@ -123,7 +123,7 @@ public class JobTests : System.IDisposable
 		Assert.True(App.Find("LiveRootPanel/TeamIcon").activeSelf);
 	}
 
-	[Fact] // 10
+	[Fact]
 	public void PlayingBringsInTheLiveMapWithIcons()
 	{
 		App.Send(HB(7), HB(8), App.Lines("GameData")[1], HB(9));
@@ -150,7 +150,7 @@ public class JobTests : System.IDisposable
 		Assert.NotEqual(before, cam.OrthoSize);
 	}
 
-	[Fact] // 11
+	[Fact]
 	public void EmbarkShowsTheTitanHudAndDisembarkThePilotHud()
 	{
 		App.Send(HB(8), App.Lines("GameData")[1], "{\"messageType\":\"Event\",\"eventName\":\"titanEmbark\",\"arg0\":\"atlas\"}");
@@ -161,7 +161,7 @@ public class JobTests : System.IDisposable
 		Assert.True(App.Active("PilotArmCamera/PilotArm") && !App.Active("TitanHud"));
 	}
 
-	[Fact] // 12
+	[Fact]
 	public void MatchResultShowsATimedPopup()
 	{
 		App.Send("{\"messageType\":\"Event\",\"eventName\":\"MatchVictory\"}");
@@ -171,7 +171,7 @@ public class JobTests : System.IDisposable
 		Assert.False(App.Active("MatchEventDialog"));
 	}
 
-	[Fact] // 13
+	[Fact]
 	public void BaselineIsSavedAndDeltasUpdateIt()
 	{
 		WELRITEC.PlayerPrefs.SetString("xp", "0");
@@ -182,13 +182,13 @@ public class JobTests : System.IDisposable
 		Assert.Equal("13200", App.Pref("xp"));
 	}
 
-	[Fact] // 13, from a fresh start: what is saved in memory reaches the file when the app quits
+	[Fact] // from a fresh start: what is saved in memory reaches the file when the app quits
 	public void QuitSavesTheDeltas()
 	{
 		Isolated.Run("FreshStarts", "Quit");
 	}
 
-	[Fact] // 14
+	[Fact]
 	public void EndOfGameShowsTheSummaryAndCachesIt()
 	{
 		App.Send(HB(8));
@@ -209,7 +209,7 @@ public class JobTests : System.IDisposable
 		App.Tap("SummaryLayoutPanel/ButtonBack");
 	}
 
-	[Fact] // 15
+	[Fact]
 	public void TimeStatsShowTheSavedHours()
 	{
 		App.EnsureStats();
@@ -236,7 +236,7 @@ public class JobTests : System.IDisposable
 		}
 	}
 
-	[Fact] // 16
+	[Fact]
 	public void ChallengesBrowserListsTheCategories()
 	{
 		App.EnsureStats();
@@ -251,7 +251,7 @@ public class JobTests : System.IDisposable
 		Assert.Equal(first.Children.Count, App.Find("ChallengesDetailsPanel/ChallengeCategoryList").GetComponent<UIScrollList>().Count);
 	}
 
-	[Fact] // 17
+	[Fact]
 	public void PilotArmoryLoadsThePilotModel()
 	{
 		OpenPilotArmory();
@@ -266,7 +266,7 @@ public class JobTests : System.IDisposable
 		Assert.True(App.StepUntil(() => App.Current("UIDialogPanelManager") == null));
 	}
 
-	[Fact] // 17, the pilot's own weapon window: its preset mod and its locked Red Dot Sight
+	[Fact] // the pilot's own weapon window: its preset mod and its locked Red Dot Sight
 	public void PilotWeaponWindowShowsTheLockedPresetAttachment()
 	{
 		OpenPilotArmory();
@@ -290,7 +290,7 @@ public class JobTests : System.IDisposable
 		Assert.Equal(App.Tag(UniverseDataManager.Instance.GetAllTitanChassis(false)[1].name), App.Text("LoreName"));
 	}
 
-	[Fact] // 18
+	[Fact]
 	public void BurnCardsListEveryCard()
 	{
 		App.Tap("ButtonINTEL");
@@ -300,7 +300,7 @@ public class JobTests : System.IDisposable
 		Assert.Equal(UniverseDataManager.Instance.GetAllBurnCards().Count, App.Find("BurnCardsPanel/UnlocksScrollList").GetComponent<UIScrollList>().Count);
 	}
 
-	[Fact] // 19
+	[Fact]
 	public void FrontierLoreShowsTheFirstEntry()
 	{
 		App.Tap("ButtonINTEL");
@@ -310,7 +310,7 @@ public class JobTests : System.IDisposable
 		Assert.Equal(App.Tag(UniverseDataManager.Instance.GetAllFrontiers()[0].name), App.Text("LoreName"));
 	}
 
-	[Fact] // 20
+	[Fact]
 	public void ConsoleControlsPickTheControllerLayout()
 	{
 		App.Tap("ButtonINTEL");
@@ -321,7 +321,7 @@ public class JobTests : System.IDisposable
 		Assert.Contains(App.Tag("Controls_Evolved").ToUpper(), App.Text("ControlsPanel/TransformGroup/ControllerTitle").ToUpper());
 	}
 
-	[Fact] // 21
+	[Fact]
 	public void MakingOfLinkOpensThePromoSite()
 	{
 		App.Tap("ButtonINTEL");
@@ -332,7 +332,7 @@ public class JobTests : System.IDisposable
 		Assert.Equal("http://www.storypromo.example", EngineHost.LastOpenedUrl);
 	}
 
-	[Fact] // 22
+	[Fact]
 	public void HeartbeatLanguageRelocalizesTheViews()
 	{
 		App.Send(HB(0).Replace("\"language\":\"English\"", "\"language\":\"French\""));
@@ -341,7 +341,7 @@ public class JobTests : System.IDisposable
 		Assert.NotEqual("STARTS IN", App.Text("OnlineLobbyPanel/StartsInLabel"));
 	}
 
-	[Fact] // 23
+	[Fact]
 	public void BackButtonReturnsToTheTopMenu()
 	{
 		App.Tap("ButtonINTEL");
@@ -351,7 +351,7 @@ public class JobTests : System.IDisposable
 		Assert.True(App.StepUntil(() => App.Active("ButtonINTEL")));
 	}
 
-	[Fact] // 24
+	[Fact]
 	public void BundleDebugHudListsTheLoadedBundles()
 	{
 		FFBundleManager.Instance.TurnOnDebugHud(Vector3.zero);
