@@ -71,9 +71,8 @@ public class ArmDeviceSetup : MonoBehaviour
         float lZOffset = ArmParentTransform.localPosition.z;
 
         float lSize = Camera.main.orthographicSize;
-        float lTmp = lZOffset * Mathf.Sin(lFOV * Mathf.Deg2Rad);
-        float lHyp = -lTmp / lSize;
-        return lHyp;
+        float lProjectedOffset = lZOffset * Mathf.Sin(lFOV * Mathf.Deg2Rad);
+        return -lProjectedOffset / lSize;
     }
 
     // Reset function

@@ -42,8 +42,8 @@ public class PilotToTitanTransition : MonoBehaviour {
 		
 		bootText.Text = string.Empty;
 	
-		object gameModeClass = TelneTro.LocalizationManager.Instance.GetStringByTag(TelneTro.GameState.Instance.CurrentPlayerClass.ToString());
-		m_stringToLoad = new StringBuilder(TelneTro.LocalizationManager.Instance.GetStringByTag("Boot Titan Text", gameModeClass));
+		object playerClassName = TelneTro.LocalizationManager.Instance.GetStringByTag(TelneTro.GameState.Instance.CurrentPlayerClass.ToString());
+		m_stringToLoad = new StringBuilder(TelneTro.LocalizationManager.Instance.GetStringByTag("Boot Titan Text", playerClassName));
 		// The length is captured before PrintBootText consumes the builder, so the delay per
 		// character stays constant. For example, 40 characters over 2.0 s gives 0.05 s each.
 		m_totalNumOfCharsToPrint = m_stringToLoad.Length;

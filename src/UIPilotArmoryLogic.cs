@@ -937,7 +937,7 @@ public class UIPilotArmoryLogic : MonoBehaviour
 	/// bringinDelegate. With updateWeapons false, the weapon card prefabs and any pending weapon
 	/// card load are kept and only the pilot model is replaced.
 	/// </summary>
-	private void UpdatePilotTypeData(int nextIndex, bool nextGender, bool pushBgImgs, bool updateWeapons = true)
+	private void UpdatePilotTypeData(int nextIndex, bool nextIsMale, bool pushBgImgs, bool updateWeapons = true)
 	{
 		// Runs before the index and gender change because it rebuilds the bundle name from the
 		// current index, team and gender. Calling it afterwards would check a bundle that was
@@ -945,7 +945,7 @@ public class UIPilotArmoryLogic : MonoBehaviour
 		TerminateCurrentLoad(updateWeapons);
 		
 		m_CurrentPilotTypeIndex = nextIndex;
-		m_CurrentlyDisplayedPilotIsMale = nextGender;
+		m_CurrentlyDisplayedPilotIsMale = nextIsMale;
 		
 		if (m_CurrentPilotTypeIndex >= 0 && m_CurrentPilotTypeIndex < m_PilotTypeList.Count)
 		{
@@ -1067,7 +1067,7 @@ public class UIPilotArmoryLogic : MonoBehaviour
 	private void PreviousPilotType(IUIObject obj)
 	{
 		int nextIndex = m_CurrentPilotTypeIndex;
-		bool nextGender = true;
+		bool nextIsMale = true;
 		bool updateWeapons = false;
 		
 		if (m_CurrentlyDisplayedPilotIsMale)
@@ -1078,19 +1078,19 @@ public class UIPilotArmoryLogic : MonoBehaviour
 				nextIndex = m_PilotTypeList.Count - 1;
 			}
 			
-			nextGender = false;
+			nextIsMale = false;
 			
 			updateWeapons = true;
 		}
 		
-		UpdatePilotTypeData(nextIndex, nextGender, false, updateWeapons);
+		UpdatePilotTypeData(nextIndex, nextIsMale, false, updateWeapons);
 	}
 	
 	// Female First
 	private void NextPilotType(IUIObject obj)
 	{
 		int nextIndex = m_CurrentPilotTypeIndex;
-		bool nextGender = false;
+		bool nextIsMale = false;
 		bool updateWeapons = false;
 		
 		if (!m_CurrentlyDisplayedPilotIsMale)
@@ -1101,12 +1101,12 @@ public class UIPilotArmoryLogic : MonoBehaviour
 				nextIndex = 0;
 			}
 			
-			nextGender = true;
+			nextIsMale = true;
 			
 			updateWeapons = true;
 		}
 		
-		UpdatePilotTypeData(nextIndex, nextGender, false, updateWeapons);
+		UpdatePilotTypeData(nextIndex, nextIsMale, false, updateWeapons);
 	}
 	
 	/// <summary>

@@ -183,11 +183,11 @@ public class UIScoreboardPanelLogic : MonoBehaviour
     public void DisplayInGameScoreboard()
     {
         m_CurrentDisplayType = SCOREBOARD_DISPLAY_TYPE.IN_GAME;
-        UIPanelManager uiPanelManagerPanel = GameObject.Find("UISummaryButtonsPanelManager").GetComponent<UIPanelManager>();
-        UIPanelManager uiSummaryPanelsManagerPanel = GameObject.Find("UIScoreboardPanelManager").GetComponent<UIPanelManager>();
+        UIPanelManager summaryButtonsPanelManager = GameObject.Find("UISummaryButtonsPanelManager").GetComponent<UIPanelManager>();
+        UIPanelManager scoreboardPanelManager = GameObject.Find("UIScoreboardPanelManager").GetComponent<UIPanelManager>();
 
-        uiSummaryPanelsManagerPanel.BringIn("ScoreboardPanel", UIPanelManager.MENU_DIRECTION.Forwards);
-        uiPanelManagerPanel.BringIn("ScoreboardBasicBackgroundPanel", UIPanelManager.MENU_DIRECTION.Forwards);
+        scoreboardPanelManager.BringIn("ScoreboardPanel", UIPanelManager.MENU_DIRECTION.Forwards);
+        summaryButtonsPanelManager.BringIn("ScoreboardBasicBackgroundPanel", UIPanelManager.MENU_DIRECTION.Forwards);
 
         SetupBackgroundImage();
         UpdateScoreData();
@@ -199,11 +199,11 @@ public class UIScoreboardPanelLogic : MonoBehaviour
     {
         m_CurrentDisplayType = SCOREBOARD_DISPLAY_TYPE.LAST_GAME;
 
-        UIPanelManager uiPanelManagerPanel = GameObject.Find("UISummaryButtonsPanelManager").GetComponent<UIPanelManager>();
-        UIPanelManager uiSummaryPanelsManagerPanel = GameObject.Find("UIScoreboardPanelManager").GetComponent<UIPanelManager>();
+        UIPanelManager summaryButtonsPanelManager = GameObject.Find("UISummaryButtonsPanelManager").GetComponent<UIPanelManager>();
+        UIPanelManager scoreboardPanelManager = GameObject.Find("UIScoreboardPanelManager").GetComponent<UIPanelManager>();
 
-        uiPanelManagerPanel.BringIn("SummaryLayoutPanel");
-        uiSummaryPanelsManagerPanel.BringIn("SummaryXpEarnedPanel");
+        summaryButtonsPanelManager.BringIn("SummaryLayoutPanel");
+        scoreboardPanelManager.BringIn("SummaryXpEarnedPanel");
         SetupBackgroundImage();
         UpdateScoreData();
         UILogic.getInstance().getMainSubscreenObject().SetActive(false);
@@ -214,11 +214,11 @@ public class UIScoreboardPanelLogic : MonoBehaviour
     }
     public void DismissScoreboard()
     {
-        UIPanelManager uiPanelManagerPanel = GameObject.Find("UISummaryButtonsPanelManager").GetComponent<UIPanelManager>();
-        UIPanelManager uiSummaryPanelsManagerPanel = GameObject.Find("UIScoreboardPanelManager").GetComponent<UIPanelManager>();
+        UIPanelManager summaryButtonsPanelManager = GameObject.Find("UISummaryButtonsPanelManager").GetComponent<UIPanelManager>();
+        UIPanelManager scoreboardPanelManager = GameObject.Find("UIScoreboardPanelManager").GetComponent<UIPanelManager>();
 
-        uiSummaryPanelsManagerPanel.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
-        uiPanelManagerPanel.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
+        scoreboardPanelManager.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
+        summaryButtonsPanelManager.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 
         UILogic.getInstance().getMainSubscreenObject().SetActive(true);
     }

@@ -61,15 +61,15 @@ public class UITitanArmoryLogic : MonoBehaviour
 		m_ChassisPanelChangeBtn = Find("ButtonTitanChassis").GetComponent<UIBtnChangePanel>();
 
 		// Get Window Group objects
-		string WindowGroup = "WindowGroup/MainWeaponWindow/";
+		string mainWeaponPrefix = "WindowGroup/MainWeaponWindow/";
 		m_MainWeaponWindow = Find("WindowGroup/MainWeaponWindow").gameObject;
 		m_MainWeaponImage = null;
-		m_MainWeaponImagePosition = Find(WindowGroup + "WeaponPrefabTransform").transform;
-		m_MainWeaponNameText = Find(WindowGroup + "WeaponNameText").GetComponent<LocalizedSpriteText>();
-		m_MainWeaponDescriptionText = Find(WindowGroup + "DescriptionText").GetComponent<LocalizedSpriteText>();
-		m_MainWeaponModTypeText = Find(WindowGroup + "ModTypeText").GetComponent<LocalizedSpriteText>();
-		m_MainWeaponWindowBtn = Find(WindowGroup + "ButtonMainWeaponWindow").GetComponent<UIBtnChangePanel>();
-		m_MainWeaponModIcon = Find(WindowGroup + "WeaponModificationImage").GetComponent<UIStateToggleBtn>();
+		m_MainWeaponImagePosition = Find(mainWeaponPrefix + "WeaponPrefabTransform").transform;
+		m_MainWeaponNameText = Find(mainWeaponPrefix + "WeaponNameText").GetComponent<LocalizedSpriteText>();
+		m_MainWeaponDescriptionText = Find(mainWeaponPrefix + "DescriptionText").GetComponent<LocalizedSpriteText>();
+		m_MainWeaponModTypeText = Find(mainWeaponPrefix + "ModTypeText").GetComponent<LocalizedSpriteText>();
+		m_MainWeaponWindowBtn = Find(mainWeaponPrefix + "ButtonMainWeaponWindow").GetComponent<UIBtnChangePanel>();
+		m_MainWeaponModIcon = Find(mainWeaponPrefix + "WeaponModificationImage").GetComponent<UIStateToggleBtn>();
 
 		m_OrdnanceWindow = Find("WindowGroup/OrdinanceWindow").gameObject;
 		m_OrdnanceTypeText = Find("WindowGroup/OrdinanceWindow/OrdinanceTypeText").GetComponent<LocalizedSpriteText>();
@@ -85,14 +85,14 @@ public class UITitanArmoryLogic : MonoBehaviour
 		m_CoreAbilityTypeText = Find("WindowGroup/CoreAbilityWindow/CoreAbilityTypeText").GetComponent<LocalizedSpriteText>();
 		m_CoreAbilityIcon = Find("WindowGroup/CoreAbilityWindow/CoreAbilityImage").GetComponent<UIStateToggleBtn>();
 
-		string GearWindow = "WindowGroup/GearWindow/";
+		string gearPrefix = "WindowGroup/GearWindow/";
 		m_GearWindow = Find("WindowGroup/GearWindow").gameObject;
-		m_GearType1Text = Find(GearWindow + "Gear1TypeTect").GetComponent<LocalizedSpriteText>();
-		m_GearType2Text = Find(GearWindow + "Gear2TypeText").GetComponent<LocalizedSpriteText>();
-		m_GearSlot1WindowBtn = Find(GearWindow + "ButtonGearSlot1Window").GetComponent<UIBtnChangePanel>();
-		m_GearSlot2WindowBtn = Find(GearWindow + "ButtonGearSlot2Window").GetComponent<UIBtnChangePanel>();
-		m_GearSlot1Icon = Find(GearWindow + "Gear1Image").GetComponent<UIStateToggleBtn>();
-		m_GearSlot2Icon = Find(GearWindow + "Gear2Image").GetComponent<UIStateToggleBtn>();
+		m_GearType1Text = Find(gearPrefix + "Gear1TypeTect").GetComponent<LocalizedSpriteText>();
+		m_GearType2Text = Find(gearPrefix + "Gear2TypeText").GetComponent<LocalizedSpriteText>();
+		m_GearSlot1WindowBtn = Find(gearPrefix + "ButtonGearSlot1Window").GetComponent<UIBtnChangePanel>();
+		m_GearSlot2WindowBtn = Find(gearPrefix + "ButtonGearSlot2Window").GetComponent<UIBtnChangePanel>();
+		m_GearSlot1Icon = Find(gearPrefix + "Gear1Image").GetComponent<UIStateToggleBtn>();
+		m_GearSlot2Icon = Find(gearPrefix + "Gear2Image").GetComponent<UIStateToggleBtn>();
 
 		m_LockedOverlayBG = Find("LockedOverlayBG").GetComponent<UIButton>();
 		m_LockedOverlayText = Find("LockedOverlayText").GetComponent<LocalizedSpriteText>();

@@ -92,16 +92,16 @@ namespace TelneTro
 			// The button stays hidden unless the description contains URL.
 			m_HyperlinkB.gameObject.SetActive(false);
 			
-			Transform tempT = m_ScrollList.transform.Find("Mover/MakingOfScrollListItemPrefab(Clone)/Description");
-			if (tempT != null)
+			Transform descriptionTransform = m_ScrollList.transform.Find("Mover/MakingOfScrollListItemPrefab(Clone)/Description");
+			if (descriptionTransform != null)
 			{
-				SpriteText tempST = m_ScrollList.transform.Find("Mover/MakingOfScrollListItemPrefab(Clone)/Description").GetComponent<SpriteText>();
-				int index = tempST.Text.IndexOf(URL);
+				SpriteText descriptionText = m_ScrollList.transform.Find("Mover/MakingOfScrollListItemPrefab(Clone)/Description").GetComponent<SpriteText>();
+				int index = descriptionText.Text.IndexOf(URL);
 				m_HyperlinkB.gameObject.SetActive(index != -1);
 				
 				if (index != -1)
 				{
-					Vector3 pos = tempST.GetInsertionPointPos(index);
+					Vector3 pos = descriptionText.GetInsertionPointPos(index);
 					// A zero position is treated as no insertion point, and the button keeps its
 					// last position.
 					if (pos != Vector3.zero)

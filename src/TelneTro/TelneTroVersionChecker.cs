@@ -93,7 +93,7 @@ namespace TelneTro
 				string[] currentAppSplitArray = AppController.Instance.AppVersion.Split(new char[] { '.', '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
 				string[] targetAppSplitArray = _targetAppStoreVersionString.Split(new char[] {'.', '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
 				int splitLength = (currentAppSplitArray.Length < targetAppSplitArray.Length) ? currentAppSplitArray.Length : targetAppSplitArray.Length;
-				bool versionMatch = false;
+				bool isUpdateAvailable = false;
 				for (int i=0; i<splitLength; i++)
 				{
 					int currentNumber = int.Parse(currentAppSplitArray[i]);
@@ -104,12 +104,12 @@ namespace TelneTro
 					}
 					else if (currentNumber < targetNumber)
 					{
-						versionMatch = true;
+						isUpdateAvailable = true;
 						break;
 					}
 				}
 
-				if (versionMatch == true)
+				if (isUpdateAvailable == true)
 				{
 					if (m_haveShownAppUpdateUI == false)
 					{

@@ -78,10 +78,10 @@ namespace TelneTro
             {
                 // This is the time since the last character was revealed, not since the animation
                 // began.
-                float curTime = (Time.time - m_animationStartTime);
+                float timeSinceLastChar = (Time.time - m_animationStartTime);
 
                 // If this is past the print delay
-                if (curTime > MAX_TEXT_DELAY_AFTER_PRINT_TIME)
+                if (timeSinceLastChar > MAX_TEXT_DELAY_AFTER_PRINT_TIME)
                 {
                     // Have we already reached the end animation?
                     if (m_charactersToAnimate <= m_stringToAnimate.Length)

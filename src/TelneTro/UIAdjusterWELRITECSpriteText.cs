@@ -18,8 +18,7 @@ namespace TelneTro
 		
 		protected override void runAdjustment()
 		{
-			bool flag = this.shouldDoAdjustment();
-			if (flag)
+			if (this.shouldDoAdjustment())
 			{
 				WELRITECSpriteText welriTecSpriteText = base.transform.GetComponent<WELRITECSpriteText>();
 				if (welriTecSpriteText == null)
