@@ -176,10 +176,10 @@ public class PilotToTitanTransition : MonoBehaviour {
 		switch (TelneTro.GameState.Instance.CurrentTeam)
 		{
 		case TelneTro.GameState.Team.IMC:
-			logoTexture = 	(Texture2D)Resources.Load("Textures/Factions/imc_logo") as Texture2D;
+			logoTexture = 	(Texture2D)Resources.Load("Textures/Factions/imc_logo");
 			break;
 		case TelneTro.GameState.Team.Militia:
-			logoTexture = 	(Texture2D)Resources.Load("Textures/Factions/mcor_logo") as Texture2D;
+			logoTexture = 	(Texture2D)Resources.Load("Textures/Factions/mcor_logo");
 			break;
 		case TelneTro.GameState.Team.None:
 		default:

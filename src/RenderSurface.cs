@@ -11,7 +11,7 @@ public class RenderSurface : MonoBehaviour
   private static int rtDepth = 24;
   private static RenderTextureFormat rtFormat = RenderTextureFormat.Default;
   private static List<RenderSurface> m_renderSurfaces = new List<RenderSurface>();
-  private static RenderTexture m_renderTexture = (RenderTexture) null;
+  private static RenderTexture m_renderTexture = null;
   public int rtHigh = 1024;
   public int rtLow = 512;
   public Camera renderCamera;
@@ -22,14 +22,14 @@ public class RenderSurface : MonoBehaviour
     // 1024x1024.
     int width = DeviceQualityController.Instance.CrrentQualityLevel == DeviceQualityController.Level.LOW ? this.rtLow : this.rtHigh;
     // Reuses the shared texture while its size still matches the quality level.
-    if (!((Object) RenderSurface.m_renderTexture == (Object) null) && RenderSurface.m_renderTexture.width == width)
+    if (!(RenderSurface.m_renderTexture == null) && RenderSurface.m_renderTexture.width == width)
       return;
     RenderSurface.m_renderTexture = new RenderTexture(width, width, RenderSurface.rtDepth, RenderSurface.rtFormat);
-    ((Object) RenderSurface.m_renderTexture).name = "MyRenderTexture " + (object) DeviceQualityController.Instance.CrrentQualityLevel;
+    RenderSurface.m_renderTexture.name = "MyRenderTexture " + DeviceQualityController.Instance.CrrentQualityLevel;
     if (RenderSurface.m_renderTexture.Create())
       return;
     // Null on failure, so the materials then receive no texture.
-    RenderSurface.m_renderTexture = (RenderTexture) null;
+    RenderSurface.m_renderTexture = null;
   }
 
   public void AttachRenderTexture()
@@ -37,15 +37,15 @@ public class RenderSurface : MonoBehaviour
     int count = RenderSurface.m_renderSurfaces.Count;
     // Pushes this surface unless it is already on top, and disables the camera of the surface it
     // covers.
-    if (count == 0 || (Object) RenderSurface.m_renderSurfaces[count - 1] != (Object) this)
+    if (count == 0 || RenderSurface.m_renderSurfaces[count - 1] != this)
     {
       if (count > 0)
         RenderSurface.m_renderSurfaces[count - 1].renderCamera.enabled = false;
       RenderSurface.m_renderSurfaces.Add(this);
     }
     this.CreateRenderTexture();
-    ((Renderer) this.renderer).material.SetTexture("_Background", (Texture) RenderSurface.m_renderTexture);
-    ((Renderer) this.renderer).material.mainTexture = (Texture) RenderSurface.m_renderTexture;
+    this.renderer.material.SetTexture("_Background", RenderSurface.m_renderTexture);
+    this.renderer.material.mainTexture = RenderSurface.m_renderTexture;
     this.renderCamera.enabled = false;
     this.renderCamera.targetTexture = RenderSurface.m_renderTexture;
     this.renderCamera.enabled = true;
@@ -53,7 +53,7 @@ public class RenderSurface : MonoBehaviour
 
   public void DetachRenderTexture()
   {
-    ((Renderer) this.renderer).material.mainTexture = (Texture) null;
+    this.renderer.material.mainTexture = null;
     this.renderCamera.enabled = false;
     // Pops the top entry whichever surface calls this; on an empty stack RemoveAt throws.
     RenderSurface.m_renderSurfaces.RemoveAt(RenderSurface.m_renderSurfaces.Count - 1);
@@ -62,7 +62,7 @@ public class RenderSurface : MonoBehaviour
     RenderSurface renderSurface = RenderSurface.m_renderSurfaces[RenderSurface.m_renderSurfaces.Count - 1];
     // The uncovered surface rebinds and recreates the texture if the quality level has changed.
     renderSurface.CreateRenderTexture();
-    ((Renderer) renderSurface.renderer).material.mainTexture = (Texture) RenderSurface.m_renderTexture;
+    renderSurface.renderer.material.mainTexture = RenderSurface.m_renderTexture;
     renderSurface.renderCamera.enabled = false;
     renderSurface.renderCamera.targetTexture = RenderSurface.m_renderTexture;
     renderSurface.renderCamera.enabled = true;

@@ -1008,8 +1008,7 @@ public class UIPilotArmoryLogic : MonoBehaviour
 			// If we're not updating the weapons, then we just want to keep the weapon prefabs around.
 			DestroyInstancedPrefabs(updateWeapons);
 			
-			GameState.Team nextTeam = GameState.Instance.CurrentTeam;
-			m_CurrentlyDisplayedPilotTeam = nextTeam;
+			m_CurrentlyDisplayedPilotTeam = GameState.Instance.CurrentTeam;
 			
 			var modelName = GetPilotModelName(pilotType, GameState.Instance.CurrentTeam, m_CurrentlyDisplayedPilotIsMale);
 			var bgImageName = GetPilotBgImageName(pilotType, GameState.Instance.CurrentTeam, m_CurrentlyDisplayedPilotIsMale);
@@ -1124,9 +1123,7 @@ public class UIPilotArmoryLogic : MonoBehaviour
 		
 		string teamString = (team == GameState.Team.IMC ? "IMC" : "MCOR");
 		string genderString = (isMale ? "Male" : "Female");
-		string name = string.Format(pilotType.model_id, teamString, genderString);
-		
-		return name;
+		return string.Format(pilotType.model_id, teamString, genderString);
 	}
 	
 	/// <summary>
@@ -1142,8 +1139,6 @@ public class UIPilotArmoryLogic : MonoBehaviour
 		
 		string teamString = (team == GameState.Team.IMC ? "imc" : "militia");
 		string genderString = (isMale ? "m" : "f");
-		string name = string.Format(pilotType.bgImage, teamString, genderString);
-		
-		return name;
+		return string.Format(pilotType.bgImage, teamString, genderString);
 	}
 }

@@ -26,20 +26,20 @@ namespace BrimeVo
         case DeviceQualityController.Level.LOW:
           // Integer division: 1024x768 with m_factor 2 gives 512x384; an m_factor of 0 throws.
           RenderTexture renderTexture = new RenderTexture(targetTexture.width / this.m_factor, targetTexture.height / this.m_factor, targetTexture.depth, targetTexture.format);
-          ((Object) renderTexture).name = ((Object) targetTexture).name + "_LOW";
+          renderTexture.name = targetTexture.name + "_LOW";
           foreach (Camera camera in this.m_cameraDoingRendering)
             camera.targetTexture = renderTexture;
           this.m_renderTextureMaterial.mainTexture = renderTexture;
           break;
         default:
           if (DeviceQualityController.Instance.CrrentQualityLevel != DeviceQualityController.Level.HIGH)
-            Debug.LogError((object) "Unhandled DeviceQualityController.Level");
+            Debug.LogError("Unhandled DeviceQualityController.Level");
           // HIGH keeps the original texture as it is.
-          this.m_renderTextureMaterial.mainTexture = (Texture) targetTexture;
+          this.m_renderTextureMaterial.mainTexture = targetTexture;
           break;
       }
       // Removes only this component, so the swap runs once.
-      Object.Destroy((Object) this);
+      Object.Destroy(this);
     }
   }
 }

@@ -242,14 +242,12 @@ namespace TelneTro
 
             // FRENCH gives URL + "/fr", ITALIAN gives URL + "/it", and any language not listed
             // gives URL + "/".
-            string lURL = URL + ((lLang == Language.FRENCH) ? "/fr" :
+            return URL + ((lLang == Language.FRENCH) ? "/fr" :
                 (lLang == Language.ITALIAN) ? "/it" :
                 (lLang == Language.SPANISH) ? "/es" :
                 (lLang == Language.GERMAN) ? "/de" :
                 (lLang == Language.POLISH) ? "/pl" :
                 "/");
-
-            return lURL;
         }
 
         private void HyperlinkAction(IUIObject obj)

@@ -5,7 +5,7 @@ namespace TelneTro
     public override string ToString()
     {
       // Appends order, which the base ToString leaves out.
-      return base.ToString() + ", order: " + (object) this.order;
+      return base.ToString() + ", order: " + this.order;
     }
   }
 }

@@ -143,13 +143,13 @@ namespace TelneTro
 			UITitleController.Instance.SetTitleAndShow("THE FINAL HOURS", true);
 			
 			// If a texture fails to load, the material keeps its current texture.
-			Texture2D appIconTexture = (Texture2D)Resources.Load("Textures/FinalHours/final_hours_app_icon") as Texture2D;
+			Texture2D appIconTexture = (Texture2D)Resources.Load("Textures/FinalHours/final_hours_app_icon");
 			if (appIconTexture != null)
 			{
 				m_FinalHoursAppIcon.renderer.material.SetTexture("_MainTex", appIconTexture);
 			}
 			
-			Texture2D titleTexture = (Texture2D)Resources.Load("Textures/FinalHours/final_hours_logo") as Texture2D;
+			Texture2D titleTexture = (Texture2D)Resources.Load("Textures/FinalHours/final_hours_logo");
 			if (titleTexture != null)
 			{
 				m_FinalHoursTitleImage.renderer.material.SetTexture("_MainTex", titleTexture);
