@@ -602,7 +602,7 @@ public class UIScoreboardPanelLogic : MonoBehaviour
         string challengesText = LocalizationManager.Instance.GetStringByTag("EOG_BUTTON_TITLE_2");
         challengesText = challengesText.Replace("(%s1)", "[{0}]");
         // The count shown is capped at 6: 9 challenge entries display as "[6]", 4 as "[4]".
-        challengesText = string.Format(challengesText, Mathf.Min(stats.ChallengeEntries.Count, 6));
+        challengesText = string.Format(challengesText, Mathf.Min(stats.ChallengeEntries.Count, UISummaryChallengesLogic.MAX_SUMMARY_CHALLENGES_ENTRIES));
         challenges.Text = challengesText;
     }
 
