@@ -31,15 +31,13 @@ public class FFReflection
 	}
 	
 	/// <summary>
-	/// eventName is looked up as a method name. A missing method gives a null MethodInfo.
+	/// A missing method gives a null MethodInfo.
 	/// </summary>
-	public static Delegate CreateDelegate(Type objectType, string eventName, Type delegateType, bool ignoreCase)
+	public static Delegate CreateDelegate(Type objectType, string methodName, Type delegateType, bool throwOnBindFailure)
 	{
-		MethodInfo methodInfo = objectType.GetMethod(eventName);
-		// With this overload the bool means throw on bind failure, not case handling. When false,
-		// a failed bind returns null.
-		Delegate generatedDelegate = Delegate.CreateDelegate(delegateType, methodInfo, ignoreCase);
-		return generatedDelegate;
+		MethodInfo methodInfo = objectType.GetMethod(methodName);
+		// When throwOnBindFailure is false, a failed bind returns null.
+		return Delegate.CreateDelegate(delegateType, methodInfo, throwOnBindFailure);
 	}
 	
 	public static MethodInfo GetMethodInfo(Delegate d)

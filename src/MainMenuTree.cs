@@ -171,24 +171,24 @@ public class MainMenuTree : MonoBehaviour
         universeRoot.transform.parent = intelRoot.transform;
         universeRoot.transform.localPosition = Vector3.zero;
 
-        CascadeMenuItem universeMenu_singleplayer = createMenuItem("THE FRONTIER", 5, 1); // specific assignment
-        CascadeMenuItem universeMenu_multiplayer = createMenuItem("HISTORY OF THE CONFLICT", 1, 2);
+        CascadeMenuItem universeMenu_frontier = createMenuItem("THE FRONTIER", 5, 1); // specific assignment
+        CascadeMenuItem universeMenu_history = createMenuItem("HISTORY OF THE CONFLICT", 1, 2);
         CascadeMenuItem universeMenu_factions = createMenuItem("FACTIONS", 2, 3);
         CascadeMenuItem universeMenu_characters = createMenuItem("CHARACTERS", 3, 4);
         CascadeMenuItem universeMenu_tech = createMenuItem("TECH", 4, 5);
 
         // specific tags
-        AddNavPathSetterForMenuItem(universeMenu_singleplayer, new string[] { "MAIN MENU", "INTEL", "UNIVERSE" });
+        AddNavPathSetterForMenuItem(universeMenu_frontier, new string[] { "MAIN MENU", "INTEL", "UNIVERSE" });
         
-        UIBtnChangePanel button_universeSingleplayer = universeMenu_singleplayer.gameObject.GetComponent<UIBtnChangePanel>();
-        button_universeSingleplayer.panelManager = mainSubscreenPanelManager;
-        button_universeSingleplayer.panel = "LoreInfoPanel";
-        button_universeSingleplayer.AddButtonActionDelegate(DelegateShowFrontiers);
+        UIBtnChangePanel button_universeFrontier = universeMenu_frontier.gameObject.GetComponent<UIBtnChangePanel>();
+        button_universeFrontier.panelManager = mainSubscreenPanelManager;
+        button_universeFrontier.panel = "LoreInfoPanel";
+        button_universeFrontier.AddButtonActionDelegate(DelegateShowFrontiers);
 
-        UIBtnChangePanel button_universeMultiplayer = universeMenu_multiplayer.gameObject.GetComponent<UIBtnChangePanel>();
-        button_universeMultiplayer.panelManager = mainSubscreenPanelManager;
-        button_universeMultiplayer.panel = "LoreInfoPanel";
-        button_universeMultiplayer.AddButtonActionDelegate(DelegateShowHistories);
+        UIBtnChangePanel button_universeHistory = universeMenu_history.gameObject.GetComponent<UIBtnChangePanel>();
+        button_universeHistory.panelManager = mainSubscreenPanelManager;
+        button_universeHistory.panel = "LoreInfoPanel";
+        button_universeHistory.AddButtonActionDelegate(DelegateShowHistories);
     
         UIBtnChangePanel button_universeCharacters = universeMenu_characters.gameObject.GetComponent<UIBtnChangePanel>();
         button_universeCharacters.panelManager = mainSubscreenPanelManager;
@@ -206,8 +206,8 @@ public class MainMenuTree : MonoBehaviour
         button_universeTechnology.AddButtonActionDelegate(DelegateShowTech);
 
 
-        subIntelButton_universe.subItems.Add(universeMenu_singleplayer);
-        subIntelButton_universe.subItems.Add(universeMenu_multiplayer);
+        subIntelButton_universe.subItems.Add(universeMenu_frontier);
+        subIntelButton_universe.subItems.Add(universeMenu_history);
         subIntelButton_universe.subItems.Add(universeMenu_characters);
         subIntelButton_universe.subItems.Add(universeMenu_factions);
         subIntelButton_universe.subItems.Add(universeMenu_tech);
@@ -557,11 +557,11 @@ public class MainMenuTree : MonoBehaviour
     /// Phones only, and only on the first button of each level. The last tag becomes the title: {
     /// "MAIN MENU", "INTEL", "UNIVERSE" } shows "UNIVERSE". The tags are copied into a new list.
     /// </summary>
-    private void AddNavPathSetterForMenuItem(CascadeMenuItem intelItem, string[] navPathTags)
+    private void AddNavPathSetterForMenuItem(CascadeMenuItem menuItem, string[] navPathTags)
     {
         if (BuildInfo.IsPhoneBuild())
         {
-            UISetNavigationPath setter = intelItem.gameObject.AddComponent<UISetNavigationPath>();
+            UISetNavigationPath setter = menuItem.gameObject.AddComponent<UISetNavigationPath>();
             if (BuildInfo.IsPhoneBuild()) setter.useLastPathComponentAsTitle = true;
 
             // apply the nav path using passed in tags

@@ -12,32 +12,32 @@ public class StatisticRatioDataText : StatisticViewText
 	
 	public override void UpdateText()
 	{
-		string part1 = GetStringStatValueFromKey(m_RatioNumerator);
-		string part2 = GetStringStatValueFromKey(m_RatioDenominator);
+		string numeratorText = GetStringStatValueFromKey(m_RatioNumerator);
+		string denominatorText = GetStringStatValueFromKey(m_RatioDenominator);
 		string prettyNumber = string.Empty;
 		// A missing or empty stat, or one that fails to parse, leaves the text empty.
-		if (part1 != null && part2 != null && part1.Length > 0 && part2.Length > 0)
+		if (numeratorText != null && denominatorText != null && numeratorText.Length > 0 && denominatorText.Length > 0)
 		{
-			float number1 	= 0;
-			float number2 	= 0;
-			bool isPart1 = WELRITECConvert.StringToFloat(part1, out number1, true);
-			bool isPart2 = WELRITECConvert.StringToFloat(part2, out number2, true);
+			float numerator 	= 0;
+			float denominator 	= 0;
+			bool validNumerator = WELRITECConvert.StringToFloat(numeratorText, out numerator, true);
+			bool validDenominator = WELRITECConvert.StringToFloat(denominatorText, out denominator, true);
 			
-			if (isPart1 && isPart2)
+			if (validNumerator && validDenominator)
 			{
 				// A zero denominator shows 0.0 instead of dividing. For example, 7 over 2 shows
 				// 3.5.
-				if (number2 == 0)
+				if (denominator == 0)
 				{
-					number1 = 0;
-					number2 = 0;
+					numerator = 0;
+					denominator = 0;
 				}
 				else
 				{
-					number1 = (number1 / number2);
-					number2 = 1;
+					numerator = (numerator / denominator);
+					denominator = 1;
 				}
-				prettyNumber = string.Format("{0:0.0}", number1); // round number to 1 dp
+				prettyNumber = string.Format("{0:0.0}", numerator); // round number to 1 dp
 			}
 		}
 		spriteText.Text = prettyNumber;

@@ -71,7 +71,7 @@ public class StatisticViewText : MonoBehaviour {
         m_NumeratorString = GetStringStatValueFromKey(m_Numerator);
         m_DenominatorString = GetStringStatValueFromKey(m_Denominator);
 		
-		string percentFormat = null;
+		string ratioText = null;
         if (m_NumeratorString != null && m_DenominatorString != null && m_NumeratorString.Length > 0 && m_DenominatorString.Length > 0) {
 			float numeratorValue = 0.0f;
 			float denomintorValue = 0.0f;
@@ -93,9 +93,9 @@ public class StatisticViewText : MonoBehaviour {
                         accuracy = Mathf.Min(accuracy, 1.0f);
 					}
 					
-                    percentFormat = string.Format("{0:P0}", accuracy);
+                    ratioText = string.Format("{0:P0}", accuracy);
 				} else {
-					percentFormat = string.Format("{0:F1}", accuracy);
+					ratioText = string.Format("{0:F1}", accuracy);
 				}
             }
         }
@@ -118,9 +118,9 @@ public class StatisticViewText : MonoBehaviour {
         // {3} is null when no ratio was computed.
         string formattedString = m_Statistic1String;
         if (m_FormatString != null && m_FormatString.Length > 0) {
-            formattedString = string.Format(m_FormatString, m_Statistic1String, m_Statistic2String, statAggregated, percentFormat);
-        } else if (percentFormat != null) {
-            formattedString = percentFormat;
+            formattedString = string.Format(m_FormatString, m_Statistic1String, m_Statistic2String, statAggregated, ratioText);
+        } else if (ratioText != null) {
+            formattedString = ratioText;
         } else if (m_Statistic2String != null && m_Statistic2String.Length > 0) {
             // With no format and no ratio, the two stats are shown as "a / b".
             formattedString = m_Statistic1String + " / " + m_Statistic2String;

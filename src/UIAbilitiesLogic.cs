@@ -168,26 +168,26 @@ public class UIAbilitiesLogic : MonoBehaviour
 		m_ScrollList.ClearList(true);
 		int currentItemIndex = resetScrollList ? 0 : CurrentAbilityIndex;
 		
-		foreach(TelneTroGear titanGear in m_GearList)
+		foreach(TelneTroGear gear in m_GearList)
 		{
 			string fileName;
 			string subTitle = string.Empty;
 
 			// Only tiers "1" and "2" get a sub-title. Any other tier leaves it empty, which hides
 			// the category text of the item.
-			if(titanGear.tier == "1")
+			if(gear.tier == "1")
 			{
 				subTitle = "TIER 1";
 			}
-			else if(titanGear.tier == "2")
+			else if(gear.tier == "2")
 			{
 				subTitle = "TIER 2";
 			}
 
-			fileName = "Textures/GearIcons/" + titanGear.dataId;
+			fileName = "Textures/GearIcons/" + gear.dataId;
 			Texture2D texture = Resources.Load (fileName) as Texture2D;
 
-			AddNewListItemWithInfo(titanGear.name, subTitle, titanGear.description, texture, m_ListItemKitPrefab);
+			AddNewListItemWithInfo(gear.name, subTitle, gear.description, texture, m_ListItemKitPrefab);
 		}
 
 		m_ScrollList.ScrollToItem(currentItemIndex, 0.1f);

@@ -49,7 +49,7 @@ public class UILogic : MonoBehaviour
 	/// Set when the dropdown button is pressed while the dropdown is open, so the next Update skips
 	/// its close-on-release check once.
 	/// </summary>
-	private bool XBDropdownState = false;
+	private bool m_skipNextDropdownClose = false;
 
 	private string xbDisconnectText = "DISCONNECT";
 	private string xbConnectText = "CONNECT";
@@ -168,8 +168,8 @@ public class UILogic : MonoBehaviour
 	{
 		// A mouse release anywhere closes the dropdown, except in the one Update right after the
 		// dropdown button fired, so that press does not close it again.
-		if (XBDropdownState) {
-			XBDropdownState = false;
+		if (m_skipNextDropdownClose) {
+			m_skipNextDropdownClose = false;
 		}
 		else if (Input.GetMouseButtonUp(0)) {
 			CloseXBConnectionDropdownPanel();
@@ -191,7 +191,7 @@ public class UILogic : MonoBehaviour
 	void DelegateXBDropdown (IUIObject obj)
 	{
 		if(dropDownPM.CurrentPanel != null && dropDownPM.CurrentPanel.gameObject.activeInHierarchy)
-			XBDropdownState = true;
+			m_skipNextDropdownClose = true;
 	}
 	
 	public GameObject getMainSubscreenObject()
@@ -453,7 +453,7 @@ public class UILogic : MonoBehaviour
 		// animation to finish.
 		BackgroundUILogic.Instance.FadeOutInitialBgImgToBlack(() => 
 		{ 
-			UIPilotTitanHudLogic.Instance.RunArmAnimationIfNotActive(XBLSignInSuccess2); 
+			UIPilotTitanHudLogic.Instance.RunArmAnimationIfNotActive(OnSignInArmAnimationDone); 
 		});
 
 		// Remember user selection for XBOX-LIVE Auto-Signin
@@ -461,7 +461,7 @@ public class UILogic : MonoBehaviour
 		WELRITEC.PlayerPrefs.Flush();
 	}
 
-	void XBLSignInSuccess2()
+	void OnSignInArmAnimationDone()
 	{
 		if (autoXBConnect)
 		{
@@ -801,8 +801,8 @@ public class UILogic : MonoBehaviour
 			// "02:05".
 			string countdown_str = string.Format("{0:00}:{1:00}",  ((countdownTimerRemaining / 60) % 60), (countdownTimerRemaining % 60) );
 			// Includes inactive children, so the label text is updated even while it is hidden.
-			SpriteText[] visibleLabels = onlineLobbyPanel.GetComponentsInChildren<SpriteText>(true);
-			foreach(SpriteText child in visibleLabels) {
+			SpriteText[] labels = onlineLobbyPanel.GetComponentsInChildren<SpriteText>(true);
+			foreach(SpriteText child in labels) {
 				if (child.name.Equals("CountdownTimer")) {
 					child.Text = countdown_str;
 				}

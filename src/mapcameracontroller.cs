@@ -107,20 +107,20 @@ public class MapCameraController : MonoBehaviour {
         var delta=(camera.ViewportToWorldPoint(position)-MapController.Instance.transform.position);
         delta.z=0;
         float mindist=Mathf.Infinity;
-        GameObject choose=null;
+        GameObject nearestIcon=null;
         foreach (KeyValuePair<int, MapIconController> icon in MapIconController.Components) {
             MapIconController mic=icon.Value;
             float dist=(delta-mic.gameObject.transform.localPosition).sqrMagnitude;
             if(dist<mindist) {
                 mindist=dist;
-                choose=mic.ElementByKey("Icon");
+                nearestIcon=mic.ElementByKey("Icon");
             }
         }
-        if (choose!=null) {
+        if (nearestIcon!=null) {
             // Locks onto the nearest icon only if the tap lies inside its rendered bounds; depth
             // 10 keeps z from mattering. Otherwise the bare point is followed.
-            if (new Bounds(choose.renderer.bounds.center,new Vector3(choose.renderer.bounds.extents.x*2.0f,choose.renderer.bounds.extents.y*2.0f,10)).Contains(delta+MapController.Instance.transform.position)) {
-                CameraFocus.OnObject(choose.transform.parent.gameObject);            
+            if (new Bounds(nearestIcon.renderer.bounds.center,new Vector3(nearestIcon.renderer.bounds.extents.x*2.0f,nearestIcon.renderer.bounds.extents.y*2.0f,10)).Contains(delta+MapController.Instance.transform.position)) {
+                CameraFocus.OnObject(nearestIcon.transform.parent.gameObject);            
             }
             else {
                 CameraFocus.OnPosition(delta);

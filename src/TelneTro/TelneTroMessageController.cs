@@ -117,49 +117,49 @@ namespace TelneTro {
 					MapController.Instance.MapUpdate(msgType, msg);
 					
 				} else if (msgType == "Event") {
-                    // Holds the event name, not an argument. Events not matched below are ignored.
-                    string arg0 = msg["eventName"];
-                    if (arg0 == "titanEmbark") {
+                    // Events not matched below are ignored.
+                    string eventName = msg["eventName"];
+                    if (eventName == "titanEmbark") {
                         detectEmbark((string)msg["arg0"]);
                         // Set even when the titan class is empty and the class itself is left
                         // unchanged.
                         GameState.Instance.IsPlayerClassTransitioning = true;
-                    } else if (arg0 == "titanDisembark") {
+                    } else if (eventName == "titanDisembark") {
                         detectDisembark();
                         GameState.Instance.IsPlayerClassTransitioning = true;
-                    } else if (arg0 == "playerClassChange") {
+                    } else if (eventName == "playerClassChange") {
                         GameState.Instance.IsPlayerClassTransitioning = false;
                         detectPlayerClassChange((string)msg["arg0"]);
-                    } else if (arg0 == "playerAlive") {
+                    } else if (eventName == "playerAlive") {
                         detectIsAliveChange(true);
-                    } else if (arg0 == "playerDead") {
+                    } else if (eventName == "playerDead") {
                         detectIsAliveChange(false);
-                    } else if (arg0 == "GameSummary") {
+                    } else if (eventName == "GameSummary") {
                         detectGameSummaryEvent(true);
                     }
 
                     //** MATCH EVENTS ******
-                    else if (arg0 == "RoundVictory") {
+                    else if (eventName == "RoundVictory") {
                         MatchEventDialog.Instance.ShowDialog(MatchEventDialog.MatchEvent.ROUND_WIN);
                         // Round results end only the round. Match results below end only the
                         // match.
                         GameState.Instance.RoundActive = false;
-                    } else if (arg0 == "RoundDraw") {
+                    } else if (eventName == "RoundDraw") {
                         MatchEventDialog.Instance.ShowDialog(MatchEventDialog.MatchEvent.ROUND_DRAW);
                         GameState.Instance.RoundActive = false;
-                    } else if (arg0 == "RoundDefeat") {
+                    } else if (eventName == "RoundDefeat") {
                         MatchEventDialog.Instance.ShowDialog(MatchEventDialog.MatchEvent.ROUND_LOSS);
                         GameState.Instance.RoundActive = false;
-                    } else if (arg0 == "MatchVictory") {
+                    } else if (eventName == "MatchVictory") {
                         MatchEventDialog.Instance.ShowDialog(MatchEventDialog.MatchEvent.MATCH_WIN);
                         GameState.Instance.MatchActive = false;
-                    } else if (arg0 == "MatchDraw") {
+                    } else if (eventName == "MatchDraw") {
                         MatchEventDialog.Instance.ShowDialog(MatchEventDialog.MatchEvent.MATCH_DRAW);
                         GameState.Instance.MatchActive = false;
-                    } else if (arg0 == "MatchDefeat") {
+                    } else if (eventName == "MatchDefeat") {
                         MatchEventDialog.Instance.ShowDialog(MatchEventDialog.MatchEvent.MATCH_LOSS);
                         GameState.Instance.MatchActive = false;
-                    } else if (arg0 == "SwitchingSides") {
+                    } else if (eventName == "SwitchingSides") {
                         MatchEventDialog.Instance.ShowDialog(MatchEventDialog.MatchEvent.HALFTIME);
                         GameState.Instance.RoundActive = false;
                     }
@@ -302,12 +302,12 @@ namespace TelneTro {
         private void detectCountdowns(JSONNode countdownNode, JSONNode gameStateProperties) {
             // -1 means no countdown. It is written on every heartbeat, so a missing countdown
             // clears the timer.
-            int num = -1;
+            int countdown = -1;
             if(countdownNode != null && gameStateProperties != null) {
                 if(GameState.Instance.CurrentState == GameState.State.Playing) {
                     string countStr = countdownNode["round"];
                     if(countStr != null) {
-                        num = Convert.ToInt32(countStr);
+                        countdown = Convert.ToInt32(countStr);
                     }
                 }
                 else {
@@ -318,12 +318,12 @@ namespace TelneTro {
                         //make sure this is the current level countdown
                         string nextLevel = gameStateProperties["nextLevel"];
                         if(nextLevel != null) {
-                            num = Convert.ToInt32(countStr);
+                            countdown = Convert.ToInt32(countStr);
                         }
                     }
                 }
             }
-            GameState.Instance.CountDownTimer = num;
+            GameState.Instance.CountDownTimer = countdown;
         }
 
 		/// <summary>
@@ -466,16 +466,16 @@ namespace TelneTro {
             AppController.Instance.GameSummaryEvent();
         }
 		
-		private void detectIsCampaignMapChange(string state) {
+		private void detectIsCampaignMapChange(string gameType) {
 			// A missing game type leaves the current type unchanged. Any unrecognised value
 			// becomes Private.
-			if(state == null){
+			if(gameType == null){
 				return;
 			}			
-			if(state.Equals("campaign")) {
+			if(gameType.Equals("campaign")) {
 				GameState.Instance.CurrentGameType = GameState.GameType.Campaign;
 			}
-			else if(state.Equals("classic")) {
+			else if(gameType.Equals("classic")) {
 				GameState.Instance.CurrentGameType = GameState.GameType.Classic;
 			}
 			else {
@@ -519,17 +519,17 @@ namespace TelneTro {
 		/// Receives the global properties node from the heartbeat. An empty mode is passed on as
 		/// null.
 		/// </summary>
-		private void detectGameModeChange(JSONNode gameStateProperties) {			
-			string gameType = null;
-			if(gameStateProperties != null) {
-				gameType = (string) gameStateProperties["gameMode"];
+		private void detectGameModeChange(JSONNode globalProperties) {			
+			string gameMode = null;
+			if(globalProperties != null) {
+				gameMode = (string) globalProperties["gameMode"];
 			}
 			
-			if(gameType != null && gameType.Equals(string.Empty)) {
-				gameType = null;
+			if(gameMode != null && gameMode.Equals(string.Empty)) {
+				gameMode = null;
 			}
 			
-			GameState.Instance.setGameMode(gameType);
+			GameState.Instance.setGameMode(gameMode);
 		}
 		
 		private void detectGameControlsChanged(JSONArray controlsArray) {			

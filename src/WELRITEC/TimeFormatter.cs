@@ -18,19 +18,19 @@ namespace WELRITEC
             // and 30 minutes.
             var minutes = (int)((timeInHours - Mathf.Floor(hours)) * 60);
 
-            string formatString;
+            string formatted;
             if (hours >= 24)
             {
                 var days = Mathf.FloorToInt(hours / 24.0f);
                 hours = hours % 24;
-                formatString = string.Format(dhmFormatString, days, hours, minutes);
+                formatted = string.Format(dhmFormatString, days, hours, minutes);
             }
             else
             {
-                formatString = string.Format(hmFormatString, hours, minutes);
+                formatted = string.Format(hmFormatString, hours, minutes);
             }
 
-            return formatString;
+            return formatted;
         }
 
         // Format a time, given in seconds, into a sctring that is HOURS H MINUTES M.
@@ -52,19 +52,19 @@ namespace WELRITEC
                 minutes -= 60;
             }
 
-            string formatString;
+            string formatted;
             if (hours >= 24)
             {
                 var days = Mathf.FloorToInt(hours / 24.0f);
                 hours = hours % 24;
-                formatString = string.Format(dhmFormatString, days, hours, minutes);
+                formatted = string.Format(dhmFormatString, days, hours, minutes);
             }
             else
             {
-                formatString = string.Format(hmFormatString, hours, minutes);
+                formatted = string.Format(hmFormatString, hours, minutes);
             }
 
-            return formatString;
+            return formatted;
         }
 
         // Get the format string for DHM that uses the current language's format 
