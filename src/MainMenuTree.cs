@@ -606,7 +606,7 @@ public class MainMenuTree : MonoBehaviour
                         citem.isButtonActive = false;
                         citem.isButtonExpanded = false;
                         citem.gameObject.SetActive(false);
-                        if ((bool)citem.GetComponent<UIRadioBtnChangePanel>())
+                        if (citem.GetComponent<UIRadioBtnChangePanel>())
                         {
                             citem.GetComponent<UIRadioBtnChangePanel>().Value = false;
                         }
@@ -861,7 +861,7 @@ public class MainMenuTree : MonoBehaviour
                     item.isButtonActive = false;
                     item.isButtonExpanded = false;
                     item.gameObject.SetActive(false);
-                    if ((bool)item.GetComponent<UIRadioBtnChangePanel>())
+                    if (item.GetComponent<UIRadioBtnChangePanel>())
                     {
                         item.GetComponent<UIRadioBtnChangePanel>().Value = false;
                     }
@@ -880,7 +880,7 @@ public class MainMenuTree : MonoBehaviour
         else
         {
             // if the object is clicked and is already expanded, clear it by setting all buttons to 'not expanded'
-            if ((button as CascadeMenuItem).isButtonExpanded == true)
+            if (button.isButtonExpanded == true)
             {
                 collapseCascade(button);
             }
@@ -977,7 +977,7 @@ public class MainMenuTree : MonoBehaviour
             bI.isButtonExpanded = false;
 
             // sometimes the radiobutton doesn't match with it's state
-            if ((bool)bI.GetComponent<UIRadioBtnChangePanel>())
+            if (bI.GetComponent<UIRadioBtnChangePanel>())
             {
                 bI.GetComponent<UIRadioBtnChangePanel>().Value = false;
             }
@@ -994,7 +994,7 @@ public class MainMenuTree : MonoBehaviour
                 CascadeMenuItem bbI = bI.subItems[j];
                 bbI.isButtonActive = false;
 
-                if ((bool)bbI.GetComponent<UIRadioBtnChangePanel>())
+                if (bbI.GetComponent<UIRadioBtnChangePanel>())
                 {
                     bbI.GetComponent<UIRadioBtnChangePanel>().Value = false;
                 }
@@ -1103,13 +1103,11 @@ public class MainMenuTree : MonoBehaviour
         {
             // One-time notice. The default "F" means not yet shown, and "T" is stored after the
             // dialog so it appears only once per saved data.
-            Color dialogTextColor = TFConfig.GENERIC_DIALOG_TEXT_COLOR;
             string dialogTextColorHexString = string.Empty;
-            WELRITECConvert.colorToHexString(dialogTextColor, out dialogTextColorHexString, true);
+            WELRITECConvert.colorToHexString(TFConfig.GENERIC_DIALOG_TEXT_COLOR, out dialogTextColorHexString, true);
 
-            Color tinyGreyTextColor = TFConfig.GREY_TEXT_COLOR;
             string tinyGreyTextColorHexString = string.Empty;
-            WELRITECConvert.colorToHexString(tinyGreyTextColor, out tinyGreyTextColorHexString, true);
+            WELRITECConvert.colorToHexString(TFConfig.GREY_TEXT_COLOR, out tinyGreyTextColorHexString, true);
 
             // The hex values are wrapped as "[#...]" color markup. The title shows in the dialog
             // color, and anything after it in grey.

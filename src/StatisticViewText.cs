@@ -106,8 +106,7 @@ public class StatisticViewText : MonoBehaviour {
         if (m_aggregatedStatistics != null && m_aggregatedStatistics.Count > 0) {
 			foreach (var aggregatedStat in m_aggregatedStatistics)
 			{
-                float statAggregatedValue = GetFloatStatValueFromKey(aggregatedStat);
-                statAggregated += statAggregatedValue;
+                statAggregated += GetFloatStatValueFromKey(aggregatedStat);
 			}
 			if (m_TreatAggregateAsAverage) {
                 statAggregated = statAggregated / m_aggregatedStatistics.Count;

@@ -194,9 +194,7 @@ public class EndOfGameDataManager {
 		}
 
 
-		EOGStats returnStats = new EOGStats(winningTeam, datePlayed, previousXPInt32, newXPInt32, scoreboard, xpEarnedEntries, challengeEntries);
-		
-		return returnStats;
+		return new EOGStats(winningTeam, datePlayed, previousXPInt32, newXPInt32, scoreboard, xpEarnedEntries, challengeEntries);
 	}
 	#endregion
 

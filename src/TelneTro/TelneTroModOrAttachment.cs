@@ -8,11 +8,8 @@ namespace TelneTro
 
     public bool IsAttachment()
     {
-      bool flag = false;
       // Only exact lowercase "true" counts; the default "false" gives false.
-      if (this.is_attachment.Equals("true"))
-        flag = true;
-      return flag;
+      return this.is_attachment.Equals("true");
     }
   }
 }

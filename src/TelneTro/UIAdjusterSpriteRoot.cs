@@ -19,8 +19,7 @@ namespace TelneTro
 		
 		protected override void runAdjustment()
 		{
-			bool flag = this.shouldDoAdjustment();
-			if (flag)
+			if (this.shouldDoAdjustment())
 			{
 				SpriteRoot spriteRoot = base.transform.GetComponent<SpriteRoot>();
 				if (spriteRoot == null)
