@@ -1010,14 +1010,14 @@ public class UILogic : MonoBehaviour
 	{
 		List<TelneTroWeapon> weaponList = UniverseDataManager.Instance.GetAllPilotWeapons().Cast<TelneTroWeapon>().ToList();
 		List<TelneTroOrdnance> ordnanceList = UniverseDataManager.Instance.GetAllPilotOrdnance().Cast<TelneTroOrdnance>().ToList();
-		UIStatsWeaponsLogic.Instance.SetWeaponList(weaponList, ordnanceList, 0);
+		UIStatsWeaponsLogic.Instance.SetWeaponList(weaponList, ordnanceList, (int)WEAPON_TYPE.PILOT);
 	}
 
 	private void SetTitanWeaponStats()
 	{
 		List<TelneTroWeapon> weaponList = UniverseDataManager.Instance.GetAllTitanWeapons().Cast<TelneTroWeapon>().ToList();
 		List<TelneTroOrdnance> ordnanceList = UniverseDataManager.Instance.GetAllTitanOrdnance().Cast<TelneTroOrdnance>().ToList();
-		UIStatsWeaponsLogic.Instance.SetWeaponList(weaponList, ordnanceList, 1);
+		UIStatsWeaponsLogic.Instance.SetWeaponList(weaponList, ordnanceList, (int)WEAPON_TYPE.TITAN);
 	}
 
 	public void ShowYouAreDead()
