@@ -290,20 +290,27 @@ public class MapController : InputController
 		MapIconController.Initialize();
 	}
 	
-	void tapDelegate(Vector2 position)
+	/// <summary>
+	/// Once loaded, stops every coroutine on this component, including a momentum run and a
+	/// pending BringInMapWhenReady. Following, tapping or zooming while CreateMap is still running
+	/// must not cancel the load.
+	/// </summary>
+	void StopCoroutinesOnceLoaded()
 	{
-		// Once loaded, this stops every coroutine on this component, including a momentum run and
-		// a pending BringInMapWhenReady. A CreateMap still loading is left running.
 		if( MapState == MapLoadState.Loaded )
 			StopAllCoroutines();
+	}
+
+	void tapDelegate(Vector2 position)
+	{
+		StopCoroutinesOnceLoaded();
 		camController.Follow(position);
 		camController.Momentum = Vector2.zero;
 	}
 	
 	void doubleTapDelegate(Vector2 position)
 	{
-		if( MapState == MapLoadState.Loaded )
-			StopAllCoroutines();
+		StopCoroutinesOnceLoaded();
 		StartCoroutine(camController.ZoomAbs());
 		camController.Follow(position);
 		camController.Momentum = Vector2.zero;
@@ -311,16 +318,14 @@ public class MapController : InputController
 	
 	void pinchDelegate(Vector2 delta)
 	{
-		if( MapState == MapLoadState.Loaded )
-			StopAllCoroutines();
+		StopCoroutinesOnceLoaded();
 		camController.ZoomRel(delta);
 		camController.Momentum = Vector2.zero;
 	}
 	
 	void panDelegate(Vector2 delta)
 	{
-		if( MapState == MapLoadState.Loaded )
-			StopAllCoroutines();
+		StopCoroutinesOnceLoaded();
 		// A zero delta keeps the current follow target. The momentum is still reset to zero below.
 		if(delta.x != 0 || delta.y != 0) {
 			camController.Follow(null);
@@ -386,10 +391,7 @@ public class MapController : InputController
 	{
 		if (c != null)
 		{
-			// Coroutines are stopped only once loaded. Following the player while CreateMap is
-			// still running must not cancel the load.
-			if( MapState == MapLoadState.Loaded )
-				StopAllCoroutines();
+			StopCoroutinesOnceLoaded();
 			camController.Follow(c.gameObject);
 			camController.Momentum = Vector2.zero;
 		}
