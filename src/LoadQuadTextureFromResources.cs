@@ -16,10 +16,9 @@ public class LoadQuadTextureFromResources : MonoBehaviour
 
     private Texture loadedTexture;
     /// <summary>
-    /// Defaults to true, so in ON_ENABLE_DISABLE mode the enable right after Awake loads nothing;
-    /// loading starts from the second enable.
+    /// When set, the enable right after Awake loads nothing; loading starts from the second enable.
     /// </summary>
-    public bool ignoreFirstEnable = true;
+    public bool ignoreFirstEnable;
 
     // Load our texture.
     private void Awake()

@@ -914,7 +914,8 @@ public class UILogic : MonoBehaviour
 	
 	void OnLoadMapImageBgFail(string bundleName, AssetBundle bundle)
 	{
-		var currentLevel = UniverseDataManager.Instance.GetMapByDataId(GameState.Instance.CurrentLevelId);
+		// The level requested, resolved as the success handler does.
+		var currentLevel = UniverseDataManager.Instance.GetMapByDataId(GameState.Instance.NextLevelId == null ? GameState.Instance.CurrentLevelId : GameState.Instance.NextLevelId) ?? UniverseDataManager.Instance.GetMapByDataId("unknown_map");
 		SmartGlassController.Instance.NativeLog(SmartGlassController.LogLevel.ERROR, 
 			"Loading LiveRootPanel/MapBG for " + currentLevel.image + " in bundle " + bundleName + " failed");
 		// On failure the text description still shows, without a background image.

@@ -54,6 +54,7 @@ public class BaselineAndDeltas
 	[InlineData("one short", false)]
 	[InlineData("plus a name outside the allow-list", true)]
 	[InlineData("without Start", true)]
+	[InlineData("a Start right after the Finish", true)]
 	public void BaselineIsTakenOnlyWithExactly2005AllowedNames(string variant, bool taken)
 	{
 		string mark = (20000 + variant.Length).ToString();
@@ -62,6 +63,7 @@ public class BaselineAndDeltas
 		if (variant == "one short") lines = lines.Select(l => l.Replace(first + ",", "")).ToList();
 		if (variant.StartsWith("plus")) lines = lines.Select(l => l.Replace(first, first + ",[\"9999\",\"not.a.stat\",\"1\"]")).ToList();
 		if (variant == "without Start") lines.RemoveAt(0);
+		if (variant.EndsWith("Finish")) lines.Add(lines[0]);
 		PlayerPrefs.SetString("xp", "0");
 		RouteAll(lines);
 		Assert.Equal(taken ? mark : "0", App.Pref("xp"));

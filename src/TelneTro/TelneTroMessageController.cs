@@ -196,21 +196,23 @@ namespace TelneTro {
 
 				}
 				else if(msgType == "PersistentDataBaselineFinish") {
+					// The set is taken now, so a Start during the wait begins a set of its own, and a
+					// Finish with no set before it checks an empty one.
+					TelneTroBaseLineData finishedBaseLineData = _incomingBaseLineData ?? new TelneTroBaseLineData();
+					_incomingBaseLineData = null;
 
 					//wait a half second so these two broadcasts don't unintentionally kick up a race condition
 					Invoker.Instance.AddForInvokeLater(0.5f, new Invoker.InvokeRequest.FunxRequest(() => {
 						//check the count, make sure we got all the baseline data expected
-						if(_incomingBaseLineData.Count != NUM_BASELINE_VARS_EXPECTED) {
+						if(finishedBaseLineData.Count != NUM_BASELINE_VARS_EXPECTED) {
 							// On a count mismatch the received set is dropped, the current
 							// baseline stays as it was and no listener is called.
-							Debug.LogError("Baseline data count "+_incomingBaseLineData.Count+"!="+NUM_BASELINE_VARS_EXPECTED);
-							Debug.Log("Baseline data count "+_incomingBaseLineData.Count+"!="+NUM_BASELINE_VARS_EXPECTED);
-							_incomingBaseLineData = null;
+							Debug.LogError("Baseline data count "+finishedBaseLineData.Count+"!="+NUM_BASELINE_VARS_EXPECTED);
+							Debug.Log("Baseline data count "+finishedBaseLineData.Count+"!="+NUM_BASELINE_VARS_EXPECTED);
 						} else {
 							// The whole object is replaced. Code still holding the old object
 							// keeps seeing the old values. Listeners get the new one.
-							_currentBaseLineData = _incomingBaseLineData;	//assumes names and indexes are unchanged since last transfer... which should be true since the vars didn't get cleared on a disconnect or app suspend
-							_incomingBaseLineData = null;        			//dump reference to old data object i.e. the current one
+							_currentBaseLineData = finishedBaseLineData;	//assumes names and indexes are unchanged since last transfer... which should be true since the vars didn't get cleared on a disconnect or app suspend
 							// A callback must not register or unregister baseline listeners here,
 							// because the list is being enumerated.
 							foreach(BaseLineDataChangedCallback callback in _baseLineDataChangedCallbacks) {
